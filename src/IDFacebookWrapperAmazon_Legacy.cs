@@ -1,0 +1,5 @@
+using UnityEngine;
+
+public class IDFacebookWrapperAmazon_Legacy : TSingleton<IDFacebookWrapperAmazon_Legacy>
+{	
+}
