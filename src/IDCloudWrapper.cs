@@ -4,12 +4,12 @@ using UnityEngine;
 /// Key-value store over PlayerPrefs; every getter and setter reads or writes PlayerPrefs whatever
 /// the cloud flags say, so both branches behave the same.
 /// </summary>
-public class IDCloudWrapperEditor
+public class IDCloudWrapper
 	{
 	private static bool m_bCloudEnabled = false;
     private static bool m_bCloudAvailable = false;	// App/Player has iCloud enabled
 
-    static IDCloudWrapperEditor() {
+    static IDCloudWrapper() {
 		// The enabled flag persists across runs as 1 or 0 under "iCloudEnabled"; any other stored
 		// value reads as disabled.
 		m_bCloudEnabled = PlayerPrefs.GetInt( "iCloudEnabled", 0 ) == 1;

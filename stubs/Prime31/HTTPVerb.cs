@@ -1,0 +1,5 @@
+// Stand-in for Prime31's HTTPVerb: the method of a graph request (the scripts only read).
+namespace Prime31
+{
+    public enum HTTPVerb { GET }
+}
