@@ -11,7 +11,7 @@ public class BillingManager : TSingleton<BillingManager>
     public string _StarsMultiplierID = "stars_multiplier";
     public string _HangarUpgradeID = "hangar_upgrade";
 
-    public static event Action EventHangarUpgradePurchased;
+    public static event Action<bool> EventHangarUpgradePurchased;
 
     private bool m_bInitialized = false;
 
@@ -78,7 +78,7 @@ public class BillingManager : TSingleton<BillingManager>
             PlayerPrefsWrapper.SetIntSecure("IAPHangarUpgrade", 1);
             if (EventHangarUpgradePurchased != null)
             {
-                EventHangarUpgradePurchased();
+                EventHangarUpgradePurchased(true);
             }
         }
     }

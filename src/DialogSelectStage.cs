@@ -528,7 +528,7 @@ public class DialogSelectStage : TDialog
 
     public bool IsStageJustUnlocked()
     {
-        for (int i = 0; i < GlobalGameData.MAX_NUM_STAGES; i++)
+        for (int i = 0; i < GlobalGameData.TOTAL_NUM_STAGES; i++)
         {
             if (_Stages[i].JustUnlocked)
             {
@@ -536,7 +536,7 @@ public class DialogSelectStage : TDialog
             }
         }
 
-        for (int i = 0; i < GlobalGameData.MAX_NUM_BONUS_STAGES; i++)
+        for (int i = 0; i < GlobalGameData.TOTAL_NUM_BONUS_STAGES; i++)
         {
             if (_BonusStages[i].JustUnlocked)
             {
@@ -549,7 +549,7 @@ public class DialogSelectStage : TDialog
 
     public void ShowStageJustUnlocked()
     {
-        for (int i = 0; i < GlobalGameData.MAX_NUM_STAGES; i++)
+        for (int i = 0; i < GlobalGameData.TOTAL_NUM_STAGES; i++)
         {
             if (_Stages[i].JustUnlocked)      
             {
@@ -567,7 +567,7 @@ public class DialogSelectStage : TDialog
             }
         }
 
-        for (int i = 0; i < GlobalGameData.MAX_NUM_BONUS_STAGES; i++)
+        for (int i = 0; i < GlobalGameData.TOTAL_NUM_BONUS_STAGES; i++)
         {
             if (_BonusStages[i].JustUnlocked)
             {
@@ -1175,7 +1175,7 @@ public class DialogSelectStage : TDialog
     public void EvEndFadingToMainMenu()
     {
         FadeScreen.EventEndShowing -= EvEndFadingToMainMenu;
-        for (int i = 0; i < GlobalGameData.MAX_NUM_STAGES; i++)
+        for (int i = 0; i < GlobalGameData.TOTAL_NUM_STAGES; i++)
         {
             if (_Stages[i].JustUnlocked)
             {
@@ -1185,7 +1185,7 @@ public class DialogSelectStage : TDialog
             }
         }
 
-        for (int i = 0; i < GlobalGameData.MAX_NUM_BONUS_STAGES; i++)
+        for (int i = 0; i < GlobalGameData.TOTAL_NUM_BONUS_STAGES; i++)
         {
             if (_BonusStages[i].JustUnlocked)
             {
@@ -1466,7 +1466,7 @@ public class DialogSelectStage : TDialog
         // Only the first locked normal stage is checked for a medal unlock, and the loop stops
         // right after it. The last two stages are left out here and go through the poll path. If
         // index 0 were locked, index -1 would be read, so stage 1 is forced to status 1 in Awake.
-        for (int i = 0; i < GlobalGameData.MAX_NUM_STAGES - 2; ++i)
+        for (int i = 0; i < GlobalGameData.TOTAL_NUM_STAGES - 2; ++i)
         {
             if (!_Stages[i].Unlocked)
             {
@@ -1537,11 +1537,11 @@ public class DialogSelectStage : TDialog
     /// </summary>
     public void TryUnlockStages()
     {
-        if (TryUnlockStage(GlobalGameData.MAX_NUM_STAGES - 2))
+        if (TryUnlockStage(GlobalGameData.TOTAL_NUM_STAGES - 2))
         {
             m_nUnlockedStages++;
         }
-        if (TryUnlockStage(GlobalGameData.MAX_NUM_STAGES - 1))
+        if (TryUnlockStage(GlobalGameData.TOTAL_NUM_STAGES - 1))
         {
             m_nUnlockedStages++;
         }

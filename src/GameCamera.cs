@@ -334,7 +334,7 @@ public class GameCamera : MonoBehaviour
         return Mathf.RoundToInt(distance * 1f);
     }
 
-    public bool IsInsideFrustrum(Vector3 point, float radius, bool wide = false)
+    public bool IsInsideFrustrum(Vector3 point, float radius = 0, bool wide = false)
     {
         // W etapie bonusowym zawsze wszystko jest widziane
         if (Stage.singleton._BonusStage)

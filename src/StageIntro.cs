@@ -41,6 +41,11 @@ public class StageIntro : Stage
     {
     }
 
+    void ResetPornoPoints()
+    {
+        ResetPornoPoints(false);
+    }
+
     public override void ResetPornoPoints(bool bPlaySfx = false)
     {
     }

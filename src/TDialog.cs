@@ -11,8 +11,8 @@ public class TDialog : MonoBehaviour
     public TDialogComponent[] _Components = new TDialogComponent[0];
     public DialogFadeInOut _DialogInOut;
 
-    public event Action EvDialogEndShowing;
-    public event Action EvDialogEndHiding;
+    public event Action<string> EvDialogEndShowing;
+    public event Action<string> EvDialogEndHiding;
 
     private Dictionary<int, TDialogComponent> m_vPressed = new Dictionary<int, TDialogComponent>();
 
@@ -50,7 +50,7 @@ public class TDialog : MonoBehaviour
     {
         if (EvDialogEndShowing != null)
         {
-            EvDialogEndShowing();
+            EvDialogEndShowing(name);
         }
     }
 
@@ -59,7 +59,7 @@ public class TDialog : MonoBehaviour
         m_vPressed.Clear();
         if (EvDialogEndHiding != null)
         {
-            EvDialogEndHiding();
+            EvDialogEndHiding(name);
         }
     }
 

@@ -24,6 +24,7 @@ namespace UnityEngine
         public static void OpenURL(string url) { Engine.Out.WriteLine("[open url] " + url); }
         public static void Quit() { Engine.Out.WriteLine("[quit]"); PlayerPrefs.Save(); Engine.QuitRequested = true; }
         public static void CaptureScreenshot(string filename) { }
+        public static void CaptureScreenshot(string filename, int superSize) { }
 
         static System.Collections.Generic.List<string> s_Levels = new System.Collections.Generic.List<string>();
         internal static void SetLoaded(string name)

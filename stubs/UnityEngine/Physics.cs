@@ -52,6 +52,7 @@ namespace UnityEngine
                     if (!a.isTrigger && !b.isTrigger) continue;
                     Rigidbody ra = a.attachedRigidbody, rb = b.attachedRigidbody;
                     if (ra == null && rb == null || ra != null && ra == rb) continue;
+                    if (ra != null && !ra.detectCollisions || rb != null && !rb.detectCollisions) continue;
                     if (s_Ignored.Contains((a, b)) || !Overlap(a, b)) continue;
                     now.Add((a, b));
                 }

@@ -5,6 +5,7 @@ namespace UnityEngine
     {
         public bool isKinematic = true;
         public bool useGravity;
+        public bool detectCollisions = true;
         public Vector3 velocity;
     }
 }
