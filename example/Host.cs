@@ -17,12 +17,27 @@ public class Host
         Engine.Out = output;
     }
 
-    /// <summary> A fresh start of the program: the engine emptied, the scenes registered, the title loaded. </summary>
+    /// <summary> The game's server stand-in, on 127.0.0.1. </summary>
+    public GameServer.Server Server { get; private set; }
+
+    /// <summary>
+    /// A fresh start of the program: the server stand-in started and the game's addresses pointed
+    /// at it, the engine emptied, the scenes registered, the title loaded.
+    /// </summary>
     public void Start()
     {
+        Server = new GameServer.Server(Path.Combine(PlayerPrefs.Folder, "server.json"));
+        Server.Start(int.Parse(Engine.Setting("ServerPort", "0")));
+        NetTransporter.ServerURL = Server.Address;
+        Engine.Settings["Hosts"] = "push-service.example=" + Server.Address;
         Engine.Reset();
         Scenes.Register();
         Engine.LoadScene("Title");
+    }
+
+    public void Stop()
+    {
+        Server?.Stop();
     }
 
     public void Frames(int count)

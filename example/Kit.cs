@@ -3,7 +3,7 @@
 using System.Reflection;
 using UnityEngine;
 
-public static class Kit
+public static partial class Kit
 {
     public const int GUI_LAYER = 10;
 
@@ -76,24 +76,77 @@ public static class Kit
     }
 
     /// <summary>
-    /// Gives each public reference field left unset a fresh child object of the field's type, as
-    /// the objects of Unity's scenes hold them (components get a child of their own).
+    /// What Unity's scene loading gives a component's serialized fields, and more: arrays, lists,
+    /// strings and [Serializable] classes left null get an empty value, and each public reference
+    /// field left unset gets a fresh child object of the field's type (components a child of their
+    /// own, filled the same way down to a few levels).
     /// </summary>
-    public static void FillUnset(Component c)
+    public static T Fill<T>(T c, int depth = 0) where T : Component
     {
-        foreach (FieldInfo f in c.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public))
+        foreach (FieldInfo f in c.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
         {
-            if (f.GetValue(c) is Object o && o) continue;
-            if (f.FieldType == typeof(GameObject)) f.SetValue(c, Node(f.Name, c.transform));
-            else if (typeof(Component).IsAssignableFrom(f.FieldType) && !f.FieldType.IsAbstract)
-            {
-                GameObject child = Node(f.Name, c.transform);
-                Component added = f.FieldType == typeof(Transform) ? child.transform : child.AddComponent(f.FieldType);
-                if (added is Renderer r && r.sharedMaterial == null) r.sharedMaterial = new Material(Shader.Find("Diffuse")) { name = f.Name };
-                f.SetValue(c, added);
-            }
-            else if (f.FieldType == typeof(Material)) f.SetValue(c, new Material(Shader.Find("Diffuse")) { name = f.Name });
-            else if (f.FieldType == typeof(AnimationCurve) && f.GetValue(c) == null) f.SetValue(c, AnimationCurve.Linear(0, 0, 1, 1));
+            if (!f.IsPublic && !f.IsDefined(typeof(SerializeField)) || f.IsDefined(typeof(System.NonSerializedAttribute)) || f.IsInitOnly) continue;
+            if (f.DeclaringType.Assembly == typeof(Object).Assembly) continue;
+            object value = f.GetValue(c);
+            if (value != null && !(value is Object o && !o)) continue;
+            f.SetValue(c, Make(f.FieldType, f.Name, c.transform, depth));
         }
+        return c;
+    }
+
+    static object Make(System.Type type, string name, Transform parent, int depth)
+    {
+        if (type == typeof(string)) return "";
+        if (type.IsArray) return System.Array.CreateInstance(type.GetElementType(), 0);
+        if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(System.Collections.Generic.List<>)) return System.Activator.CreateInstance(type);
+        if (type == typeof(AnimationCurve)) return AnimationCurve.Linear(0, 0, 1, 1);
+        if (type == typeof(Material)) return new Material(Shader.Find("Diffuse")) { name = name };
+        if (type == typeof(AudioClip)) return new AudioClip { name = name };
+        if (type == typeof(Texture) || type == typeof(Texture2D)) return new Texture2D(2, 2);
+        if (type == typeof(Mesh)) return new Mesh();
+        if (type == typeof(GameObject)) return Node(name, parent);
+        if (typeof(Component).IsAssignableFrom(type))
+        {
+            if (depth >= 3) return null;
+            System.Type made = type == typeof(Renderer) ? typeof(MeshRenderer) : type == typeof(Collider) ? typeof(BoxCollider) : type;
+            if (made.IsAbstract) return null;
+            GameObject child = Node(name, parent);
+            Component comp = made == typeof(Transform) ? child.transform : child.AddComponent(made);
+            if (comp is Renderer r && r.sharedMaterial == null) r.sharedMaterial = new Material(Shader.Find("Diffuse")) { name = name };
+            if (comp is TextMesh) child.AddComponent<MeshRenderer>().sharedMaterial = new Material(Shader.Find("GUI/Text Shader")) { name = name };
+            if (comp is TDialogComponent dc && dc._Collider == null) dc._Collider = child.AddComponent<BoxCollider>();
+            if (comp is MonoBehaviour) Fill(comp, depth + 1);
+            return comp;
+        }
+        if (type.IsClass && type.IsDefined(typeof(System.SerializableAttribute), false) && type.GetConstructor(System.Type.EmptyTypes) != null)
+        {
+            object o = System.Activator.CreateInstance(type);
+            foreach (FieldInfo f in type.GetFields(BindingFlags.Instance | BindingFlags.Public))
+                if (f.GetValue(o) == null && !f.IsInitOnly) f.SetValue(o, Make(f.FieldType, f.Name, parent, depth + 1));
+            return o;
+        }
+        return null;
+    }
+
+    /// <summary>
+    /// Lays out a dialog's touchable parts on a grid so that no two overlap, gives each a collider,
+    /// adds the named buttons that its ButtonPressed answers, and lists them all in _Components.
+    /// </summary>
+    public static void Layout(TDialog dialog, params string[] buttons)
+    {
+        System.Collections.Generic.List<TDialogComponent> parts = new System.Collections.Generic.List<TDialogComponent>(dialog._Components);
+        foreach (string name in buttons)
+            if (!parts.Exists(p => p.name == name)) parts.Add(Button<TButton>(name, dialog.transform, 0, 0, 0.6f, 0.25f));
+        foreach (TDialogComponent c in dialog.GetComponentsInChildren<TDialogComponent>(true))
+            if (!parts.Contains(c)) parts.Add(c);
+        for (int i = 0; i < parts.Count; i++)
+        {
+            TDialogComponent c = parts[i];
+            if (c._Collider == null) c._Collider = c.gameObject.AddComponent<BoxCollider>();
+            if (c._Collider is BoxCollider box) box.size = new Vector3(0.6f, 0.25f, 0.2f);
+            Vector3 world = dialog.transform.TransformPoint(new Vector3(-1.4f + 0.7f * (i % 5), 2.9f - 0.3f * (i / 5), 0));
+            c.transform.position = world;
+        }
+        dialog._Components = parts.ToArray();
     }
 }

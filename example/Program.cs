@@ -17,5 +17,6 @@ public static class Program
             if (!host.Run(line)) break;
         }
         PlayerPrefs.Save();
+        host.Stop();
     }
 }

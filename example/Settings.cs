@@ -29,6 +29,5 @@ public static class Settings
         Screen.height = int.Parse(Engine.Setting("ScreenHeight", "1280"));
         Application.internetReachability = Engine.Setting("Online", "yes") == "yes"
             ? NetworkReachability.ReachableViaLocalAreaNetwork : NetworkReachability.NotReachable;
-        NetTransporter.ServerURL = Engine.Setting("ServerAddress", NetTransporter.ServerURL);
     }
 }

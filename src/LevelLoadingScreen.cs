@@ -2,8 +2,10 @@ using UnityEngine;
 using System;
 
 /// <summary>
-/// Loading screen kept across scenes: made visible, it announces a new game and loads the selected
-/// stage's scene (GameSettings.SelectedStageName), then hides once that scene is loaded.
+/// Loading screen kept across scenes: made visible, it announces a new game and loads the next
+/// scene, then hides once that scene is loaded. Between the title's launch and the main menu's
+/// start (TitleScreen.launched) that is the main menu, but for the intro's stage 0; otherwise the
+/// selected stage's scene (GameSettings.SelectedStageName).
 /// </summary>
 public class LevelLoadingScreen : TSingleton<LevelLoadingScreen>
 {
@@ -30,7 +32,7 @@ public class LevelLoadingScreen : TSingleton<LevelLoadingScreen>
                 {
                     EventStartNewGame();
                 }
-                Application.LoadLevel(GameSettings.SelectedStageName);
+                Application.LoadLevel(TitleScreen.launched && GameSettings.SelectedStage != 0 ? "MainMenu" : GameSettings.SelectedStageName);
             }
         }
     }

@@ -7,14 +7,14 @@ public class TitleTests
     {
         Session s = new Session();
         Assert.Contains("Copyright: (c) the game's makers", s.Run("show"));
-        Assert.Contains("[scene] Stage_0 is not joined to the build yet", s.Run("wait 3"));
-        Assert.Equal(3, GameSettings.SelectedShip);
+        Assert.Contains("[screen] Stage_0", s.Run("wait 3", "show"));
+        Assert.Equal(3, s.Get<int>("GameSettings", "SelectedShip"));
 
-        SaveGame.IsIntroPlayed = true;
+        s.Call("SaveGame", "set_IsIntroPlayed", null, true);
         s = s.Restart();
-        Assert.DoesNotContain("not joined", s.Run("wait 2"));
-        Assert.Contains("[scene] Stage_1 is not joined to the build yet", s.Run("wait 2"));
-        Assert.Equal(1, GameSettings.SelectedStage);
-        Assert.Empty(UnityEngine.Engine.Errors);
+        Assert.Contains("[screen] Title", s.Run("wait 2", "show"));
+        Assert.Contains("[scene] MainMenu is not joined to the build yet", s.Run("wait 2"));
+        Assert.Equal(1, s.Get<int>("GameSettings", "SelectedStage"));
+        Assert.Empty(s.Get<System.Collections.IList>("UnityEngine.Engine", "Errors"));
     }
 }

@@ -6,6 +6,7 @@ public static partial class Scenes
     public static void Register()
     {
         Engine.RegisterScene("Title", Title);
+        RegisterStages();
     }
 
     /// <summary> The objects every scene keeps across loads: fade, loading screen, settings holders. </summary>
@@ -27,6 +28,29 @@ public static partial class Scenes
         Kit.Add<LocalizationManager>("LocalizationManager");
         Kit.Add<BillingManager>("BillingManager");
         Kit.Add<Tournament>("Tournament");
+        QualityManager quality = Kit.Add<QualityManager>("QualityManager");
+        quality._QualityOptions = new[]
+        {
+            new QualityOption { _QualityLevel = CustomQualityLevel.High, _TargetFrameRate = 30, _ShaderMaximumLOD = 600 },
+            new QualityOption { _QualityLevel = CustomQualityLevel.Medium, _TargetFrameRate = 30, _ShaderMaximumLOD = 400 },
+            new QualityOption { _QualityLevel = CustomQualityLevel.Low, _TargetFrameRate = 30, _ShaderMaximumLOD = 200, _LowQualityBullets = true },
+        };
+        quality._AndroidCustomShaders = new[] { new PlatformCustomMaterials { _GraphicsDeviceName = "", _WaterMaterial = new Material(Shader.Find("Water")) } };
+        Kit.Fill(quality);
+        MainMenuMusicManager music = Kit.Add<MainMenuMusicManager>("MainMenuMusicManager");
+        Kit.Add<AudioSource>("Slot1", music.transform).loop = true;
+        Kit.Add<AudioSource>("Slot2", music.transform).loop = true;
+        music._Songs = new[] { new AudioClip { name = "MenuSong", length = 120 } };
+        Kit.Fill(music);
+        Kit.Fill(Kit.Add<Hangar>("Hangar"));
+        Kit.Fill(Kit.Add<IDInAppManagerAndroid>("IDInAppManager"));
+        Kit.Fill(Kit.Add<IDAdsManager>("IDAdsManager"));
+        Kit.Fill(Kit.Add<IDSocial>("IDSocial"));
+        Kit.Fill(Kit.Add<HerokuStatistics>("HerokuStatistics"));
+        Kit.Fill(Kit.Add<NetConfig>("NetConfig"));
+        Kit.Fill(Kit.Add<Promocje>("Promocje"));
+        Kit.Fill(Kit.Add<PushNotifications>("PushNotifications"));
+        Kit.Fill(Kit.Add<VungleCombo>("VungleCombo"));
     }
 
     /// <summary> The first scene: the title with its logo fading in. </summary>

@@ -46,7 +46,9 @@ namespace GameServer
 
         public void Save(string strPath)
         {
-            if (strPath != null) File.WriteAllText(strPath, JsonSerializer.Serialize(this, s_Options));
+            if (strPath == null) return;
+            Directory.CreateDirectory(Path.GetDirectoryName(Path.GetFullPath(strPath)));
+            File.WriteAllText(strPath, JsonSerializer.Serialize(this, s_Options));
         }
     }
 

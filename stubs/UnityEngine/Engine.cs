@@ -48,7 +48,7 @@ namespace UnityEngine
         {
             foreach (GameObject go in s_Objects.ToArray()) if (go.transform.parent == null) DestroyNow(go);
             s_Objects.Clear(); s_DestroyQueue.Clear(); s_DelayedDestroy.Clear();
-            s_sPendingLevel = null; s_nSuspend = 0; QuitRequested = false; Errors.Clear();
+            s_sPendingLevel = null; s_nSuspend = 0; QuitRequested = false; Errors.Clear(); s_Reported.Clear();
             Time.Reset(); Input.Reset(); Application.Reset(); Resources.Reset(); Physics.Reset();
         }
 
@@ -99,10 +99,14 @@ namespace UnityEngine
             if (r is IEnumerator e && mb) mb.StartCoroutine(e);
         }
 
+        static HashSet<string> s_Reported = new HashSet<string>();
+
+        /// <summary> Logs a script's exception as Unity does; one that repeats from the same place is printed once. </summary>
         internal static void LogException(System.Exception e)
         {
             Errors.Add(e);
-            Out.WriteLine("Exception: " + e.GetType().Name + ": " + e.Message + "\n" + e.StackTrace);
+            string where = e.GetType().Name + (e.StackTrace ?? "").Split('\n')[0];
+            if (s_Reported.Add(where)) Out.WriteLine("Exception: " + e.GetType().Name + ": " + e.Message + "\n" + e.StackTrace);
         }
 
         internal static string RoutineName(IEnumerator routine)

@@ -1,6 +1,7 @@
 // Stand-in for Unity's WWW: a real HTTP request through HttpClient (file:// URLs read the file).
 // The frame loop runs on simulated time, so isDone waits for the answer (10 s at most): a
-// session then repeats the same way however fast the server answers.
+// session then repeats the same way however fast the server answers. The setting "Hosts" maps a
+// host name to another address.
 using System.Net.Http;
 using System.Threading.Tasks;
 
@@ -21,7 +22,20 @@ namespace UnityEngine
         WWW(string url, HttpContent content)
         {
             this.url = url;
-            m_Task = Fetch(url, content);
+            m_Task = Fetch(MapHost(url), content);
+        }
+
+        /// <summary> The setting "Hosts" (name=address;...) points a host that the code names at another address, as a hosts file does. </summary>
+        static string MapHost(string address)
+        {
+            foreach (string entry in Engine.Setting("Hosts", "").Split(';'))
+            {
+                int eq = entry.IndexOf('=');
+                if (eq <= 0) continue;
+                string prefix = "http://" + entry.Substring(0, eq).Trim();
+                if (address.StartsWith(prefix)) return entry.Substring(eq + 1).Trim().TrimEnd('/') + address.Substring(prefix.Length);
+            }
+            return address;
         }
 
         async Task<byte[]> Fetch(string address, HttpContent content)
