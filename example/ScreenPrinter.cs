@@ -11,6 +11,7 @@ public static class ScreenPrinter
     {
         StringBuilder sb = new StringBuilder();
         sb.AppendLine("[screen] " + Application.loadedLevelName);
+        StagePrinter.Print(sb);
         HashSet<TextMesh> printed = new HashSet<TextMesh>();
         DialogManager dm = TSingleton<DialogManager>.singleton;
         if (dm)

@@ -151,6 +151,9 @@ public class EnemyPanel : MonoBehaviour
 
     void OnEnable()
     {
+        // The panel shows the health it holds (full at first) until the next hit changes it.
+        SetHealthBar(m_fHealthPercent / 100.0f);
+        _TextHealthPercent.text = Mathf.CeilToInt(m_fHealthPercent).ToString() + "%";
     }
 
     void EvGameOver()

@@ -98,6 +98,13 @@ public class GameInput : MonoBehaviour
             }
         }
 
+        // The keys' axes move the ship in every control scheme.
+        float fVertical = Input.GetAxis("Vertical"), fHorizontal = Input.GetAxis("Horizontal");
+        if ((fVertical != 0 || fHorizontal != 0) && EventAxisUpdated != null)
+        {
+            EventAxisUpdated(fVertical, fHorizontal);
+        }
+
         for (int i = 0; i < Input.touchCount; i++)
         {
             if (GetTouchDownByIndex(i))

@@ -499,6 +499,9 @@ public class Player : MonoBehaviour
 
     void UpdateDestroyed()
     {
+        // The wreck stays where the ship went down, with no glide left toward the old target.
+        current_velocity = Vector3.zero;
+        m_vMoveTarget = m_COTransform.localPosition - m_vMoveTargetOffset;
     }
 
     void UpdateFlyingOut()
@@ -1110,6 +1113,7 @@ public class Player : MonoBehaviour
                 EasyJoystick.EventInputChanged += new Action<Vector3>(EvInputVectorChanged);
                 break;
         }
+        GameInput.EventAxisUpdated += new Action<float, float>(EvAxisUpdated);
         // Adopts a finger already on the screen at registration time.
         if (GameInput.touchCount > 0)
         {
@@ -1132,6 +1136,7 @@ public class Player : MonoBehaviour
         GameInput.EventTouchPressed -= new Action<int>(EvTouchPressed);
         GameInput.EventTouchUp -= new Action<int>(EvTouchUp);
         EasyJoystick.EventInputChanged -= new Action<Vector3>(EvInputVectorChanged);
+        GameInput.EventAxisUpdated -= new Action<float, float>(EvAxisUpdated);
     }
 
     private void EvControlTypeChanged(GameSettings.EControlType eControlType)
@@ -1214,6 +1219,16 @@ public class Player : MonoBehaviour
 
     private void EvCollectedBonus(Bonus coBonus)
     {
+        // A laser pickup adds a charge, up to the maximum; an energy shield pickup fits the
+        // shield when the ship has none yet.
+        if (coBonus.Type == eBonusType.WeaponLaser || coBonus.Type == eBonusType.WeaponLaserForced)
+        {
+            SaveGame.CollectedNumLaser = Mathf.Min(SaveGame.CollectedNumLaser + 1, TSingleton<GlobalGameData>.singleton._MaxNumCollectedLaser);
+        }
+        else if (coBonus.Type == eBonusType.EnergyShield)
+        {
+            EvCollectedEnergyShield(coBonus as BonusEnergyShield);
+        }
     }
 
     private void EvCollectedEnergyShield(BonusEnergyShield coBonus)
@@ -1337,6 +1352,11 @@ public class Player : MonoBehaviour
 
     private void LoadCollectedUpgrades()
     {
+        // The primary guns share one level, as UpgradeWeaponPrimary raises both.
+        int nPrimaryLevel = PlayerPrefsWrapper.GetIntSecure("CollectedSSF", -1);
+        weapons_dictionary[eWeaponType.SingleShot].FireRateUpgradeLevel = nPrimaryLevel;
+        weapons_dictionary[eWeaponType.DoubleShot].FireRateUpgradeLevel = nPrimaryLevel;
+        weapons_dictionary[eWeaponType.Missile].FireRateUpgradeLevel = PlayerPrefsWrapper.GetIntSecure("CollectedMSF", -1);
     }
     /////////////////////////////////////////////////////////
     /// COLLECTED UPGRADES

@@ -2,12 +2,15 @@ using UnityEngine;
 
 /// <summary>
 /// The radio in the corner of the stage: ShowAvatar shows one speaker (a child object from
-/// _Avatars, by number) for _ShowTime seconds and hides the others.
+/// _Avatars, by number) for _ShowTime seconds and hides the others. When a boss enters, its avatar
+/// (_BossAvatar) shows what the boss says (BossTalk) in _Text.
 /// </summary>
 public class RadioAvatarManager : TSingleton<RadioAvatarManager>
 {
     public GameObject[] _Avatars;
     public float _ShowTime = 3.0f;
+    public int _BossAvatar = 15;
+    public TextMesh _Text;
 
     private float m_fTimer;
 
@@ -15,6 +18,22 @@ public class RadioAvatarManager : TSingleton<RadioAvatarManager>
     {
         base.Awake();
         HideAll();
+        Boss.EventBossEnteredStage += EvBossEnteredStage;
+    }
+
+    protected override void OnDestroy()
+    {
+        base.OnDestroy();
+        Boss.EventBossEnteredStage -= EvBossEnteredStage;
+    }
+
+    private void EvBossEnteredStage(Boss coBoss)
+    {
+        if (BossTalk.singleton && _Text)
+        {
+            _Text.text = BossTalk.singleton.GetText();
+            ShowAvatar(_BossAvatar);
+        }
     }
 
     public void ShowAvatar(int nAvatar)

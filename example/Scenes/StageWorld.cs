@@ -1,24 +1,377 @@
 // The world of a stage: the game camera over the map, the player's ship from Resources, the
-// enemy waves, the people to rescue, the stars and bonuses, the boss.
+// enemy waves, the people to rescue, the stars and bonuses, the boss, and the managers a stage
+// needs. Layers stand in for Unity's collision matrix (see Layers()).
 using UnityEngine;
 
 public static partial class Scenes
 {
+    public const int PLAYER_LAYER = 11, PLAYER_BULLET_LAYER = 12, ENEMY_BULLET_LAYER = 13, BONUS_LAYER = 14;
+    static readonly string[] s_PornoNames = { "NICE", "GOOD", "GREAT", "EXCELLENT", "WONDERFUL", "SUPERB", "GODLIKE", "FUNKY", "FANTASTIC", "DOMINATING" };
+
     static void StageWorld(Transform root, int number, GameSettings.EStageType type)
     {
-        GameObject camRoot = Kit.Node("GameCamera", root, 0, 20, 0);
-        Camera cam = camRoot.AddComponent<Camera>();
+        Layers();
+        // The rig scrolls along z; the main camera looks straight down on the ground plane (y = 0).
+        GameObject rig = Kit.Node("GameCamera", root);
+        Camera cam = Kit.Add<Camera>("MainCamera", rig.transform, 0, 20, 0);
         cam.tag = "MainCamera";
         cam.fieldOfView = 40;
         cam.cullingMask = ~(1 << Kit.GUI_LAYER);
-        camRoot.transform.rotation = Quaternion.Euler(90, 0, 0);
-        GameCamera gameCamera = camRoot.AddComponent<GameCamera>();
-        gameCamera._Pivot = Kit.Node("Pivot", camRoot.transform, 0, 0, 20).transform;
+        cam.transform.rotation = Quaternion.Euler(90, 0, 0);
+        GameCamera gameCamera = rig.AddComponent<GameCamera>();
+        gameCamera.Speed = 5.5f;
+        gameCamera.LevelWidth = 1;
+        gameCamera._Pivot = Kit.Node("Pivot", rig.transform, 0, 0, -3).transform;
+        gameCamera._BulletsCamera = Kit.Add<Camera>("BulletsCamera", cam.transform);
+        gameCamera._CubeFontsCamera = Kit.Add<Camera>("CubeFontsCamera", cam.transform);
+        gameCamera._BulletsCamera.cullingMask = gameCamera._CubeFontsCamera.cullingMask = 0;
         Kit.Fill(gameCamera);
+        Kit.Fill(Kit.Add<CameraFX>("CameraFX", rig.transform));
+        RegisterShips();
 
-        global::Stage stage = Kit.Add<global::Stage>("Stage", root);
-        stage._GameCamera = camRoot.transform;
+        GameObject goStage = Kit.Node("Stage", root);
+        global::Stage stage = number == 0 ? goStage.AddComponent<StageIntro>() : goStage.AddComponent<global::Stage>();
+        stage._GameCamera = rig.transform;
         stage._BonusStage = type == GameSettings.EStageType.BONUS;
-        Kit.Fill(stage);
+        stage.PornoPopups = new GameObject[s_PornoNames.Length];
+        for (int i = 0; i < s_PornoNames.Length; i++) stage.PornoPopups[i] = Label("Popup" + s_PornoNames[i], s_PornoNames[i], 1.5f);
+        stage.PixelStageCompleted = Label("PixelStageCompleted", "STAGE COMPLETED", LevelEnderDelay);
+        stage.PixelGameOver = Label("PixelGameOver", "GAME OVER", 3);
+
+        Transform managers = Kit.Node("Managers", root).transform;
+        MusicManager music = Kit.Add<MusicManager>("MusicManager", managers);
+        music.gameObject.AddComponent<AudioSource>();
+        Kit.Fill(music);
+        BonusManager bonuses = Kit.Add<BonusManager>("BonusManager", managers);
+        bonuses.WeaponSingleShootPrefab = BonusPrefab<BonusSingleShot>("BonusSingleShot", eBonusType.WeaponSingleShoot);
+        bonuses.WeaponDoubleShotPrefab = bonuses.WeaponSingleShootPrefab;
+        bonuses.WeaponMissilePrefab = BonusPrefab<BonusMissile>("BonusMissile", eBonusType.WeaponMissile);
+        bonuses.WeaponLaserPrefab = BonusPrefab<BonusLaser>("BonusLaser", eBonusType.WeaponLaser);
+        bonuses.WeaponMegaBombPrefab = BonusPrefab<BonusMegaBomb>("BonusMegaBomb", eBonusType.MegaBomb);
+        bonuses.ShieldPrefab = BonusPrefab<BonusShield>("BonusShield", eBonusType.Shield);
+        bonuses.ShieldPrefab.GetComponent<BonusShield>().Shields = 5;
+        bonuses.LifePrefab = BonusPrefab<BonusLife>("BonusLife", eBonusType.Points);
+        bonuses.LifePrefab.GetComponent<BonusLife>().Lifes = 1;
+        bonuses.MagnetPrefab = BonusPrefab<BonusMagnet>("BonusMagnet", eBonusType.Magnet);
+        bonuses.EnergyShieldPrefab = BonusPrefab<BonusEnergyShield>("BonusEnergyShield", eBonusType.EnergyShield);
+        bonuses.StarPrefab = BonusPrefab<BonusStar>("BonusStar", eBonusType.Star);
+        bonuses.StarPrefab.GetComponent<BonusStar>().Points = 10;
+        bonuses.Star2Prefab = BonusPrefab<BonusStar>("BonusStar2x", eBonusType.Star2x);
+        bonuses.Star2Prefab.GetComponent<BonusStar>().Points = 50;
+        bonuses.PointsPopupPrefab = Label("PointsPopup", "", 1);
+        Popup popup = bonuses.PointsPopupPrefab.AddComponent<Popup>();
+        popup.SimpleText = bonuses.PointsPopupPrefab.GetComponentInChildren<TextMesh>();
+        Kit.Fill(popup);
+        bonuses._SfxBonusAppears = Sfx("SfxBonusAppears");
+        Kit.Fill(bonuses);
+
+        RadioAvatarManager radio = Kit.Add<RadioAvatarManager>("RadioAvatarManager", cam.transform, -1, 4, 15);
+        radio._Avatars = new GameObject[17];
+        for (int i = 0; i < radio._Avatars.Length; i++) radio._Avatars[i] = Kit.Node("Avatar" + i, radio.transform);
+        radio._Text = Kit.Text("Talk", radio._Avatars[radio._BossAvatar].transform, 0, 0, "");
+        BossTalk talk = Kit.Add<BossTalk>("BossTalk", managers);
+        talk.Stages = new BossTalk.cTalkStage[GlobalGameData.TOTAL_NUM_STAGES + 1];
+        for (int i = 0; i < talk.Stages.Length; i++)
+        {
+            BossTalk.cTalkScenario scenario = new BossTalk.cTalkScenario { PierwszyRaz = "So you made it this far, pilot.", DrugiRaz = "Back again? Not for long.",
+                KolejneRazyPoWygranej = new[] { "Lucky last time." }, KolejneRazyPoPrzegranej = new[] { "Come to lose again?" } };
+            talk.Stages[i] = new BossTalk.cTalkStage { Normal = scenario, Hard = scenario, Insane = scenario };
+        }
+
+        // Until the results' missions are set, each stage holds an empty list of them.
+        MissionsManager missions = root.GetComponentInChildren<MissionsManager>();
+        if (missions._GameMissions.Length == 0)
+        {
+            missions._GameMissions = new MissionsManager.LevelMissionsContainer[GlobalGameData.TOTAL_NUM_STAGES + 1];
+            missions._BonusMissions = new MissionsManager.LevelMissionsContainer[2];
+            for (int i = 0; i < missions._GameMissions.Length; i++) missions._GameMissions[i] = new MissionsManager.LevelMissionsContainer { _Missions = new TMission[0] };
+            for (int i = 0; i < missions._BonusMissions.Length; i++) missions._BonusMissions[i] = new MissionsManager.LevelMissionsContainer { _Missions = new TMission[0] };
+        }
+        Layout(root, stage, number, type);
+    }
+
+    const float LevelEnderDelay = 5;
+
+    /// <summary>
+    /// A small placeholder stage: waves of enemies that fire back, people to rescue, stars and the
+    /// bonuses lying on the way, the boss and the end of the level; the intro stage gets its intro.
+    /// </summary>
+    static void Layout(Transform root, global::Stage stage, int number, GameSettings.EStageType type)
+    {
+        Transform waves = Kit.Node("Wave", root).transform;
+        GameObject enemy = EnemyPrefab("Enemy", 20, 100, 2, new[] { eBonusType.WeaponSingleShoot, eBonusType.Shield });
+        string path = "0 0 0\n0 0 -3\n-3 0 -3\n3 0 -3\n3 0 -5\n-3 0 -5\n-3 0 12\n";
+        Wave(waves, "Wave1", 0, 15, enemy, 3, path);
+        Wave(waves, "Wave2", 0, 35, enemy, 4, path.Replace("-3 0", "-2 0"));
+
+        Transform things = Kit.Node("Terrain", root).transform;
+        for (int i = 0; i < 3; i++) Human(things, -2 + 2 * i, 12 + 8 * i);
+        for (int i = 0; i < 5; i++) Placed(root, things, "BonusStar", -1 + 0.5f * i, 20);
+        string[] pickups = { "BonusSingleShot", "BonusShield", "BonusEnergyShield", "BonusMagnet", "BonusMegaBomb", "BonusLaser", "BonusLife" };
+        for (int i = 0; i < pickups.Length; i++) Placed(root, things, pickups[i], 0, 26 + 3 * i);
+
+        Wave boss = Wave(waves, "BossWave", 0, 60, BossPrefab(), 1, "0 0 0\n0 0 -2\n");
+        stage.FinalBossLevelEnder = new[] { boss };
+        stage.LevelEnder = Kit.Node("LevelEnder", root, 0, 0, 80);
+        stage.LevelEnderDelay = LevelEnderDelay;
+        stage._SfxPornoPointsLost = Sfx("SfxPornoPointsLost");
+        if (number == 0) Kit.Add<Intro>("Intro", root);
+    }
+
+    /// <summary> Unity's collision matrix: which layers never meet. </summary>
+    static void Layers()
+    {
+        int enemy = GameSettings.EnemyLayer;
+        int[,] pairs = { { PLAYER_BULLET_LAYER, PLAYER_LAYER }, { PLAYER_BULLET_LAYER, PLAYER_BULLET_LAYER }, { PLAYER_BULLET_LAYER, ENEMY_BULLET_LAYER },
+            { PLAYER_BULLET_LAYER, BONUS_LAYER }, { ENEMY_BULLET_LAYER, enemy }, { ENEMY_BULLET_LAYER, ENEMY_BULLET_LAYER }, { ENEMY_BULLET_LAYER, BONUS_LAYER },
+            { BONUS_LAYER, enemy }, { BONUS_LAYER, BONUS_LAYER }, { enemy, enemy }, { 0, PLAYER_BULLET_LAYER }, { 0, ENEMY_BULLET_LAYER } };
+        for (int i = 0; i < pairs.GetLength(0); i++) Physics.IgnoreLayerCollision(pairs[i, 0], pairs[i, 1]);
+    }
+
+    /// <summary> A prefab that shows a text on the game camera's view for a while, then goes. </summary>
+    static GameObject Label(string name, string text, float life)
+    {
+        GameObject go = Engine.CreatePrefab(name);
+        Kit.Text("Text", go.transform, 0, 0, text).transform.localPosition = new Vector3(0, 1, 0);
+        go.transform.Find("Text").rotation = Quaternion.Euler(90, 0, 0);
+        MrSelfdestruct kill = go.AddComponent<MrSelfdestruct>();
+        kill.KillDelay = life;
+        return go;
+    }
+
+    /// <summary> A sound: a prefab with its audio source, as SfxManager plays them. </summary>
+    static GameObject Sfx(string name)
+    {
+        GameObject go = Engine.CreatePrefab(name);
+        go.AddComponent<AudioSource>().volume = 1;
+        return go;
+    }
+
+    static GameObject Prefab(string name, int layer)
+    {
+        GameObject go = Engine.CreatePrefab(name);
+        go.layer = layer;
+        Kit.Quad("Model", go.transform, 0, 0, 0.5f, 0.5f, Color.white).gameObject.layer = layer;
+        return go;
+    }
+
+    static SphereCollider Sphere(GameObject go, float radius, bool trigger, bool body)
+    {
+        SphereCollider c = go.AddComponent<SphereCollider>();
+        c.radius = radius;
+        c.isTrigger = trigger;
+        if (body) go.AddComponent<Rigidbody>();
+        return c;
+    }
+
+    static GameObject BonusPrefab<T>(string name, eBonusType type) where T : Bonus
+    {
+        GameObject go = Prefab(name, BONUS_LAYER);
+        Sphere(go, 0.4f, true, false);
+        T bonus = go.AddComponent<T>();
+        bonus.Type = type;
+        bonus._PrefabSfxOnCollected = Sfx("SfxCollected");
+        Kit.Fill(bonus);
+        return go;
+    }
+
+    /// <summary> A pickup lying on the way (a clone of its prefab, without the burst of a drop). </summary>
+    static void Placed(Transform root, Transform parent, string name, float x, float z)
+    {
+        BonusManager bm = root.GetComponentInChildren<BonusManager>();
+        GameObject prefab = name switch
+        {
+            "BonusSingleShot" => bm.WeaponSingleShootPrefab, "BonusShield" => bm.ShieldPrefab, "BonusEnergyShield" => bm.EnergyShieldPrefab,
+            "BonusMagnet" => bm.MagnetPrefab, "BonusMegaBomb" => bm.WeaponMegaBombPrefab, "BonusLaser" => bm.WeaponLaserPrefab,
+            "BonusLife" => bm.LifePrefab, _ => bm.StarPrefab
+        };
+        GameObject go = (GameObject)Object.Instantiate(prefab, new Vector3(x, 0, z), Quaternion.identity);
+        go.name = name;
+        go.transform.parent = parent;
+        go.GetComponent<Bonus>().Spread = 0;
+    }
+
+    static void Human(Transform parent, float x, float z)
+    {
+        GameObject go = Kit.Node("Human", parent, x, 0, z);
+        go.layer = BONUS_LAYER;
+        Kit.Quad("Model", go.transform, 0, 0, 0.3f, 0.3f, Color.green);
+        Sphere(go, 0.4f, true, false);
+        go.AddComponent<Human>();
+    }
+
+    static Bullet BulletPrefab(string name, int layer, float ttl)
+    {
+        GameObject go = Prefab(name, layer);
+        Sphere(go, 0.15f, true, false);
+        BulletSimple b = go.AddComponent<BulletSimple>();
+        b.ttl = ttl;
+        return b;
+    }
+
+    static WeaponHostile HostileGun(Transform parent)
+    {
+        Weapon_HostileSingleShot gun = Kit.Add<Weapon_HostileSingleShot>("Gun", parent);
+        gun._BulletPrefab = gun._BulletPrefabLowQuality = BulletPrefab("EnemyBullet", ENEMY_BULLET_LAYER, 4);
+        gun._BulletSpeed = 4;
+        gun._BulletDamage = 1;
+        gun._SfxFire = Sfx("SfxFire");
+        Kit.Fill(gun);
+        return gun;
+    }
+
+    static GameObject EnemyPrefab(string name, float health, int points, int stars, eBonusType[] drops)
+    {
+        GameObject go = Prefab(name, GameSettings.EnemyLayer);
+        Sphere(go, 0.5f, false, true);
+        Enemy e = go.AddComponent<Enemy>();
+        e.health = health;
+        e.points = points;
+        e._BonusStars = stars;
+        e._BonusDrops = drops;
+        e._Speed = 2.5f;
+        e.weaponSlots = new[] { new Enemy.WeaponSlot { weapon = HostileGun(go.transform), fireRate = 3, delay = 1 } };
+        return go;
+    }
+
+    /// <summary> The boss with two towers, each taken down in its own step before the boss's hull opens. </summary>
+    static GameObject BossPrefab()
+    {
+        GameObject go = Prefab("Boss", GameSettings.EnemyLayer);
+        go.transform.Find("Model").localScale = new Vector3(3, 1.5f, 1);
+        Sphere(go, 1.2f, false, true);
+        Boss boss = go.AddComponent<Boss>();
+        boss.health = 150;
+        boss.points = 5000;
+        boss._BonusStars = 5;
+        boss._Speed = 1;
+        boss.TrajektorieRuchu = new[] { new TextAsset("0 0 -2\n-1.5 0 -2\n1.5 0 -2\n0 0 -2\n") };
+        boss.towerSlots = new Boss.TowerSlot[2];
+        for (int i = 0; i < 2; i++)
+        {
+            GameObject tower = Kit.Node("Tower" + (i + 1), go.transform, i == 0 ? -1.2f : 1.2f, 0, 0);
+            tower.layer = GameSettings.EnemyLayer;
+            Kit.Quad("Model", tower.transform, 0, 0, 0.4f, 0.4f, Color.red).gameObject.layer = tower.layer;
+            Sphere(tower, 0.4f, false, true);
+            Enemy e = tower.AddComponent<Enemy>();
+            e.health = 40;
+            e.points = 500;
+            e._BonusStars = 2;
+            e.weaponSlots = new[] { new Enemy.WeaponSlot { weapon = HostileGun(tower.transform), fireRate = 1.5f, delay = 0.5f * i } };
+            boss.towerSlots[i] = new Boss.TowerSlot { pivot = tower.transform, stageIdx = i };
+        }
+        EnemyPanel panel = Kit.Add<EnemyPanel>("EnemyPanel", go.transform);
+        panel._Enemy = boss;
+        panel._EnemyTransform = go.transform;
+        panel._LocalOffset = new Vector3(0, 0, 1.5f);
+        panel._FadeInOut = panel.gameObject.AddComponent<DialogFadeInOut>();
+        panel._TextHealthPercent = Kit.Text("Health", panel.transform, 0, 0, "");
+        panel._TextHealthPercent.transform.rotation = Quaternion.Euler(90, 0, 0);
+        GameObject line = Kit.Node("Line", panel.transform);
+        line.AddComponent<MeshFilter>();
+        line.AddComponent<MeshRenderer>().sharedMaterial = new Material(Shader.Find("Diffuse"));
+        panel._LineToShip = line.AddComponent<GUILineRenderer>();
+        Kit.Fill(panel);
+        return go;
+    }
+
+    static Wave Wave(Transform parent, string name, float x, float z, GameObject enemy, int count, string path)
+    {
+        Wave wave = Kit.Add<Wave>(name, parent, x, 0, z);
+        wave.EnemyPrefab = enemy;
+        wave.EnemiesNo = count;
+        wave._SpawnInterval = 0.8f;
+        wave._TrajectoryData = new TextAsset(path);
+        return wave;
+    }
+
+    /// <summary>
+    /// The player ships of Resources ("PlayerShips/PlayerShip1".."4"); the fourth is the intro's.
+    /// Each has its guns (single shot, double shot, missiles), laser and mega bomb, and its
+    /// equipment (shield, energy shield, magnet).
+    /// </summary>
+    static void RegisterShips()
+    {
+        for (int n = 1; n <= 4; n++)
+        {
+            GameObject go = Prefab("PlayerShip" + n, PLAYER_LAYER);
+            Player player = n == 4 ? go.AddComponent<PlayerIntro>() : go.AddComponent<Player>();
+            go.AddComponent<FlashHit>();
+            player._ShipCollider = Sphere(go, 0.32f, true, true);
+            player.ShipModel = go.transform.Find("Model");
+            player.AnimHelper = Kit.Node("AnimHelper", go.transform).transform;
+            player.EngineFx = Kit.Add<ParticleSystem>("EngineFx", go.transform);
+            player.KillPrefab = Label("Explosion", "", 1);
+            player._BaseSpeed = 30 + 5 * n;
+            player._DamageRenderer = player.ShipModel.GetComponent<Renderer>();
+            player._DamageMaterials = new[] { new Material(Shader.Find("Diffuse")) { color = Color.red }, new Material(Shader.Find("Diffuse")) { color = Color.yellow }, new Material(Shader.Find("Diffuse")) };
+            player.WeaponSlots = new[]
+            {
+                Slot(go, eWeaponType.SingleShot, Gun<Weapon_DoubleShot>(eWeaponType.SingleShot, 0, 0.25f, 10)),
+                Slot(go, eWeaponType.DoubleShot, Gun<Weapon_DoubleShot>(eWeaponType.DoubleShot, 0.3f, 0.35f, 6)),
+                Slot(go, eWeaponType.Missile, Gun<Weapon_DoubleShot>(eWeaponType.Missile, 0.5f, 0.8f, 15)),
+                Slot(go, eWeaponType.Laser, Laser()),
+                Slot(go, eWeaponType.MegaBomb, MegaBomb()),
+            };
+            player._ShieldPrefab = Engine.CreatePrefab("Shield");
+            ShipEquipment_Shield shield = player._ShieldPrefab.AddComponent<ShipEquipment_Shield>();
+            shield._ShieldLevels = new ShipEquipment_Shield.ShieldLevel[11];
+            for (int i = 0; i < shield._ShieldLevels.Length; i++) shield._ShieldLevels[i] = new ShipEquipment_Shield.ShieldLevel { _Energy = 20 + 2 * i };
+            player._EnergyShieldPrefab = Engine.CreatePrefab("EnergyShield");
+            ShipEquipment_EnergyShield energy = player._EnergyShieldPrefab.AddComponent<ShipEquipment_EnergyShield>();
+            Kit.Fill(energy);
+            energy._ShieldLevels = new ShipEquipment_EnergyShield.EnergyShieldLevel[11];
+            for (int i = 0; i < energy._ShieldLevels.Length; i++)
+                energy._ShieldLevels[i] = new ShipEquipment_EnergyShield.EnergyShieldLevel { _ShieldPrefab = Kit.Fill(Engine.CreatePrefab("EnergyMesh" + i).AddComponent<EnergyMesh>()), _ActiveTime = 5 + i, _SphereRadius = 1 };
+            player._MagnetPrefab = Engine.CreatePrefab("Magnet");
+            ShipEquipment_Magnet magnet = player._MagnetPrefab.AddComponent<ShipEquipment_Magnet>();
+            magnet._PrefabFxMagnetEnabled = Engine.CreatePrefab("FxMagnet");
+            magnet._PrefabFxMagnetEnabled.AddComponent<ParticleSystem>();
+            Kit.Fill(magnet);
+            magnet._Upgrades = new ShipEquipment_Magnet.MagnetData[11];
+            for (int i = 0; i < magnet._Upgrades.Length; i++) magnet._Upgrades[i] = new ShipEquipment_Magnet.MagnetData { _Range = 3 + 0.3f * i, _Force = 5, _LifeTime = 10 + i };
+            player.DefaultWeapon = player.WeaponSlots[0]._WeaponPrefab;
+            Kit.Fill(player);
+            Resources.Register("PlayerShips/PlayerShip" + n, go);
+        }
+    }
+
+    static Player.PlayerWeaponSlot Slot(GameObject ship, eWeaponType type, WeaponPlayer weapon)
+    {
+        return new Player.PlayerWeaponSlot { _WeaponPrefab = weapon, _Pivot = Kit.Node("Pivot" + type, ship.transform, 0, 0, 0.3f).transform };
+    }
+
+    static T Gun<T>(eWeaponType type, float offset, float fireRate, float damage) where T : Weapon_DoubleShot
+    {
+        T gun = Engine.CreatePrefab("Weapon" + type).AddComponent<T>();
+        gun.type = type;
+        Bullet bullet = BulletPrefab("Bullet" + type, PLAYER_BULLET_LAYER, 1.5f);
+        gun._WeaponLevels = new Weapon_DoubleShot.WeaponLevel_DobleShot[3];
+        for (int i = 0; i < 3; i++)
+            gun._WeaponLevels[i] = new Weapon_DoubleShot.WeaponLevel_DobleShot { _Prefab = bullet, _Damage = damage * (1 + i), _FireRate = fireRate / (1 + 0.5f * i), _MinMaxScale = Vector2.one, _Speed = 25, _Offset = offset };
+        return gun;
+    }
+
+    static WeaponPlayer Laser()
+    {
+        Weapon_Laser laser = Engine.CreatePrefab("WeaponLaser").AddComponent<Weapon_Laser>();
+        laser.type = eWeaponType.Laser;
+        GameObject beam = Prefab("BulletLaser", PLAYER_BULLET_LAYER);
+        BoxCollider box = beam.AddComponent<BoxCollider>();
+        box.isTrigger = true;
+        box.size = new Vector3(0.3f, 1, 14);
+        box.center = new Vector3(0, 0, 7);
+        BulletLaser bullet = beam.AddComponent<BulletLaser>();
+        Kit.Fill(bullet);
+        laser._WeaponLevels = new[] { new Weapon_Laser.WeaponLevel_Laser { _Prefab = bullet, _Damage = 60, _ChargeTime = 3 } };
+        return laser;
+    }
+
+    static WeaponPlayer MegaBomb()
+    {
+        Weapon_MegaBomb bomb = Engine.CreatePrefab("WeaponMegaBomb").AddComponent<Weapon_MegaBomb>();
+        bomb.type = eWeaponType.MegaBomb;
+        bomb._WeaponLevels = new[] { new Weapon_MegaBomb.WeaponLevel_MegaBomb { _Damage = 200, _Range = 10 } };
+        return bomb;
     }
 }

@@ -37,7 +37,13 @@ namespace UnityEngine
         public static bool GetMouseButton(int button) { return s_Mouse[button]; }
         public static bool GetMouseButtonDown(int button) { return s_MouseDown[button]; }
         public static bool GetMouseButtonUp(int button) { return s_MouseUp[button]; }
-        public static float GetAxis(string axisName) { return 0; }
+        /// <summary> Unity's default axes from the keys: Horizontal (the left and right arrows), Vertical (the down and up arrows). </summary>
+        public static float GetAxis(string axisName)
+        {
+            if (axisName == "Horizontal") return (GetKey(KeyCode.RightArrow) ? 1 : 0) - (GetKey(KeyCode.LeftArrow) ? 1 : 0);
+            if (axisName == "Vertical") return (GetKey(KeyCode.UpArrow) ? 1 : 0) - (GetKey(KeyCode.DownArrow) ? 1 : 0);
+            return 0;
+        }
 
         /// <summary> A finger touches down (Began), moves (Moved) or lifts (Ended) at a screen point; the mouse follows finger 0. </summary>
         public static void FeedTouch(int fingerId, TouchPhase phase, Vector2 position)

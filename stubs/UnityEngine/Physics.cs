@@ -11,6 +11,14 @@ namespace UnityEngine
         public const int AllLayers = ~0;
         static HashSet<(Collider, Collider)> s_Touching = new HashSet<(Collider, Collider)>();
         static HashSet<(Collider, Collider)> s_Ignored = new HashSet<(Collider, Collider)>();
+        static HashSet<(int, int)> s_IgnoredLayers = new HashSet<(int, int)>();
+
+        /// <summary> The layer collision matrix of the project settings: layers that never meet. </summary>
+        public static void IgnoreLayerCollision(int layer1, int layer2, bool ignore = true)
+        {
+            if (ignore) { s_IgnoredLayers.Add((layer1, layer2)); s_IgnoredLayers.Add((layer2, layer1)); }
+            else { s_IgnoredLayers.Remove((layer1, layer2)); s_IgnoredLayers.Remove((layer2, layer1)); }
+        }
 
         public static void IgnoreCollision(Collider a, Collider b) { IgnoreCollision(a, b, true); }
         public static void IgnoreCollision(Collider a, Collider b, bool ignore)
@@ -53,7 +61,7 @@ namespace UnityEngine
                     Rigidbody ra = a.attachedRigidbody, rb = b.attachedRigidbody;
                     if (ra == null && rb == null || ra != null && ra == rb) continue;
                     if (ra != null && !ra.detectCollisions || rb != null && !rb.detectCollisions) continue;
-                    if (s_Ignored.Contains((a, b)) || !Overlap(a, b)) continue;
+                    if (s_Ignored.Contains((a, b)) || s_IgnoredLayers.Contains((a.gameObject.layer, b.gameObject.layer)) || !Overlap(a, b)) continue;
                     now.Add((a, b));
                 }
             foreach ((Collider a, Collider b) in now.ToArray())
@@ -99,6 +107,6 @@ namespace UnityEngine
             return Active().Where(c => (layerMask & (1 << c.gameObject.layer)) != 0
                 && (c.WorldBounds().ClosestPoint(position) - position).sqrMagnitude <= radius * radius).ToArray();
         }
-        internal static void Reset() { s_Touching.Clear(); s_Ignored.Clear(); }
+        internal static void Reset() { s_Touching.Clear(); s_Ignored.Clear(); s_IgnoredLayers.Clear(); }
     }
 }
