@@ -8,9 +8,10 @@ using System.Collections.Generic;
 /// "AdsForShip"...). Each entry of _Locations ties a location to an adapter, the ID that adapter is
 /// initialised and asked with, and the kind of ad; several entries of one location are tried in
 /// their order. Interstitials and banners show only while AdsEnabled and not skipped; a rewarded
-/// location (a video watched for a plane) shows whenever asked. Once ads are removed by purchase no
-/// ad is initialised, requested or shown, and a rewarded location counts as available, its reward
-/// being given without the ad.
+/// location (a video watched for a plane) is VungleCombo's video: initialising the location
+/// initialises VungleCombo, and it is available while VungleCombo has an ad under its limit. Once
+/// ads are removed by purchase no ad is initialised, requested or shown, and a rewarded location
+/// counts as available, its reward being given without the ad.
 /// </summary>
 public class IDAdsManager : TSingleton<IDAdsManager>
 {
@@ -100,6 +101,10 @@ public class IDAdsManager : TSingleton<IDAdsManager>
         foreach (AdLocation location in singleton.Entries(strLocation))
         {
             location._Adapter.Init(location._AdID, location._Banner);
+            if (location._Rewarded && VungleCombo.singleton != null)
+            {
+                VungleCombo.singleton.Init();
+            }
         }
     }
 
@@ -111,7 +116,8 @@ public class IDAdsManager : TSingleton<IDAdsManager>
         }
         foreach (AdLocation location in singleton.Entries(strLocation))
         {
-            if (BillingManager.IAPRemoveAds ? location._Rewarded : location._Adapter.IsInterstitialReady(location._AdID))
+            if (BillingManager.IAPRemoveAds ? location._Rewarded
+                : location._Rewarded ? VungleCombo.IsAdvertAvailable() : location._Adapter.IsInterstitialReady(location._AdID))
             {
                 return true;
             }

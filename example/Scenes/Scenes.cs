@@ -26,7 +26,6 @@ public static partial class Scenes
         Kit.Text("Loading", loading._Screen.transform, 0, 0, "Loading...");
 
         Kit.Add<LocalizationManager>("LocalizationManager");
-        Kit.Add<BillingManager>("BillingManager");
         Kit.Add<Tournament>("Tournament");
         QualityManager quality = Kit.Add<QualityManager>("QualityManager");
         quality._QualityOptions = new[]
@@ -43,14 +42,8 @@ public static partial class Scenes
         music._Songs = new[] { new AudioClip { name = "MenuSong", length = 120 } };
         Kit.Fill(music);
         Kit.Fill(Kit.Add<Hangar>("Hangar"));
-        Kit.Fill(Kit.Add<IDInAppManagerAndroid>("IDInAppManager"));
-        Kit.Fill(Kit.Add<IDAdsManager>("IDAdsManager"));
         Kit.Fill(Kit.Add<IDSocial>("IDSocial"));
-        Kit.Fill(Kit.Add<HerokuStatistics>("HerokuStatistics"));
-        Kit.Fill(Kit.Add<NetConfig>("NetConfig"));
-        Kit.Fill(Kit.Add<Promocje>("Promocje"));
-        Kit.Fill(Kit.Add<PushNotifications>("PushNotifications"));
-        Kit.Fill(Kit.Add<VungleCombo>("VungleCombo"));
+        ServiceObjects();
     }
 
     /// <summary> The first scene: the title with its logo fading in. </summary>

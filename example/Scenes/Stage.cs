@@ -39,6 +39,7 @@ public static partial class Scenes
         StageResults(gui.transform, dialogs);
         StageShop(gui.transform, dialogs);
         SocialDialogs(gui.transform, dialogs);
+        StageServices(root.transform, gui.transform, dialogs);
     }
 
     /// <summary> The managers that every scene holds (they are not kept across loads). </summary>
