@@ -332,6 +332,7 @@ public class Promocje : MonoBehaviour
 	
 	void FireLocalNotification(DateTime date, string label)
 	{
+		EtceteraAndroid.scheduleNotification((long)(date - DateTime.Now).TotalSeconds, "", label, label, "");
 	}
 	
 }

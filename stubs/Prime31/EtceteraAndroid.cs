@@ -1,4 +1,4 @@
-// Stand-in for Prime31's EtceteraAndroid: toasts, alerts, the review prompt and the e-mail composer are written as
+// Stand-in for Prime31's EtceteraAndroid: toasts, alerts, local notifications, the review prompt and the e-mail composer are written as
 // lines to Engine.Out (no one answers them); the country code comes from the CountryCode setting, else from the
 // current culture's region ("ZZ", unknown, when the culture names none).
 using System.Globalization;
@@ -12,6 +12,13 @@ public static class EtceteraAndroid
     {
         string buttons = string.IsNullOrEmpty(negativeButton) ? positiveButton : positiveButton + "] [" + negativeButton;
         Engine.Out.WriteLine("[alert] " + title + ": " + message + " [" + buttons + "]");
+    }
+
+    /// <summary> A local notification due that many seconds from now: reported on Engine.Out; returns its request code. </summary>
+    public static int scheduleNotification(long secondsFromNow, string title, string subtitle, string tickerText, string extraData)
+    {
+        Engine.Out.WriteLine("[notification in " + secondsFromNow + " s] " + title + ": " + subtitle);
+        return 0;
     }
 
     public static void askForReviewNow(string title, string message) { Engine.Out.WriteLine("[review prompt] " + title + ": " + message); }
