@@ -1,3 +1,4 @@
+using System.Linq;
 using System.IO;
 using System.Reflection;
 using System.Text.Json.Nodes;
@@ -52,5 +53,97 @@ public class ServicesTests
         s.Call("UnityEngine.Engine", "LoadScene", null, "Title");
         s.Run("frames 2");
         Assert.True(s.Get<bool>("NetConfig", "News"));
+    }
+
+    [Fact]
+    public void PushRegistrationPostsTheHashedToken()
+    {
+        Session s = InStage();
+        s.Call("IDGameCenterWrapper", "LoginToGameCenter", Singleton(s, "IDGameCenterWrapper"));
+        s.Call("PushNotifications", "Register", s.Get<object>("PushNotifications", "singleton"));
+        s.Run("wait 2");
+        JsonObject tokens = Stored(s)["PushTokens"].AsObject();
+        Assert.Single(tokens);
+        JsonNode token = tokens.First().Value;
+        Assert.Equal("registertokenandroid", (string)token["path"]);
+        Assert.Equal(s.Call("SHA1", "Hash", null, (string)token["token"]), (string)token["hash"]);
+        Assert.Equal(1, s.Call("PlayerPrefsWrapper", "GetInt", null, "PushTokenSent", 0));
+    }
+
+    [Fact]
+    public void PromotionHalvesItsPriceAndTheVipComesOnlyOnThePromotedStage()
+    {
+        Session s = InStage();
+        object promo = s.Get<object>("Promocje", "singleton");
+        string now(int minutes) => System.DateTime.Now.AddMinutes(minutes).ToString("yyyy-MM-dd HH:mm");
+        s.Call("PlayerPrefsWrapper+SecurePrefs", "SetString", null, "Promocja0", "{\"typ\":0,\"start_time\":\"" + now(-5) + "\",\"end_time\":\"" + now(60) + "\",\"stage\":0}");
+        s.Call("Promocje", "OnApplicationPause", promo, false);
+        Assert.True((bool)s.Call("Promocje", "IsDiscountAvailable", promo, "ShipEqipmentPrice_Shield"));
+        Assert.False((bool)s.Call("Promocje", "IsDiscountAvailable", promo, "ShipEqipmentPrice_Laser"));
+
+        s.Call("PlayerPrefsWrapper+SecurePrefs", "SetString", null, "Promocja1", "{\"typ\":8,\"start_time\":\"" + now(-5) + "\",\"end_time\":\"" + now(60) + "\",\"stage\":2}");
+        s.Call("Promocje", "OnApplicationPause", promo, false);
+        s.Call("GameSettings", "set_SelectedStage", null, 1);
+        s.Call("UnityEngine.Engine", "LoadScene", null, "Stage_1");
+        Assert.DoesNotContain("Label: VIP", s.Run("frames 2", "show"));
+        s.Call("GameSettings", "set_SelectedStage", null, 2);
+        s.Call("UnityEngine.Engine", "LoadScene", null, "Stage_2");
+        Assert.Contains("Vip(Clone)/Label: VIP", s.Run("frames 2", "show"));
+    }
+
+    [Fact]
+    public void PurchasesEndUnpaidUnlessTheBillingServicePays()
+    {
+        Session s = InStage();
+        s.Call("DialogManager", "ShowDialog", Singleton(s, "DialogManager"), "DialogIAP");
+        string shown = s.Run("wait 1", "tap BtnRemoveAds", "tap BtnStarsMultiplier", "tap BtnHangarUpgrade", "frames 2", "show");
+        Assert.Contains("RemoveAds: $1.99", shown);
+        Assert.Contains("HangarUpgrade: $0.99", shown);
+        Assert.False(s.Get<bool>("BillingManager", "IAPRemoveAds"));
+        Assert.False(s.Get<bool>("BillingManager", "IAPHangarUpgrade"));
+
+        s.Call("GoogleIAB", "SetPurchaseAnswerForTest", null, true);
+        Assert.Contains("RemoveAds: OWNED", s.Run("tap BtnRemoveAds", "frames 2", "show"));
+        s = InStage(s.Restart());
+        Assert.True(s.Get<bool>("BillingManager", "IAPRemoveAds"));
+        Assert.False(s.Get<bool>("BillingManager", "IAPStarsMultiplier"));
+    }
+
+    [Fact]
+    public void AdsShowThroughTheAdaptersAndTheVideoGivesPlanesUpToItsLimit()
+    {
+        Session s = InStage();
+        object ads = Singleton(s, "IDAdsManager");
+        s.Call("IDAdsManager", "InitAds", ads);
+        s.Call("IDAdsManager", "RequestAd", null, "UpgradeShop", 0f);
+        s.Run("frames 3");
+        int start = s.Output.ToString().Length;
+        s.Call("IDAdsManager", "ShowAd", null, "UpgradeShop");
+        s.Call("IDAdsManager", "ShowAd", null, "StageSelector");
+        s.Run("frames 4");
+        string played = s.Output.ToString().Substring(start);
+        Assert.Contains("[ad] AdMob banner shows", played);
+        Assert.Contains("[ad] Chartboost interstitial plays at StageSelector", played);
+
+        s.Call("IDAdsManager", "InitializeLocation", null, "AdsForShip");
+        object combo = s.Get<object>("VungleCombo", "singleton");
+        int planes = (int)s.Call("PlayerPrefsWrapper", "GetIntSecure", null, "HangarNumPlanes", 0);
+        for (int i = 0; i < 5; i++)
+        {
+            Assert.True((bool)s.Call("IDAdsManager", "IsAdvertAvailable", null, "AdsForShip"));
+            start = s.Output.ToString().Length;
+            s.Call("VungleCombo", "showAd", combo);
+            s.Run("frames 3");
+            Assert.Contains("[ad] Vungle rewarded video ad plays", s.Output.ToString().Substring(start));
+        }
+        Assert.Equal(planes + 5, (int)s.Call("PlayerPrefsWrapper", "GetIntSecure", null, "HangarNumPlanes", 0));
+        Assert.False((bool)s.Call("IDAdsManager", "IsAdvertAvailable", null, "AdsForShip"));
+
+        s.Call("GoogleIAB", "SetPurchaseAnswerForTest", null, true);
+        s.Call("IDInAppManager", "PurchaseProduct", Singleton(s, "IDInAppManager"), "remove_ads");
+        start = s.Output.ToString().Length;
+        s.Call("IDAdsManager", "ShowAd", null, "StageSelector");
+        s.Run("frames 4");
+        Assert.DoesNotContain("[ad]", s.Output.ToString().Substring(start));
     }
 }

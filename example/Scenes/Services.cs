@@ -7,8 +7,9 @@ public static partial class Scenes
     /// <summary> The service objects of Persistent(): kept across loads by their own scripts. </summary>
     static void ServiceObjects()
     {
-        Kit.Add<BillingManager>("BillingManager");
-        IDInAppManagerAndroid inApps = Kit.Add<IDInAppManagerAndroid>("IDInAppManager");
+        // The in-app manager does not keep itself: it goes along with BillingManager, its parent.
+        BillingManager billing = Kit.Add<BillingManager>("BillingManager");
+        IDInAppManagerAndroid inApps = Kit.Add<IDInAppManagerAndroid>("IDInAppManager", billing.transform);
         inApps._InApps = new[]
         {
             new IDInAppManager.InAppData { _InAppID = "remove_ads", _Price = "$1.99" },
