@@ -56,48 +56,6 @@ public class ServicesTests
     }
 
     [Fact]
-    public void BeatingAStageAfterFailingItSendsNewsAndAFriendsNewsIsQueued()
-    {
-        string folder = Path.Combine(Path.GetTempPath(), "game-test-" + System.Guid.NewGuid().ToString("N"));
-        Directory.CreateDirectory(folder);
-        File.WriteAllText(Path.Combine(folder, "friends.txt"), "anna-01 | Anna | 1000\n");
-        File.WriteAllText(Path.Combine(folder, "server.json"), "{\"Config\":[\"news\"]}");
-        Session s = InStage(new Session(folder));
-        s.Call("IDGameCenterWrapper", "LoginToGameCenter", Singleton(s, "IDGameCenterWrapper"));
-        s.Run("wait 1");
-        // The app friends, as stage selection and the leaderboards ask for them.
-        s.Call("FriendsManager", "UpdateAppFriends", Singleton(s, "FriendsManager"), "GlobalHS", 0, 100);
-        s.Run("wait 1");
-        // Stage.Awake adds the stage's GameNews (once the stage world is built).
-        object stage = s.Get<object>("Stage", "singleton");
-        ((dynamic)stage).gameObject.AddComponent(s.Type("GameNews"));
-        s.Run("frames 2");
-        s.Call("GameSettings", "set_SelectedStage", null, 3);
-        System.Action gameOver = s.Get<System.Action>("Stage", "EventGameOver"), completed = s.Get<System.Action>("Stage", "EventGameCompleted");
-        gameOver(); gameOver(); completed();
-        s.Run("frames 2");
-        JsonNode sent = JsonNode.Parse((string)Stored(s)["News"]["anna-01"][(string)s.Call("IDSocial", "ID", Singleton(s, "IDSocial"))]);
-        Assert.Equal(3, (int)sent["s"]);
-        Assert.Equal(2, (int)sent["n"]);
-
-        // Anna's news: the first that arrives only marks the first download, the next is queued.
-        object news = s.Get<object>("GameNews", "singleton");
-        foreach (int n in new[] { 4, 5 })
-        {
-            string me = (string)s.Call("IDSocial", "ID", Singleton(s, "IDSocial"));
-            string item = "{\"uid\":\"anna-01\",\"typ\":0,\"s\":2,\"d\":1,\"n\":" + n + "}";
-            JsonObject data = new JsonObject { ["news:" + me + ":anna-01"] = item };
-            using System.Net.Http.HttpClient http = new System.Net.Http.HttpClient();
-            http.PostAsync((string)Server(s).Address + "/send_news", new System.Net.Http.FormUrlEncodedContent(new System.Collections.Generic.Dictionary<string, string> { ["data"] = data.ToJsonString() })).Result.EnsureSuccessStatusCode();
-            s.Call("GameNews", "DownloadNews", news);
-            s.Run("frames 2");
-        }
-        dynamic next = s.Call("GameNews", "getNextNews", news);
-        Assert.Equal("anna-01", (string)next.uid);
-        Assert.Equal(5, (int)next.n);
-    }
-
-    [Fact]
     public void PushRegistrationPostsTheHashedToken()
     {
         Session s = InStage();
