@@ -41,6 +41,7 @@ public class DialogStartMenu : TDialog
                 EvBtnHiscorePressed();
                 break;
             case "BtnOptions":
+            case "BtnStatistics":
                 EvBtnOptionsPressed();
                 break;
             case "BtnMoreGames":
@@ -106,6 +107,9 @@ public class DialogStartMenu : TDialog
                 break;
             case "BtnOptions":
                 TSingleton<DialogManager>.singleton.ShowDialog("DialogOptions");
+                break;
+            case "BtnStatistics":
+                TSingleton<DialogManager>.singleton.ShowDialog("DialogStatistics");
                 break;
             case "BtnStartGame":
                 TSingleton<LevelLoadingScreen>.singleton.Visible = true;

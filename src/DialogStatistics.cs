@@ -22,8 +22,14 @@ public class DialogStatistics : TDialog
         }
     }
 
+    /// <summary>
+    /// Writes the counted statistics: stages started, time played and stars collected.
+    /// </summary>
     void OnActivate()
     {
+        int nSeconds = (int)GameStatistics.TotalGameTime;
+        output.text = string.Format(TSingleton<LocalizationManager>.singleton.GetText("ID_STATISTICS"), GameStatistics.GameSessions,
+            string.Format("{0}:{1:D2}:{2:D2}", nSeconds / 3600, nSeconds / 60 % 60, nSeconds % 60), GameStatistics.StarsTotalCollected);
     }
 
     protected override void ButtonPressed(TDialogComponent coDialogComponent, int nTouchID, UnityEngine.Camera coCamera)

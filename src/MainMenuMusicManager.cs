@@ -26,6 +26,8 @@ public class MainMenuMusicManager : TSingleton<MainMenuMusicManager>
                 m_tMusicSlots[i] = new MusicSlot();
                 m_tMusicSlots[i].Init(tAudio[i], this);
             }
+            // The active slot holds the end-of-song handler, which FadeOutFadeIn moves on.
+            m_tMusicSlots[m_nCurrentMusicSlot].EventEndSong += EvEndSong;
 
             Stage.EventStartGame += EvStartGame;
             Intro.EventIntroStarted += EvIntroStarted;
@@ -363,9 +365,21 @@ public class MainMenuMusicManager : TSingleton<MainMenuMusicManager>
             m_COAudioSource.volume = _FadeInOutCurve.Evaluate(m_fFadeInOutTimer / m_fTimeFadeOut) * m_fMaxVolume;
         }
 
+        /// <summary>
+        /// A song that has come to its end (a source that does not loop stops by itself) stops the
+        /// slot and is reported, so that the manager fades in the next song.
+        /// </summary>
         void UpdatePlay()
         {
-
+            if (!m_COAudioSource.isPlaying)
+            {
+                Stop();
+                m_bEnabled = false;
+                if (EventEndSong != null)
+                {
+                    EventEndSong(this);
+                }
+            }
         }
 
         #endregion

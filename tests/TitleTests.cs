@@ -13,7 +13,7 @@ public class TitleTests
         s.Call("SaveGame", "set_IsIntroPlayed", null, true);
         s = s.Restart();
         Assert.Contains("[screen] Title", s.Run("wait 2", "show"));
-        Assert.Contains("[scene] MainMenu is not joined to the build yet", s.Run("wait 2"));
+        Assert.Contains("[screen] MainMenu", s.Run("wait 2", "show"));
         Assert.Equal(1, s.Get<int>("GameSettings", "SelectedStage"));
         Assert.Empty(s.Get<System.Collections.IList>("UnityEngine.Engine", "Errors"));
     }

@@ -6,7 +6,12 @@ public static partial class Scenes
     public static void Register()
     {
         Engine.RegisterScene("Title", Title);
+        Engine.RegisterScene("MainMenu", MainMenu);
         RegisterStages();
+        // The texts of each language, as Unity's Resources/Localization folder holds them.
+        foreach (LocalizationManager.ELanguageID language in System.Enum.GetValues(typeof(LocalizationManager.ELanguageID)))
+            Resources.Register("Localization/" + language, new TextAsset(System.IO.File.ReadAllText(
+                System.IO.Path.Combine(System.AppContext.BaseDirectory, "Localization", language + ".txt"))));
     }
 
     /// <summary> The objects every scene keeps across loads: fade, loading screen, settings holders. </summary>
@@ -26,6 +31,8 @@ public static partial class Scenes
         Kit.Text("Loading", loading._Screen.transform, 0, 0, "Loading...");
 
         Kit.Add<LocalizationManager>("LocalizationManager");
+        // Counts the play time of the whole run, so it is kept across loads like the managers here.
+        Object.DontDestroyOnLoad(Kit.Fill(Kit.Add<GameStatistics>("GameStatistics")).gameObject);
         Kit.Add<BillingManager>("BillingManager");
         Kit.Add<Tournament>("Tournament");
         QualityManager quality = Kit.Add<QualityManager>("QualityManager");
@@ -38,9 +45,9 @@ public static partial class Scenes
         quality._AndroidCustomShaders = new[] { new PlatformCustomMaterials { _GraphicsDeviceName = "", _WaterMaterial = new Material(Shader.Find("Water")) } };
         Kit.Fill(quality);
         MainMenuMusicManager music = Kit.Add<MainMenuMusicManager>("MainMenuMusicManager");
-        Kit.Add<AudioSource>("Slot1", music.transform).loop = true;
-        Kit.Add<AudioSource>("Slot2", music.transform).loop = true;
-        music._Songs = new[] { new AudioClip { name = "MenuSong", length = 120 } };
+        Kit.Add<AudioSource>("Slot1", music.transform);
+        Kit.Add<AudioSource>("Slot2", music.transform);
+        music._Songs = new[] { new AudioClip { name = "MenuSong1", length = 40 }, new AudioClip { name = "MenuSong2", length = 40 } };
         Kit.Fill(music);
         Kit.Fill(Kit.Add<Hangar>("Hangar"));
         Kit.Fill(Kit.Add<IDInAppManagerAndroid>("IDInAppManager"));
@@ -64,6 +71,7 @@ public static partial class Scenes
         gui._GUICamera.tag = "MainCamera";
         gui._Vignette = Kit.Node("Vignette", gui.transform);
 
+        Kit.Add<GameTime>("GameTime", root.transform);
         DialogManager dialogs = Kit.Add<DialogManager>("DialogManager", root.transform);
         GameInput input = Kit.Add<GameInput>("GameInput", root.transform);
         input._DialogManager = dialogs;

@@ -44,7 +44,6 @@ public static partial class Scenes
     /// <summary> The managers that every scene holds (they are not kept across loads). </summary>
     static void Services(Transform root)
     {
-        Kit.Fill(Kit.Add<GameStatistics>("GameStatistics", root));
         Kit.Fill(Kit.Add<MissionsManager>("MissionsManager", root));
         Kit.Fill(Kit.Add<UpgradeManager>("UpgradeManager", root));
         Kit.Fill(Kit.Add<FriendsManager>("FriendsManager", root));

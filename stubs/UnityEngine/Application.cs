@@ -22,7 +22,14 @@ namespace UnityEngine
 
         public static void LoadLevel(string name) { Engine.RequestLoad(name); }
         public static void OpenURL(string url) { Engine.Out.WriteLine("[open url] " + url); }
-        public static void Quit() { Engine.Out.WriteLine("[quit]"); PlayerPrefs.Save(); Engine.QuitRequested = true; }
+        /// <summary> As in Unity, the scene's objects get OnApplicationQuit before the program ends. </summary>
+        public static void Quit()
+        {
+            Engine.Out.WriteLine("[quit]");
+            foreach (GameObject go in Object.FindObjectsOfType<GameObject>()) if (go) go.SendMessage("OnApplicationQuit");
+            PlayerPrefs.Save();
+            Engine.QuitRequested = true;
+        }
         public static void CaptureScreenshot(string filename) { }
         public static void CaptureScreenshot(string filename, int superSize) { }
 

@@ -5,6 +5,7 @@ namespace UnityEngine
     public class AudioSource : Behaviour
     {
         [System.NonSerialized] bool m_bPlaying;
+        [System.NonSerialized] float m_fStarted;
 
         public AudioClip clip { get; set; }
         public float volume { get; set; } = 1f;
@@ -12,11 +13,12 @@ namespace UnityEngine
         public bool loop { get; set; }
         public bool mute { get; set; }
         [field: System.NonSerialized] public float time { get; set; }
-        public bool isPlaying { get { return m_bPlaying; } }
+        /// <summary> A source that does not loop stops at the end of its clip (a clip of no length plays on). </summary>
+        public bool isPlaying { get { return m_bPlaying && (loop || clip == null || clip.length <= 0 || Time.realtimeSinceStartup - m_fStarted < clip.length); } }
 
-        public void Play() { m_bPlaying = true; }
+        public void Play() { m_bPlaying = true; m_fStarted = Time.realtimeSinceStartup; }
         /// <summary> The delay is in samples, as in Unity. </summary>
-        public void Play(ulong delay) { m_bPlaying = true; }
+        public void Play(ulong delay) { Play(); }
         public void Stop() { m_bPlaying = false; time = 0; }
         public void Pause() { m_bPlaying = false; }
         /// <summary> Plays the clip over the source's own without changing clip; the source counts as playing until Stop. </summary>
