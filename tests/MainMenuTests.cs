@@ -80,9 +80,11 @@ public class MainMenuTests
     }
 
     [Fact]
-    public void MenuMusicPlaysAtTheMusicVolumeAndGoesOnToTheNextSong()
+    public void QualityIsPickedFromTheDeviceAndMenuMusicPlaysAtTheMusicVolumeThenTheNextSong()
     {
         Session s = Menu();
+        Assert.Equal("Low", s.Get<object>("QualityManager", "_CurrentQualityLevel").ToString());
+        Assert.Equal(200, s.Get<int>("QualityManager", "_ShaderMaximumLOD"));
         dynamic[] slots = MusicSources(s);
         Assert.True(slots[0].isPlaying);
         Assert.Equal(0.7f, (float)slots[0].volume, 3);
@@ -99,10 +101,14 @@ public class MainMenuTests
     }
 
     [Fact]
-    public void OptionsBackKeyGoesOnToStageSelectionAndTheLanguagesWrapAround()
+    public void OptionsOpenHelpAndBackTheLanguagesWrapAroundAndTheBackKeyGoesOnToStageSelection()
     {
         Session s = Menu();
-        Assert.Contains("Language: BAHASA: INDONESIA", s.Run("tap BtnOptions", "wait 1", "tap BtnPrevLang", "show"));
+        string help = s.Run("tap BtnOptions", "wait 1", "tap BtnHelp", "wait 2", "show");
+        Assert.Contains("dialog DialogHelp [BtnBack]", help);
+        Assert.Contains("Text: Touch the screen to fly your ship", help);
+        Assert.Contains("dialog DialogOptions", s.Run("key back", "wait 1", "show"));
+        Assert.Contains("Language: BAHASA: INDONESIA", s.Run("tap BtnPrevLang", "show"));
         Assert.Contains("Language: LANGUAGE: ENGLISH", s.Run("tap BtnNextLang", "show"));
         Assert.Contains("[screen] Stage_1", s.Run("key back", "wait 2", "show"));
     }

@@ -25,8 +25,12 @@ public static partial class Scenes
         foreach (TDialogComponent c in menu._Components) Kit.Label(c.transform, "ID_MENU_" + c.name.Substring(3).ToUpper());
 
         Options(dialogs, gui.transform);
-        Kit.Label(Dialog<TDialog>(dialogs, gui.transform, "DialogHelp", false).transform, "ID_HELP_TEXT", "Text");
-        Kit.Label(Dialog<TDialog>(dialogs, gui.transform, "DialogCredits", false).transform, "ID_CREDITS_TEXT", "Text");
+        foreach (string page in new[] { "Help", "Credits" })
+        {
+            DialogOptionsPage dialog = Dialog<DialogOptionsPage>(dialogs, gui.transform, "Dialog" + page, false, "BtnBack");
+            Kit.Label(dialog.transform, "ID_" + page.ToUpper() + "_TEXT", "Text");
+            Kit.Label(dialog.GetDialogComponent("BtnBack").transform, "ID_BACK");
+        }
 
         DialogStatistics statistics = Dialog<DialogStatistics>(dialogs, gui.transform, "DialogStatistics", false, "BtnNext");
         Kit.Label(statistics.transform, "ID_STATISTICS_TITLE", "Title", 0, 1.5f);
