@@ -101,7 +101,7 @@ public class MainMenuTests
     }
 
     [Fact]
-    public void OptionsOpenHelpAndBackTheLanguagesWrapAroundAndTheBackKeyGoesOnToStageSelection()
+    public void OptionsOpenHelpAndBackLanguagesWrapRestoreRunsAndTheBackKeyGoesOnToStageSelection()
     {
         Session s = Menu();
         string help = s.Run("tap BtnOptions", "wait 1", "tap BtnHelp", "wait 2", "show");
@@ -110,6 +110,8 @@ public class MainMenuTests
         Assert.Contains("dialog DialogOptions", s.Run("key back", "wait 1", "show"));
         Assert.Contains("Language: BAHASA: INDONESIA", s.Run("tap BtnPrevLang", "show"));
         Assert.Contains("Language: LANGUAGE: ENGLISH", s.Run("tap BtnNextLang", "show"));
+        s.Run("tap BtnRestorePurchases", "wait 1");
+        Assert.Empty(s.Get<System.Collections.IList>("UnityEngine.Engine", "Errors"));
         Assert.Contains("[screen] Stage_1", s.Run("key back", "wait 2", "show"));
     }
 

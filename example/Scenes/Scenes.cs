@@ -50,7 +50,8 @@ public static partial class Scenes
         music._Songs = new[] { new AudioClip { name = "MenuSong1", length = 40 }, new AudioClip { name = "MenuSong2", length = 40 } };
         Kit.Fill(music);
         Kit.Fill(Kit.Add<Hangar>("Hangar"));
-        Kit.Fill(Kit.Add<IDInAppManagerAndroid>("IDInAppManager"));
+        // Kept like BillingManager: the options' restore purchases reaches it from the main menu.
+        Object.DontDestroyOnLoad(Kit.Fill(Kit.Add<IDInAppManagerAndroid>("IDInAppManager")).gameObject);
         Kit.Fill(Kit.Add<IDAdsManager>("IDAdsManager"));
         Kit.Fill(Kit.Add<IDSocial>("IDSocial"));
         Kit.Fill(Kit.Add<HerokuStatistics>("HerokuStatistics"));
