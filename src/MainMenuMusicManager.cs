@@ -374,7 +374,6 @@ public class MainMenuMusicManager : TSingleton<MainMenuMusicManager>
             if (!m_COAudioSource.isPlaying)
             {
                 Stop();
-                m_bEnabled = false;
                 if (EventEndSong != null)
                 {
                     EventEndSong(this);
