@@ -49,7 +49,7 @@ public class PlayTests
         Session s = new Session();
         Assert.Contains("[screen] Stage_0", s.Run("wait 3", "show"));
         Assert.Contains("ship at", s.Run("wait 6", "show"));
-        Assert.Contains("[scene] MainMenu is not joined to the build yet", s.Run("wait 30"));
+        Assert.Contains("dialog DialogStartMenu", s.Run("wait 30", "show"));
         Assert.True(s.Get<bool>("SaveGame", "IsIntroPlayed"));
     }
 }
