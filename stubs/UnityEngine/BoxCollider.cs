@@ -8,11 +8,11 @@ namespace UnityEngine
 
         internal override Bounds WorldBounds()
         {
-            Vector3 e = size * 0.5f;
-            Bounds b = new Bounds(transform.TransformPoint(center), Vector3.zero);
-            for (int i = 0; i < 8; i++)
-                b.Encapsulate(transform.TransformPoint(center + new Vector3((i & 1) == 0 ? -e.x : e.x, (i & 2) == 0 ? -e.y : e.y, (i & 4) == 0 ? -e.z : e.z)));
-            return b;
+            Quaternion q = transform.rotation;
+            Vector3 s = transform.lossyScale, e = size * 0.5f;
+            Vector3 x = q * new Vector3(s.x * e.x, 0, 0), y = q * new Vector3(0, s.y * e.y, 0), z = q * new Vector3(0, 0, s.z * e.z);
+            Vector3 extents = new Vector3(Mathf.Abs(x.x) + Mathf.Abs(y.x) + Mathf.Abs(z.x), Mathf.Abs(x.y) + Mathf.Abs(y.y) + Mathf.Abs(z.y), Mathf.Abs(x.z) + Mathf.Abs(y.z) + Mathf.Abs(z.z));
+            return new Bounds(transform.TransformPoint(center), extents * 2);
         }
     }
 }

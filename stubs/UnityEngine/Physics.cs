@@ -48,30 +48,48 @@ namespace UnityEngine
             return a.WorldBounds().Intersects(b.WorldBounds());
         }
 
-        /// <summary> Sends OnTriggerEnter, OnTriggerStay and OnTriggerExit for this frame's overlaps (the Engine calls it). </summary>
+        /// <summary> A collider's state for this frame's overlap tests, taken once. </summary>
+        struct Body
+        {
+            public Collider m_Collider;
+            public Bounds m_Bounds;
+            public Rigidbody m_Rigidbody;
+        }
+
+        /// <summary>
+        /// Sends OnTriggerEnter, OnTriggerStay and OnTriggerExit for this frame's overlaps (the Engine
+        /// calls it). Bodies are sorted along x, so only those whose boxes meet on x are paired.
+        /// </summary>
         internal static void Simulate()
         {
-            List<Collider> cols = Active();
+            List<Body> bodies = new List<Body>();
+            foreach (Collider c in Active())
+            {
+                Rigidbody rb = c.attachedRigidbody;
+                if (rb != null && !rb.detectCollisions) continue;
+                bodies.Add(new Body { m_Collider = c, m_Bounds = c.WorldBounds(), m_Rigidbody = rb });
+            }
+            bodies.Sort((x, y) => x.m_Bounds.min.x.CompareTo(y.m_Bounds.min.x));
             HashSet<(Collider, Collider)> now = new HashSet<(Collider, Collider)>();
-            for (int i = 0; i < cols.Count; i++)
-                for (int j = i + 1; j < cols.Count; j++)
+            for (int i = 0; i < bodies.Count; i++)
+                for (int j = i + 1; j < bodies.Count && bodies[j].m_Bounds.min.x <= bodies[i].m_Bounds.max.x; j++)
                 {
-                    Collider a = cols[i], b = cols[j];
+                    Collider a = bodies[i].m_Collider, b = bodies[j].m_Collider;
                     if (!a.isTrigger && !b.isTrigger) continue;
-                    Rigidbody ra = a.attachedRigidbody, rb = b.attachedRigidbody;
+                    Rigidbody ra = bodies[i].m_Rigidbody, rb = bodies[j].m_Rigidbody;
                     if (ra == null && rb == null || ra != null && ra == rb) continue;
-                    if (ra != null && !ra.detectCollisions || rb != null && !rb.detectCollisions) continue;
+                    if (!bodies[i].m_Bounds.Intersects(bodies[j].m_Bounds)) continue;
                     if (s_Ignored.Contains((a, b)) || s_IgnoredLayers.Contains((a.gameObject.layer, b.gameObject.layer)) || !Overlap(a, b)) continue;
                     now.Add((a, b));
                 }
             foreach ((Collider a, Collider b) in now.ToArray())
             {
-                string msg = s_Touching.Contains((a, b)) ? "OnTriggerStay" : "OnTriggerEnter";
+                string msg = s_Touching.Contains((a, b)) || s_Touching.Contains((b, a)) ? "OnTriggerStay" : "OnTriggerEnter";
                 Send(a, b, msg);
                 Send(b, a, msg);
             }
             foreach ((Collider a, Collider b) in s_Touching)
-                if (!now.Contains((a, b)) && a && b) { Send(a, b, "OnTriggerExit"); Send(b, a, "OnTriggerExit"); }
+                if (!now.Contains((a, b)) && !now.Contains((b, a)) && a && b) { Send(a, b, "OnTriggerExit"); Send(b, a, "OnTriggerExit"); }
             s_Touching = now;
         }
 
