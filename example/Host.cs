@@ -58,7 +58,7 @@ public class Host
             case "touch": Touch(words); break;
             case "key": Key(words[1]); break;
             case "show": m_Out.Write(ScreenPrinter.Print()); break;
-            case "quit": return false;
+            case "quit": Application.Quit(); return false;
             default: m_Out.WriteLine("commands: frames N, wait SECONDS, tap NAME, touch down|move|up X Y, key NAME, show, quit"); break;
         }
         return !Engine.QuitRequested;
