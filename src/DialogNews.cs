@@ -6,7 +6,9 @@ using System;
 /// from the server; "{0}" the friend, "{1}" the stage, "{2}" the difficulty, "{3}" the count in
 /// the text of _NewsTextIDs[type]), or _NoNewsTextID when there is none, and asks the server for
 /// more. With _BtnNext shown it waits for that button ("BtnNext") or the back key; without it it
-/// goes on by itself after _ShowTime seconds. Then it hides and the equipment dialog takes over.
+/// goes on by itself after _ShowTime seconds. Then it hides: without _BtnNext (after the start
+/// button of stage selection) the chosen stage's scene is loaded, which opens on this dialog again
+/// with _BtnNext; with it the equipment dialog takes over, whose button starts the stage.
 /// </summary>
 public class DialogNews : TDialog
 {
@@ -114,7 +116,14 @@ public class DialogNews : TDialog
         if (Visible)
         {
             Visible = false;
-            TSingleton<DialogManager>.singleton.ShowDialog("DialogEquipShip");
+            if (_BtnNext.activeSelf)
+            {
+                TSingleton<DialogManager>.singleton.ShowDialog("DialogEquipShip");
+            }
+            else
+            {
+                Application.LoadLevel(GameSettings.SelectedStageName);
+            }
         }
     }
 }

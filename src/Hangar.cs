@@ -234,8 +234,8 @@ public class Hangar : TSingleton<Hangar>
 	}	
 		
 	/// <summary>
-	/// Leaving a full hangar restarts the production timer from zero, so time spent while full
-	/// never counts toward a plane. The count is clamped to 0.._MaxNUmPlanesInhangar and saved.
+	/// Leaving a full hangar restarts the production from zero at the present production time, so
+	/// time spent while full never counts toward a plane. The count is clamped to 0.._MaxNUmPlanesInhangar and saved.
 	/// </summary>
 	public int NumPlanesInHangar
 	{
@@ -249,6 +249,7 @@ public class Hangar : TSingleton<Hangar>
 			{				
 				m_fTimePassed = 0;
 				m_fLastRecordedTime = Time.realtimeSinceStartup;
+				m_fCurrentTimeProduction = TotalTimeProduction;
 			}
 			m_nNumPlanesInHangar  = Mathf.Clamp(value, 0, _MaxNUmPlanesInhangar);
 			PlayerPrefsWrapper.SetIntSecure("HangarNumPlanes", m_nNumPlanesInHangar);

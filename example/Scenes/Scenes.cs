@@ -42,7 +42,7 @@ public static partial class Scenes
         Kit.Add<AudioSource>("Slot2", music.transform).loop = true;
         music._Songs = new[] { new AudioClip { name = "MenuSong", length = 120 } };
         Kit.Fill(music);
-        Kit.Fill(Kit.Add<Hangar>("Hangar"));
+        PersistentHangar();
         Kit.Fill(Kit.Add<IDInAppManagerAndroid>("IDInAppManager"));
         Kit.Fill(Kit.Add<IDAdsManager>("IDAdsManager"));
         Kit.Fill(Kit.Add<IDSocial>("IDSocial"));
