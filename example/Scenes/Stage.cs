@@ -45,7 +45,7 @@ public static partial class Scenes
     static void Services(Transform root)
     {
         Kit.Fill(Kit.Add<GameStatistics>("GameStatistics", root));
-        Kit.Fill(Kit.Add<MissionsManager>("MissionsManager", root));
+        Missions(Kit.Add<MissionsManager>("MissionsManager", root));
         Kit.Fill(Kit.Add<UpgradeManager>("UpgradeManager", root));
         Kit.Fill(Kit.Add<FriendsManager>("FriendsManager", root));
         Kit.Fill(Kit.Add<IDGameCenterWrapperAndroid>("IDGameCenterWrapper", root));

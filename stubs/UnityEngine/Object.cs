@@ -62,7 +62,10 @@ namespace UnityEngine
                 if (type.IsAssignableFrom(typeof(GameObject))) found.Add(go);
                 foreach (Component c in go.m_Components) if (type.IsInstanceOfType(c) && c) found.Add(c);
             }
-            return found.ToArray();
+            // As in Unity, an array of the type asked for, so that scripts may cast it (Wave[]).
+            Object[] result = (Object[])System.Array.CreateInstance(typeof(Object).IsAssignableFrom(type) ? type : typeof(Object), found.Count);
+            found.CopyTo(result);
+            return result;
         }
         public static T[] FindObjectsOfType<T>() where T : Object { return System.Array.ConvertAll(FindObjectsOfType(typeof(T)), o => (T)o); }
     }
