@@ -10,7 +10,6 @@ public static partial class Scenes
     {
         // The intro (Stage_0) flies straight in, with no stage to choose.
         if (Application.loadedLevelName == "Stage_0") return;
-        StageMissions(Object.FindObjectOfType<MissionsManager>());
         Panel<DialogSelectStage>(dm, gui, "DialogSelectStage", true, SelectStage);
         Panel<DialogNews>(dm, gui, "DialogNews", false, d =>
         {
@@ -54,33 +53,6 @@ public static partial class Scenes
         dm._Dialogs = Append(dm._Dialogs, dialog);
         go.SetActive(active);
         return dialog;
-    }
-
-    /// <summary> The missions of each stage (4 a stage) that the details list and the medals count. </summary>
-    static void StageMissions(MissionsManager mm)
-    {
-        Material done = new Material(Shader.Find("Diffuse")) { name = "MissionDone" };
-        System.Func<int, MissionsManager.LevelMissionsContainer> stage = n =>
-        {
-            GameObject prefab = Engine.CreatePrefab("Missions" + n);
-            MissionCollectStarsPercent stars = Kit.Add<MissionCollectStarsPercent>("Stars", prefab.transform);
-            stars._PercentStarsToComplete = 70 + n;
-            stars._TextDescriptionID = "Collect {0}% of the stars";
-            MissionDestroyObjectsPercent destroy = Kit.Add<MissionDestroyObjectsPercent>("Destroy", prefab.transform);
-            destroy._PercentToComplete = 60 + n;
-            destroy._TextDescriptionID = "Destroy {0}% of the enemies";
-            TMission humans = Kit.Add<MissionSaveAllHumans>("Humans", prefab.transform);
-            humans._TextDescriptionID = "Save all the people";
-            TMission damage = Kit.Add<MissionTakeNoDamage>("NoDamage", prefab.transform);
-            damage._TextDescriptionID = "Take no damage";
-            TMission[] missions = { stars, destroy, humans, damage };
-            foreach (TMission m in missions) m._MaterialIconMissionCompleted = done;
-            return new MissionsManager.LevelMissionsContainer { _Missions = missions };
-        };
-        mm._GameMissions = new MissionsManager.LevelMissionsContainer[GlobalGameData.TOTAL_NUM_STAGES];
-        for (int i = 0; i < mm._GameMissions.Length; i++) mm._GameMissions[i] = stage(i + 1);
-        mm._BonusMissions = new[] { stage(9) };
-        mm._Missions = mm._GameMissions[0]._Missions;
     }
 
     static void SelectStage(DialogSelectStage d)

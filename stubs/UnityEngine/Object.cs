@@ -62,8 +62,8 @@ namespace UnityEngine
                 if (type.IsAssignableFrom(typeof(GameObject))) found.Add(go);
                 foreach (Component c in go.m_Components) if (type.IsInstanceOfType(c) && c) found.Add(c);
             }
-            // As in Unity, the array is of the type asked for, so a caller may cast it (Wave[]).
-            Object[] result = (Object[])System.Array.CreateInstance(type, found.Count);
+            // As in Unity, an array of the type asked for, so that scripts may cast it (Wave[]).
+            Object[] result = (Object[])System.Array.CreateInstance(typeof(Object).IsAssignableFrom(type) ? type : typeof(Object), found.Count);
             found.CopyTo(result);
             return result;
         }
