@@ -125,39 +125,40 @@ public static class SaveGame
         set { PlayerPrefsWrapper.SetIntSecureCloud("UpgradeLevelSingleShotFrequency", value); }
     }
 
+    /// <summary> The weapons and equipment other than shield and single shot start not owned (-1). </summary>
     public static int UpgradeLevelDoubleShotFrequency
     {
-        get { return PlayerPrefsWrapper.GetIntSecureCloud("UpgradeLevelDoubleShotFrequency", 0); }
+        get { return PlayerPrefsWrapper.GetIntSecureCloud("UpgradeLevelDoubleShotFrequency", -1); }
         set { PlayerPrefsWrapper.SetIntSecureCloud("UpgradeLevelDoubleShotFrequency", value); }
     }
 
     public static int UpgradeLevelMissileShotFrequency
     {
-        get { return PlayerPrefsWrapper.GetIntSecureCloud("UpgradeLevelMissileShotFrequency", 0); }
+        get { return PlayerPrefsWrapper.GetIntSecureCloud("UpgradeLevelMissileShotFrequency", -1); }
         set { PlayerPrefsWrapper.SetIntSecureCloud("UpgradeLevelMissileShotFrequency", value); }
     }
 
     public static int UpgradeLevelLaserEnergy
     {
-        get { return PlayerPrefsWrapper.GetIntSecureCloud("UpgradeLevelLaserEnergy", 0); }
+        get { return PlayerPrefsWrapper.GetIntSecureCloud("UpgradeLevelLaserEnergy", -1); }
         set { PlayerPrefsWrapper.SetIntSecureCloud("UpgradeLevelLaserEnergy", value); }
     }
 
     public static int UpgradeLevelMegaBomb
     {
-        get { return PlayerPrefsWrapper.GetIntSecureCloud("UpgradeLevelMegaBomb", 0); }
+        get { return PlayerPrefsWrapper.GetIntSecureCloud("UpgradeLevelMegaBomb", -1); }
         set { PlayerPrefsWrapper.SetIntSecureCloud("UpgradeLevelMegaBomb", value); }
     }
 
     public static int UpgradeLevelEnergyShield
     {
-        get { return PlayerPrefsWrapper.GetIntSecureCloud("UpgradeLevelEnergyShield", 0); }
+        get { return PlayerPrefsWrapper.GetIntSecureCloud("UpgradeLevelEnergyShield", -1); }
         set { PlayerPrefsWrapper.SetIntSecureCloud("UpgradeLevelEnergyShield", value); }
     }
 
     public static int UpgradeLevelMagnet
     {
-        get { return PlayerPrefsWrapper.GetIntSecureCloud("UpgradeLevelMagnet", 0); }
+        get { return PlayerPrefsWrapper.GetIntSecureCloud("UpgradeLevelMagnet", -1); }
         set { PlayerPrefsWrapper.SetIntSecureCloud("UpgradeLevelMagnet", value); }
     }
 }

@@ -46,7 +46,7 @@ public static partial class Scenes
     {
         Kit.Fill(Kit.Add<GameStatistics>("GameStatistics", root));
         Kit.Fill(Kit.Add<MissionsManager>("MissionsManager", root));
-        Kit.Fill(Kit.Add<UpgradeManager>("UpgradeManager", root));
+        Kit.Fill(Upgrades(Kit.Add<UpgradeManager>("UpgradeManager", root)));
         Kit.Fill(Kit.Add<FriendsManager>("FriendsManager", root));
         Kit.Fill(Kit.Add<IDGameCenterWrapperAndroid>("IDGameCenterWrapper", root));
         Kit.Fill(Kit.Add<IDFacebookWrapperAndroid>("IDFacebookWrapper", root));
