@@ -1,0 +1,130 @@
+using System.Reflection;
+using Xunit;
+
+public class ShopTests
+{
+    /// <summary> A player whose save holds these stars (and tutorial state), in the shop opened from stage selection. </summary>
+    static Session Shop(int stars, int tutorial = 0)
+    {
+        Session s = new Session();
+        s.Call("SaveGame", "set_IsIntroPlayed", null, true);
+        s.Call("SaveGame", "set_CurrentNumCollectedStars", null, stars);
+        s.Call("SaveGame", "set_ShowTutorial", null, tutorial);
+        s = s.Restart();
+        return Open(s);
+    }
+
+    static Session Open(Session s)
+    {
+        s.Run("wait 3");
+        s.Call("UnityEngine.Application", "LoadLevel", null, "Stage_1");
+        s.Run("wait 2");
+        object dm = s.Type("DialogManager").GetProperty("singleton", BindingFlags.Static | BindingFlags.Public | BindingFlags.FlattenHierarchy).GetValue(null);
+        s.Call("DialogManager", "ShowDialog", dm, "DialogUpgradeShop");
+        s.Run("wait 1");
+        return s;
+    }
+
+    static string Header(string shown) { return System.Array.Find(shown.Split('\n'), l => l.StartsWith("dialog DialogUpgradeShop")); }
+
+    static int Level(Session s, string name) { return s.Get<int>("SaveGame", "UpgradeLevel" + name); }
+
+    [Fact]
+    public void BuyingAnUpgradeTakesItsPriceAndRaisesTheLevelTheShipReads()
+    {
+        Session s = Shop(100);
+        string shop = s.Run("show");
+        Assert.Contains("dialog DialogUpgradeShop", shop);
+        Assert.Contains("Stars: 100", shop);
+        Assert.Contains("Shield/plus_shield/Price: 19", shop);
+        Assert.Contains("SingleShot/Quads: ..........", shop);
+        Assert.Contains("Laser/plus_laser/Label: Equip", shop);
+
+        shop = s.Run("tap plus_single_shot", "wait 2.5", "show");
+        Assert.Contains("Stars: 81", shop);
+        Assert.Contains("SingleShot/plus_single_shot_now/TimeLeft: 00:08", shop);
+        Assert.Contains("SingleShot/plus_single_shot_now/Price: 2", shop);
+        shop = s.Run("tap plus_single_shot_now", "wait 1", "show");
+        Assert.Contains("Stars: 79", shop);
+        Assert.Contains("SingleShot/Quads: +.........", shop);
+        Assert.Contains("SingleShot/plus_single_shot/Price: 28", shop);
+        Assert.Equal(1, Level(s, "SingleShotFrequency"));
+        Assert.Equal(79, s.Get<int>("SaveGame", "CurrentNumCollectedStars"));
+    }
+
+    [Fact]
+    public void PricesFollowTheLevelTooFewStarsAreRefusedAndTheMaximumLevelIsFull()
+    {
+        Session s = new Session();
+        s.Call("SaveGame", "set_IsIntroPlayed", null, true);
+        s.Call("SaveGame", "set_CurrentNumCollectedStars", null, 30);
+        s.Call("SaveGame", "set_ShowTutorial", null, 0);
+        s.Call("SaveGame", "set_UpgradeLevelShield", null, 10);
+        s.Call("SaveGame", "set_UpgradeLevelSingleShotFrequency", null, 4);
+        s.Call("SaveGame", "set_UpgradeLevelMagnet", null, 8);
+        s = Open(s.Restart());
+        string shop = s.Run("show");
+        Assert.Contains("Shield/plus_shield/Label: Full", shop);
+        Assert.DoesNotContain("Shield/plus_shield/Price", shop);
+        Assert.Contains("SingleShot/Quads: ####......", shop);
+        Assert.Contains("SingleShot/plus_single_shot/Price: 55", shop);
+        Assert.Contains("Magnet/plus_magnet/Price: 182", shop);
+        Assert.Contains("DoubleShot/plus_double_shot/Price: 50", shop);
+        Assert.DoesNotContain("plus_", Header(shop));
+
+        shop = s.Run("tap plus_shield", "tap plus_single_shot", "tap plus_double_shot", "wait 1", "show");
+        Assert.Contains("Stars: 30", shop);
+        Assert.DoesNotContain("DialogWeaponDetails", shop);
+        Assert.Equal(10, Level(s, "Shield"));
+        Assert.Equal(4, Level(s, "SingleShotFrequency"));
+    }
+
+    [Fact]
+    public void ATimedUpgradeFinishesAfterItsTimeAlsoAcrossARestart()
+    {
+        Session s = Shop(100);
+        s.Run("tap plus_shield", "wait 4.5");
+        Assert.Contains("Shield/plus_shield_now/TimeLeft: 00:06", s.Run("show"));
+        s = Open(s.Restart());
+        Assert.Equal(0, Level(s, "Shield"));
+        Assert.Contains("Shield/plus_shield_now/TimeLeft: 00:0", s.Run("show"));
+        s.Run("wait 10");
+        Assert.Equal(1, Level(s, "Shield"));
+        Assert.Contains("Shield/Quads: +.........", s.Run("show"));
+        Assert.Equal(81, s.Get<int>("SaveGame", "CurrentNumCollectedStars"));
+    }
+
+    [Fact]
+    public void AFirstBuyAsksForConfirmation()
+    {
+        Session s = Shop(100);
+        string details = s.Run("tap plus_missile", "wait 1", "show");
+        Assert.Contains("dialog DialogWeaponDetails [BtnYes, BtnNo]", details);
+        Assert.Contains("Price: 80", details);
+        Assert.Contains("Stars: 100", s.Run("tap BtnNo", "wait 1", "show"));
+        Assert.Equal(-1, Level(s, "MissileShotFrequency"));
+
+        s.Run("tap plus_missile", "wait 1", "tap BtnYes", "wait 6");
+        Assert.Equal(0, Level(s, "MissileShotFrequency"));
+        Assert.Equal(20, s.Get<int>("SaveGame", "CurrentNumCollectedStars"));
+    }
+
+    [Fact]
+    public void TheFirstVisitRunsTheTutorialAndLaterVisitsDoNot()
+    {
+        Session s = Shop(15, tutorial: 1);
+        string shop = s.Run("show");
+        Assert.Contains("TutorialWelcome(Clone)/Text", shop);
+        shop = s.Run("tap BtnResume", "wait 1", "show");
+        Assert.Contains("dialog DialogUpgradeShop [Scroll, plus_shield]", shop);
+        Assert.Contains("Shield/plus_shield/Price: 15", shop);
+        Assert.Contains("TutorialTimer(Clone)/Text", s.Run("tap plus_shield", "wait 1", "show"));
+        s.Run("wait 10", "tap BtnResume", "wait 1");
+        Assert.Equal(1, Level(s, "Shield"));
+        Assert.Equal(0, s.Get<int>("SaveGame", "ShowTutorial"));
+
+        shop = Open(s.Restart()).Run("show");
+        Assert.DoesNotContain("Tutorial", shop);
+        Assert.Contains("Shield/plus_shield/Price: 28", shop);
+    }
+}
