@@ -1,35 +1,184 @@
+// Pause, the end of a stage (summary, game over) and the mission rules. The stage is started and
+// brought to its end through the game's own calls (Stage.EvStartGame, EvGameOver,
+// _FireDelayedGameCompleted, the game panel's next event) reached by reflection; the stage's
+// figures are set on Stage as play would count them.
+using System.Reflection;
 using Xunit;
-using Xunit.Abstractions;
 
 public class ResultsTests
 {
-    readonly ITestOutputHelper m_Out;
-    public ResultsTests(ITestOutputHelper o) { m_Out = o; }
+    const BindingFlags ALL = BindingFlags.Static | BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
 
     static object Single(Session s, string type) { return s.Type(type).BaseType.GetProperty("singleton").GetValue(null); }
+    static object Stage(Session s) { return s.Get<object>("Stage", "singleton"); }
+    static int Pref(Session s, string key) { return (int)s.Call("PlayerPrefsWrapper", "GetInt", null, key, 0); }
 
-    static void Raise(Session s, string type, string ev)
+    /// <summary> The missions of stage n on Normal: 0 open, 2 just completed, 1 completed and shown in stage selection. </summary>
+    static int[] Medals(Session s, int n) { return new[] { Pref(s, $"MIS_{n}_0_0"), Pref(s, $"MIS_{n}_1_0"), Pref(s, $"MIS_{n}_2_0") }; }
+
+    static void Raise(Session s, string type, string ev, params object[] args)
     {
-        ((System.Delegate)s.Type(type).GetField(ev, System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public).GetValue(null))?.DynamicInvoke();
+        ((System.Delegate)s.Type(type).GetField(ev, ALL).GetValue(null))?.DynamicInvoke(args);
+    }
+
+    /// <summary> A new object of the scene with a component of the named type. </summary>
+    static object Spawn(Session s, string type)
+    {
+        System.Type go = s.Type("UnityEngine.GameObject");
+        return go.GetMethod("AddComponent", new[] { typeof(System.Type) }).Invoke(System.Activator.CreateInstance(go, type), new object[] { s.Type(type) });
+    }
+
+    /// <summary> Stage n loaded with the intro played, and started as the GO button starts it. </summary>
+    static Session StartStage(Session s, int n)
+    {
+        s.Call("SaveGame", "set_IsIntroPlayed", null, true);
+        s.Call("GameSettings", "set_SelectedStage", null, n);
+        s.Call("UnityEngine.Application", "LoadLevel", null, "Stage_" + n);
+        s.Run("wait 1");
+        s.Call("Stage", "EvStartGame", Stage(s));
+        s.Run("wait 0.5");
+        return s;
+    }
+
+    /// <summary> Sets the stage's counted figures: stars, people, units (collected or done of total). </summary>
+    static void Figures(Session s, int stars, int starsTotal, int humans, int humansTotal, int units, int unitsTotal, int points)
+    {
+        object stage = Stage(s);
+        foreach ((string f, int v) in new[] { ("_Stats_StarsCollected", stars), ("_Stats_StarsTotal", starsTotal), ("_Stats_HumanRescued", humans),
+            ("_Stats_HumansTotal", humansTotal), ("_Stats_UnitsDestroyed", units), ("_Stats_UnitsTotal", unitsTotal) })
+            stage.GetType().GetField(f).SetValue(stage, v);
+        s.Call("Stage", "set_PointsNoAnim", stage, points);
+    }
+
+    /// <summary> The stage ends (completed or lost) and the player taps the game panel's next button. </summary>
+    static string End(Session s, bool completed)
+    {
+        s.Call("Stage", completed ? "_FireDelayedGameCompleted" : "EvGameOver", Stage(s));
+        Raise(s, "DialogGamePanel", "EventBtnNextPressed");
+        return s.Run("frames 3", "show", "wait 10", "show");
     }
 
     [Fact]
-    public void Scratch()
+    public void PauseShowsTheMissionsAndVolumesResumesAndQuitsAfterItsPrompt()
     {
-        Session s = new Session();
-        s.Call("SaveGame", "set_IsIntroPlayed", null, true);
-        s.Call("GameSettings", "set_SelectedStage", null, 1);
-        s.Call("UnityEngine.Application", "LoadLevel", null, "Stage_1");
-        string o = s.Run("wait 1");
-        object stage = s.Get<object>("Stage", "singleton");
-        s.Call("Stage", "EvStartGame", stage);
-        o += s.Run("wait 1", "show");
+        Session s = StartStage(new Session(), 1);
         s.Call("DialogManager", "ShowDialog", Single(s, "DialogManager"), "DialogQuitGame");
-        o += s.Run("wait 1", "tap BtnMainMenu", "wait 1", "tap BtnNo", "wait 1");
-        s.Call("Stage", "EvGameOver", stage);
-        o += s.Run("tap BtnResume", "wait 1", "show");
+        string shown = s.Run("wait 1", "show");
+        Assert.Contains("dialog DialogQuitGame [SliderMusic, SliderSfx, SliderControl, A, B, BtnResume, BtnRestart, BtnMainMenu]", shown);
+        Assert.Contains("Mission1/Description: COLLECT 80% OF THE STARS", shown);
+        Assert.Contains("Mission3/Description: SAVE ALL PEOPLE", shown);
+        Assert.Contains("SliderMusic/Label: Music", shown);
+
+        object knob = s.Call("Host", "ScreenPoint", null, s.Call("Host", "Find", null, "SliderMusic"));
+        int x = (int)(float)knob.GetType().GetField("x").GetValue(knob), y = (int)(float)knob.GetType().GetField("y").GetValue(knob);
+        s.Run($"touch down {x} {y}", $"touch move {x - 60} {y}", $"touch up {x - 60} {y}");
+        Assert.InRange((float)s.Call("PlayerPrefsWrapper", "GetFloat", null, "MusicVolume", 0f), 0.01f, 0.69f);
+
+        Assert.Contains("AreYouSure/Question: Are you sure?", s.Run("tap BtnMainMenu", "wait 1", "show"));
+        Assert.DoesNotContain("Are you sure?", s.Run("key back", "wait 1", "show"));
+        Assert.DoesNotContain("DialogQuitGame", s.Run("tap BtnResume", "wait 1", "show"));
+
+        s.Call("DialogManager", "ShowDialog", Single(s, "DialogManager"), "DialogQuitGame");
+        shown = s.Run("wait 1", "tap BtnMainMenu", "wait 1", "tap BtnYes", "wait 3", "show");
+        Assert.DoesNotContain("DialogQuitGame", shown);
+        Assert.Contains("dialog DialogSelectStage", shown);
+    }
+
+    [Fact]
+    public void CompletingAStageCountsUpTheSummaryBanksTheStarsAndSavesMedalsAndTheBest()
+    {
+        Session s = StartStage(new Session(), 1);
+        s.Call("SaveGame", "set_CurrentNumCollectedStarsNotSafe", null, 30);
+        Figures(s, 19, 19, 2, 2, 9, 10, 1000);
+        string shown = End(s, true);
+        Assert.Contains("dialog DialogSummaryStage", shown);
+        Assert.Contains("StarsValue/Text: 100", shown);
+        Assert.Contains("StarsBonus/Points: +2000", shown);
+        Assert.Contains("PeopleSavedValue/Text: 2/2", shown);
+        Assert.Contains("PeopleSavedBonus/Points: +4000", shown);
+        Assert.Contains("DestroyedValue/Text: 90", shown);
+        Assert.Contains("UntouchedBonus/Points: +5000", shown);
+        Assert.Contains("Multiplier: x4", shown);
+        Assert.Contains("Total/Text: 48000", shown);
+        Assert.Contains("TotalTitle: ID_GM_001", shown);
+        Assert.Contains("[BtnNextStage]", shown);
+
+        Assert.Equal(48000, (int)s.Call("PlayerPrefsWrapper", "GetIntSecureCloud", null, "St_1_HiS", 0));
+        Assert.Equal(30, (int)s.Call("SaveGame", "get_CurrentNumCollectedStars", null));
+        Assert.Equal(2, Pref(s, "Stage1Status"));
+        Assert.Equal(new[] { 2, 2, 2 }, Medals(s, 1));
+        Assert.DoesNotContain("DialogSummaryStage", s.Run("tap BtnNextStage", "wait 3", "show"));
+    }
+
+    [Fact]
+    public void LosingTheLastLifeShowsGameOverThenTheSummaryOfWhatWasReached()
+    {
+        Session s = StartStage(new Session(), 2);
+        Figures(s, 5, 10, 0, 3, 2, 10, 700);
+        s.Call("Stage", "set_Lifes", Stage(s), 1);
+        Raise(s, "Player", "EventShipTookDamage");
+        Raise(s, "Player", "EventPlayerDestroyed");
         Raise(s, "DialogGamePanel", "EventBtnNextPressed");
-        o += s.Run("frames 5", "show", "wait 2", "show", "wait 8", "show", "tap BtnNextStage", "wait 2", "show");
-        m_Out.WriteLine(o);
+        Assert.Contains("dialog DialogGameOver", s.Run("frames 3", "show"));
+        string shown = s.Run("wait 10", "show");
+        Assert.DoesNotContain("dialog DialogGameOver", shown);
+        Assert.Contains("BasePoints/Value/Text: 700", shown);
+        Assert.Contains("StarsValue/Text: 50", shown);
+        Assert.Contains("PeopleSavedValue/Text: 0/3", shown);
+        Assert.Contains("DestroyedValue/Text: 20", shown);
+        Assert.DoesNotContain("Bonus/Points", shown);
+        Assert.Contains("Total/Text: 700", shown);
+        Assert.Equal(0, Pref(s, "Stage2Status"));
+        Assert.Equal(new[] { 0, 0, 0 }, Medals(s, 2));
+    }
+
+    [Fact]
+    public void ABestScoreIsSavedOnlyWhenItBeatsTheStoredOne()
+    {
+        Session s = StartStage(new Session(), 1);
+        s.Call("PlayerPrefsWrapper", "SetIntSecureCloud", null, "St_1_HiS", 5000);
+        Figures(s, 0, 10, 0, 2, 0, 10, 5000);
+        Assert.Contains("TotalTitle: ID_GM_002", End(s, false));
+        Assert.Equal(5000, (int)s.Call("PlayerPrefsWrapper", "GetIntSecureCloud", null, "St_1_HiS", 0));
+
+        s = StartStage(s.Restart(), 1);
+        Figures(s, 0, 10, 0, 2, 0, 10, 5001);
+        Assert.Contains("TotalTitle: ID_GM_001", End(s, false));
+        Assert.Equal(5001, (int)s.Call("PlayerPrefsWrapper", "GetIntSecureCloud", null, "St_1_HiS", 0));
+    }
+
+    [Fact]
+    public void MissionsPassAtTheirThresholdsAndFailOnTheirFirstBreach()
+    {
+        // Stage 1: stars 80 %, destroy 90 %, save all people. 79 % of stars fails (floored), 9 of 10 units is 90.
+        Session s = StartStage(new Session(), 1);
+        Figures(s, 79, 100, 0, 0, 9, 10, 0);
+        End(s, false);
+        Assert.Equal(new[] { 0, 2, 2 }, Medals(s, 1));
+
+        // A mission once completed stays so: the next run with nothing done keeps the saved medals.
+        s = StartStage(s.Restart(), 1);
+        Figures(s, 80, 100, 1, 2, 0, 10, 0);
+        End(s, false);
+        Assert.Equal(new[] { 2, 1, 1 }, Medals(s, 1));
+
+        // Stage 2: take no damage. One hit fails it; one person left behind fails stage 1's rule.
+        s = StartStage(s.Restart(), 2);
+        Raise(s, "Player", "EventShipTookDamage");
+        Figures(s, 0, 0, 0, 0, 0, 10, 0);
+        End(s, true);
+        Assert.Equal(new[] { 0, 0, 0 }, Medals(s, 2));
+
+        // Stage 3: kill only the boss. A boss's death keeps it, any other enemy's fails it at once.
+        s = StartStage(s.Restart(), 3);
+        Raise(s, "Enemy", "onKilledEvent", Spawn(s, "Boss"));
+        End(s, true);
+        Assert.Equal(2, Pref(s, "MIS_3_2_0"));
+        s = StartStage(s.Restart(), 3);
+        s.Call("PlayerPrefsWrapper", "SetInt", null, "MIS_3_2_0", 0);
+        s = StartStage(s.Restart(), 3);
+        Raise(s, "Enemy", "onKilledEvent", Spawn(s, "Enemy"));
+        End(s, true);
+        Assert.Equal(0, Pref(s, "MIS_3_2_0"));
     }
 }

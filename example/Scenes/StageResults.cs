@@ -46,9 +46,9 @@ public static partial class Scenes
             d._SliderControl = Slider("SliderControl", t, "Touch / Relative");
             d._ControlTypeCheckBox = new TCheckBox[] { Kit.Button<TCheckBox>("A", t, 0, 0, 0.6f, 0.25f, "Touch"), Kit.Button<TCheckBox>("B", t, 0, 0, 0.6f, 0.25f, "Relative") };
             d._TextNumShips = Kit.Text("NumShips", t, 1.2f, 1.6f, "");
-            d._StageLocalizationID = "ID_STAGE";
-            d._BonusStageLocalizationID = "ID_BONUS_STAGE";
-            d._TournamentLocalizationID = "ID_TOURNAMENT";
+            d._StageLocalizationID = "STAGE";
+            d._BonusStageLocalizationID = "BONUS STAGE";
+            d._TournamentLocalizationID = "TOURNAMENT";
             d._ColorMissionCompleted = Color.green;
             d._ColorMissionNotCompleted = Color.white;
             d._DetailsStageName = Kit.Text("StageName", t, 0, 1.2f, "");
@@ -93,7 +93,7 @@ public static partial class Scenes
         {
             Transform t = d.transform;
             d._TextCurrentStage = Kit.Text("Stage", t, 0, 2.5f, "");
-            d._TextIDStage = "ID_STAGE";
+            d._TextIDStage = "STAGE";
             d._ColorPerfect = Color.yellow;
             d._TextBaseScore = Kit.Text("Points", t, -1.2f, 2.0f, "Points");
             d._TextBasePointsScaleAnim = Kit.Add<DialogBounceScaleInOut>("BasePoints", t, 0.8f, 2.0f);
@@ -152,7 +152,7 @@ public static partial class Scenes
     {
         ScoreCounter counter = Kit.Add<ScoreCounter>(name, parent, x, y);
         counter._TextMesh = Kit.Text("Text", counter.transform, 0, 0, "");
-        counter._CountTime = 1.0f;
+        counter._CountTime = 0.5f;
         return counter;
     }
 
@@ -161,7 +161,7 @@ public static partial class Scenes
     {
         GameObject slot = Kit.Node(name, parent, 1.2f, y);
         anim = slot.AddComponent<AnimControl>();
-        anim._Length = 0.5f;
+        anim._Length = 0.3f;
         points = Kit.Text("Points", slot.transform, 0, 0, "");
         points.gameObject.AddComponent<AudioSource>();
         slot.SetActive(false);
@@ -169,40 +169,41 @@ public static partial class Scenes
     }
 
     /// <summary>
-    /// The missions of each stage, as prefabs: normal stages 0 to 8 (Stage_0 the intro) and the
-    /// bonus stages, three each, the third taking turns among the other rules.
+    /// The missions of each stage, as prefabs: the containers of normal stages 1 to 9 (index 0 is
+    /// stage 1, which Stage_0 the intro shares) and of the bonus stages, three missions each, the
+    /// third taking turns among the other rules.
     /// </summary>
     static void Missions(MissionsManager manager)
     {
         manager._GameMissions = new MissionsManager.LevelMissionsContainer[GlobalGameData.TOTAL_NUM_STAGES + 1];
         for (int i = 0; i < manager._GameMissions.Length; i++)
         {
-            TMission third = (i % 3) switch
+            TMission third = ((i + 1) % 3) switch
             {
-                1 => Mission<MissionSaveAllHumans>("ID_MIS_HUMANS"),
-                2 => Mission<MissionTakeNoDamage>("ID_MIS_NO_DAMAGE"),
-                _ => Mission<MissionKillOnlyBoss>("ID_MIS_ONLY_BOSS"),
+                1 => Mission<MissionSaveAllHumans>("SAVE ALL PEOPLE"),
+                2 => Mission<MissionTakeNoDamage>("TAKE NO DAMAGE"),
+                _ => Mission<MissionKillOnlyBoss>("KILL ONLY THE BOSS"),
             };
             manager._GameMissions[i] = new MissionsManager.LevelMissionsContainer { _Missions = new TMission[] { StarsMission(80), DestroyMission(90), third } };
         }
         manager._BonusMissions = new MissionsManager.LevelMissionsContainer[2];
         for (int i = 0; i < manager._BonusMissions.Length; i++)
-            manager._BonusMissions[i] = new MissionsManager.LevelMissionsContainer { _Missions = new TMission[] { StarsMission(90), DestroyMission(100), Mission<MissionTakeNoDamage>("ID_MIS_NO_DAMAGE") } };
+            manager._BonusMissions[i] = new MissionsManager.LevelMissionsContainer { _Missions = new TMission[] { StarsMission(90), DestroyMission(100), Mission<MissionTakeNoDamage>("TAKE NO DAMAGE") } };
         // As FindAllMissions leaves it in the editor: the count of missions a stage has.
-        manager._Missions = manager._GameMissions[1]._Missions;
+        manager._Missions = manager._GameMissions[0]._Missions;
         Kit.Fill(manager);
     }
 
     static TMission StarsMission(int percent)
     {
-        MissionCollectStarsPercent m = Mission<MissionCollectStarsPercent>("ID_MIS_STARS");
+        MissionCollectStarsPercent m = Mission<MissionCollectStarsPercent>("COLLECT {0}% OF THE STARS");
         m._PercentStarsToComplete = percent;
         return m;
     }
 
     static TMission DestroyMission(int percent)
     {
-        MissionDestroyObjectsPercent m = Mission<MissionDestroyObjectsPercent>("ID_MIS_DESTROY");
+        MissionDestroyObjectsPercent m = Mission<MissionDestroyObjectsPercent>("DESTROY {0}% OF THE ENEMIES");
         m._PercentToComplete = percent;
         return m;
     }
