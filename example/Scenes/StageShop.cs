@@ -57,6 +57,8 @@ public static partial class Scenes
             details._TextConfirm = Kit.Text("Confirm", t, 0, -0.8f, "Buy it?").gameObject;
             details._TextCantBuy = Kit.Text("CantBuy", t, 0, -0.8f, "Not enough stars").gameObject;
             details._TextPrice = Kit.Text("Price", t, 0, -1.1f, "");
+            details._TextConfirm.SetActive(false);
+            details._TextCantBuy.SetActive(false);
         });
     }
 
