@@ -148,7 +148,8 @@ namespace GameServer
                 HttpListenerContext context;
                 try { context = listener.GetContext(); }
                 catch (Exception) { return; }       // the listener was closed by Stop
-                Answer(context);
+                try { Answer(context); }
+                catch (Exception e) when (e is ObjectDisposedException || e is HttpListenerException) { return; }     // closed by Stop while answering
             }
         }
 
