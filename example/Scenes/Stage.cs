@@ -39,13 +39,14 @@ public static partial class Scenes
         StageResults(gui.transform, dialogs);
         StageShop(gui.transform, dialogs);
         SocialDialogs(gui.transform, dialogs);
+        StageServices(root.transform, gui.transform, dialogs);
     }
 
     /// <summary> The managers that every scene holds (they are not kept across loads). </summary>
     static void Services(Transform root)
     {
         Kit.Fill(Kit.Add<GameStatistics>("GameStatistics", root));
-        Kit.Fill(Kit.Add<MissionsManager>("MissionsManager", root));
+        Missions(Kit.Add<MissionsManager>("MissionsManager", root));
         Kit.Fill(Upgrades(Kit.Add<UpgradeManager>("UpgradeManager", root)));
         Kit.Fill(Kit.Add<FriendsManager>("FriendsManager", root));
         Kit.Fill(Kit.Add<IDGameCenterWrapperAndroid>("IDGameCenterWrapper", root));
