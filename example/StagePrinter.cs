@@ -14,6 +14,7 @@ public static class StagePrinter
         sb.AppendLine("stage: points " + stage.Points + ", lives " + stage.Lifes + ", stars " + stage._Stats_StarsCollected
             + ", shield " + Mathf.CeilToInt(player.Shield01() * 100.0f) + "%, people rescued " + stage._Stats_HumanRescued
             + (stage.isGameCompleted() ? ", completed" : stage.isGameOver() ? ", over" : ""));
+        if (!Camera.main) return;   // the stage's cameras are off once its summary is shown
         if (player.gameObject.activeInHierarchy) sb.AppendLine("  ship" + At(player.gameObject));
         foreach (Enemy e in Object.FindObjectsOfType<Enemy>().Where(e => !e.IsDestroyed && ScreenPrinter.InView(e.gameObject)))
             sb.AppendLine("  " + (e is Boss ? "boss" : "enemy") + " " + e.name.Replace("(Clone)", "") + " " + Mathf.CeilToInt(e.Health) + At(e.gameObject));

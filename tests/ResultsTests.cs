@@ -1,7 +1,9 @@
-// Pause, the end of a stage (summary, game over) and the mission rules. The stage is started and
-// brought to its end through the game's own calls (Stage.EvStartGame, EvGameOver,
-// _FireDelayedGameCompleted, the game panel's next event) reached by reflection; the stage's
-// figures are set on Stage as play would count them.
+// Pause, the end of a stage (summary, game over) and the mission rules. The stage is started as
+// stage selection starts it (its EventStartStage) and played by typed commands; what the game
+// panel (not built yet) does is reached through the game's own calls by reflection: its pause
+// (DialogManager.ShowDialog) and its next button's event. The rule tests set the stage's counted
+// figures on Stage and end it through its own game-over and completion paths.
+using System.Linq;
 using System.Reflection;
 using Xunit;
 
@@ -29,13 +31,13 @@ public class ResultsTests
     }
 
     /// <summary> Stage n loaded with the intro played, and started as the GO button starts it. </summary>
-    static Session StartStage(Session s, int n)
+    static Session StartStage(Session s, int n, bool introPlayed = true)
     {
-        s.Call("SaveGame", "set_IsIntroPlayed", null, true);
+        s.Call("SaveGame", "set_IsIntroPlayed", null, introPlayed);
         s.Call("GameSettings", "set_SelectedStage", null, n);
         s.Call("UnityEngine.Application", "LoadLevel", null, "Stage_" + n);
         s.Run("wait 1");
-        s.Call("Stage", "EvStartGame", Stage(s));
+        Raise(s, "DialogSelectStage", "EventStartStage");
         s.Run("wait 0.5");
         return s;
     }
@@ -85,29 +87,57 @@ public class ResultsTests
     }
 
     [Fact]
-    public void CompletingAStageCountsUpTheSummaryBanksTheStarsAndSavesMedalsAndTheBest()
+    public void CompletingAStageCountsUpTheSummarySavesBestMedalsAndStarsSeenAgainInStageSelection()
     {
         Session s = StartStage(new Session(), 1);
-        s.Call("SaveGame", "set_CurrentNumCollectedStarsNotSafe", null, 30);
+        string played = s.Run("wait 3", "touch down 365 300", "wait 0.5", "touch up 365 300", "wait 45", "show");
+        Assert.Contains(", completed", played);
+        object stage = Stage(s);
+        int points = (int)s.Call("Stage", "get_Points", stage), stars = (int)stage.GetType().GetField("_Stats_StarsCollected").GetValue(stage);
+        int starsTotal = (int)stage.GetType().GetField("_Stats_StarsTotal").GetValue(stage);
+        Raise(s, "DialogGamePanel", "EventBtnNextPressed");
+        string counting = s.Run("wait 2", "show");
+        Assert.Contains("BasePoints/Value/Text: " + points, counting);
+        Assert.DoesNotContain("[BtnNextStage]", counting);
+        string summary = s.Run("wait 8", "show");
+        Assert.Contains("StarsValue/Text: " + 100 * stars / starsTotal, summary);
+        Assert.Contains("TotalTitle: ID_GM_001", summary);
+        Assert.Contains("dialog DialogSummaryStage [BtnNextStage]", summary);
+        int total = (int)s.Call("PlayerPrefsWrapper", "GetIntSecureCloud", null, "St_1_HiS", 0);
+        Assert.Contains("Total/Text: " + total, summary);
+        int[] medals = Medals(s, 1);
+        for (int i = 0; i < 3; i++) Assert.Equal(medals[i] == 2, summary.Contains($"Medal{i + 1}/Label"));
+        Assert.Equal(stars, s.Get<int>("SaveGame", "CurrentNumCollectedStars"));
+        Assert.Equal(2, Pref(s, "Stage1Status"));
+        Assert.Contains("dialog DialogFriendsToBeat", s.Run("tap BtnNextStage", "wait 3", "show"));
+
+        // Restarted, the player opens stage selection as the main menu opens it.
+        s = s.Restart();
+        s.Run("wait 5");
+        s.Call("PlayerPrefsWrapper", "SetInt", null, "ShowStageSelector", 1);
+        s.Call("UnityEngine.Application", "LoadLevel", null, "Stage_1");
+        s.Call("FadeScreen", "set_Visible", Single(s, "FadeScreen"), false);
+        string selection = s.Run("wait 3", "show");
+        Assert.Contains("BestScore: " + total.ToString("000 000 000"), selection);
+        for (int i = 0; i < 3; i++) Assert.Equal(medals[i] == 2, selection.Contains($"Mission{i + 1}/New: new!"));
+        // Stage 2 opens with stage 1 completed and 2 medals.
+        Assert.Equal(medals.Sum() / 2 >= 2, selection.Contains("Stages/Stage2/Name: STAGE 02"));
+    }
+
+    [Fact]
+    public void EachBonusIsCountedWhenEarnedAndTheTotalIsMultipliedByDifficultyAndMedals()
+    {
+        Session s = StartStage(new Session(), 1);
         Figures(s, 19, 19, 2, 2, 9, 10, 1000);
         string shown = End(s, true);
-        Assert.Contains("dialog DialogSummaryStage", shown);
-        Assert.Contains("StarsValue/Text: 100", shown);
         Assert.Contains("StarsBonus/Points: +2000", shown);
         Assert.Contains("PeopleSavedValue/Text: 2/2", shown);
         Assert.Contains("PeopleSavedBonus/Points: +4000", shown);
         Assert.Contains("DestroyedValue/Text: 90", shown);
+        Assert.DoesNotContain("DestroyedBonus", shown);
         Assert.Contains("UntouchedBonus/Points: +5000", shown);
         Assert.Contains("Multiplier: x4", shown);
         Assert.Contains("Total/Text: 48000", shown);
-        Assert.Contains("TotalTitle: ID_GM_001", shown);
-        Assert.Contains("[BtnNextStage]", shown);
-
-        Assert.Equal(48000, (int)s.Call("PlayerPrefsWrapper", "GetIntSecureCloud", null, "St_1_HiS", 0));
-        Assert.Equal(30, (int)s.Call("SaveGame", "get_CurrentNumCollectedStars", null));
-        Assert.Equal(2, Pref(s, "Stage1Status"));
-        Assert.Equal(new[] { 2, 2, 2 }, Medals(s, 1));
-        Assert.DoesNotContain("DialogSummaryStage", s.Run("tap BtnNextStage", "wait 3", "show"));
     }
 
     [Fact]
