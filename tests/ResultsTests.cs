@@ -81,9 +81,15 @@ public class ResultsTests
         Assert.DoesNotContain("DialogQuitGame", s.Run("tap BtnResume", "wait 1", "show"));
 
         s.Call("DialogManager", "ShowDialog", Single(s, "DialogManager"), "DialogQuitGame");
+        s.Run("wait 5", "tap BtnRestart", "wait 1", "tap BtnYes", "wait 3");
+        Assert.Equal("Intro", Stage(s).GetType().GetField("stage_state", ALL).GetValue(Stage(s)).ToString());
+
+        StartStage(s, 1);
+        s.Call("DialogManager", "ShowDialog", Single(s, "DialogManager"), "DialogQuitGame");
         shown = s.Run("wait 1", "tap BtnMainMenu", "wait 1", "tap BtnYes", "wait 3", "show");
         Assert.DoesNotContain("DialogQuitGame", shown);
         Assert.Contains("dialog DialogSelectStage", shown);
+        Assert.True((bool)s.Call("Stage", "isGameOver", Stage(s)));
     }
 
     [Fact]
@@ -210,5 +216,15 @@ public class ResultsTests
         Raise(s, "Enemy", "onKilledEvent", Spawn(s, "Enemy"));
         End(s, true);
         Assert.Equal(0, Pref(s, "MIS_3_2_0"));
+    }
+
+    [Fact]
+    public void BeforeTheIntroIsPlayedTheEndOfAStageLeadsToTheMainMenu()
+    {
+        Session s = StartStage(new Session(), 1, false);
+        Figures(s, 0, 10, 0, 2, 0, 10, 100);
+        s.Call("Stage", "EvGameOver", Stage(s));
+        Raise(s, "DialogGamePanel", "EventBtnNextPressed");
+        Assert.Contains("MainMenu", s.Run("wait 3", "show"));
     }
 }
