@@ -45,8 +45,8 @@ public static partial class Scenes
     /// <summary> The managers that every scene holds (they are not kept across loads). </summary>
     static void Services(Transform root)
     {
-        Kit.Fill(Kit.Add<MissionsManager>("MissionsManager", root));
-        Kit.Fill(Kit.Add<UpgradeManager>("UpgradeManager", root));
+        Missions(Kit.Add<MissionsManager>("MissionsManager", root));
+        Kit.Fill(Upgrades(Kit.Add<UpgradeManager>("UpgradeManager", root)));
         Kit.Fill(Kit.Add<FriendsManager>("FriendsManager", root));
         Kit.Fill(Kit.Add<IDGameCenterWrapperAndroid>("IDGameCenterWrapper", root));
         Kit.Fill(Kit.Add<IDFacebookWrapperAndroid>("IDFacebookWrapper", root));
