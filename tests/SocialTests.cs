@@ -9,9 +9,8 @@ public class SocialTests
     /// <summary> A player past the intro with two friends, whose scores the game's server keeps, in stage 1. </summary>
     static Session InStage(string online = "yes")
     {
-        Session s = new Session();
-        Directory.CreateDirectory(s.Folder);
-        File.WriteAllText(Path.Combine(s.Folder, "friends.txt"), Friends);
+        Session s = new Session(Folder(1, 2));
+        s.Get<System.Collections.Generic.Dictionary<string, string>>("UnityEngine.Engine", "Settings")["CountryCode"] = "PL";
         Report(s, "GlobalHS", "anna", 12500);
         Report(s, "GlobalHS", "bob", 300);
         s.Get<System.Collections.Generic.Dictionary<string, string>>("UnityEngine.Engine", "Settings")["Online"] = online;
@@ -22,6 +21,21 @@ public class SocialTests
         return s;
     }
 
+    /// <summary>
+    /// A saved game's folder with the friends file, and the server's data: the tournaments switch
+    /// on, tournament 1 running from hoursFrom to hoursTo hours from now.
+    /// </summary>
+    static string Folder(double hoursFrom, double hoursTo)
+    {
+        string folder = Path.Combine(Path.GetTempPath(), "game-test-" + System.Guid.NewGuid().ToString("N"));
+        Directory.CreateDirectory(folder);
+        File.WriteAllText(Path.Combine(folder, "friends.txt"), Friends);
+        System.Func<double, string> at = h => System.DateTime.Now.AddHours(h).ToString("s");
+        File.WriteAllText(Path.Combine(folder, "server.json"), "{\"Config\": [\"tournaments\"], \"Tournament\": {\"Start\": \"" + at(-hoursFrom)
+            + "\", \"End\": \"" + at(hoursTo) + "\", \"EndPrev\": \"" + at(-hoursFrom - 24) + "\", \"StartNext\": \"" + at(hoursTo + 24) + "\", \"Config\": \"1\"}}");
+        return folder;
+    }
+
     static object Server(Session s)
     {
         object host = typeof(Session).GetField("m_Host", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(s);
@@ -30,8 +44,13 @@ public class SocialTests
 
     static void Report(Session s, string board, string player, long score)
     {
+        Call(s, "ReportScore", board, player, score);
+    }
+
+    static void Call(Session s, string method, params object[] args)
+    {
         object server = Server(s);
-        server.GetType().GetMethod("ReportScore").Invoke(server, new object[] { board, player, score });
+        server.GetType().GetMethod(method).Invoke(server, args);
     }
 
     [Fact]
@@ -81,6 +100,32 @@ public class SocialTests
         Assert.Contains("Status: ID_M_083", s.Run("wait 1", "show"));
         s.Call("DialogManager", "ShowDialog", Singleton(s, "DialogManager"), "DialogFriendsToBeat");
         Assert.Contains("Info: ID_M_083", s.Run("wait 1", "show"));
+    }
+
+    [Fact]
+    public void TournamentRankingsShowWorldRegionalAndFriendsFromTheScoresSent()
+    {
+        Session s = InStage();
+        Report(s, "tournamentA:1:GLOB", "anna", 12000);
+        Report(s, "tournamentA:1:PL", "anna", 12000);
+        Report(s, "tournamentA:1:GLOB", "bob", 300);
+        Report(s, "tournamentA:1:DE", "bob", 300);
+        s.Call("DialogManager", "ShowDialog", Singleton(s, "DialogManager"), "DialogTournamentGC");
+        Assert.Contains("RootSignInToFB/SignIn", s.Run("wait 1", "show"));
+        s.Run("tap BtnAndroidLogInFb", "wait 2");
+        // The game panel's report at the end of a tournament stage, then the rankings shown again.
+        s.Call("IDGameCenterWrapper", "ReportTournamentScore", Singleton(s, "IDGameCenterWrapper"), 7000);
+        s.Run("wait 1");
+        s.Call("DialogManager", "ShowDialog", Singleton(s, "DialogManager"), "DialogTournamentGC");
+        string world = s.Run("wait 2", "show").Replace("\r", "");
+        Assert.Contains("Page1/AllItems/Ranked(Clone)/Rank: 01\n  Rankings/Page1/AllItems/Ranked(Clone)/Name: ANNA", world);
+        Assert.Contains("Name: PILOT\n  Rankings/Page1/AllItems/Ranked(Clone)/Score: 000 007 000", world);
+        Assert.Contains("Page1/AllItems/Ranked(Clone)/Name: BOB", world);
+        string regional = s.Run("tap Dot_2", "wait 1", "show");
+        Assert.Contains("Page2/AllItems/Ranked(Clone)/Name: PILOT", regional);
+        Assert.DoesNotContain("Page2/AllItems/Ranked(Clone)/Name: BOB", regional);
+        string friends = s.Run("tap Dot_3", "wait 1", "show");
+        Assert.Contains("Page3/AllItems/Ranked(Clone)/Name: BOB", friends);
     }
 
     static object Singleton(Session s, string type)

@@ -73,11 +73,11 @@ public static partial class Scenes
         SocialDialog<DialogTournamentGC>(dm, gui, "DialogTournamentGC", d =>
         {
             d._RankingMover = Kit.Add<RankingMover>("Rankings", d.transform);
-            d._RankingMover._PageWidth = 5;
+            d._RankingMover._PageWidth = 40;
             d._RankingMover._Pages = new RankingMover.Page[3];
             for (int i = 0; i < 3; i++)
             {
-                Transform page = Kit.Node("Page" + (i + 1), d._RankingMover.transform, i * 5).transform;
+                Transform page = Kit.Node("Page" + (i + 1), d._RankingMover.transform, i * 40).transform;
                 RankingMover.Page p = new RankingMover.Page { _FriendPrefab = FriendRow("Ranked", false).gameObject };
                 p._Scroll = FriendsScroll(page, out p._AllItems);
                 p._DotSelected = Kit.Quad("Selected", Kit.Button<TButton>("Dot_" + (i + 1), d.transform, 0, 0, 0.3f, 0.3f).transform).gameObject;
@@ -149,6 +149,71 @@ public static partial class Scenes
         Kit.Button<TButton>("BtnNotificationNo", popup.transform, 0, 0, 1, 0.3f, "No");
         Kit.Fill(popup);
         popup.gameObject.SetActive(false);
+        return popup;
+    }
+
+    /// <summary>
+    /// The tournament stage of stage selection (an entry of DialogSelectStage._TournamentStages):
+    /// its button "btnstage_tournament" at (x, y) under stages, the locked and selected marks, the
+    /// two laurels and the countdown ring.
+    /// </summary>
+    public static TournamentStageData TournamentStage(Transform stages, float x, float y)
+    {
+        TournamentStageData stage = new TournamentStageData();
+        stage._Root = Kit.Node("StageTournament", stages, x, y).transform;
+        stage._Button = Kit.Button<TButton>("btnstage_tournament", stage._Root, 0, 0, 0.5f, 0.5f, "T");
+        stage._BkgLeft = Kit.Quad("BkgLeft", stage._Root, -0.3f, 0, 0.1f, 0.5f, Color.white);
+        stage._Line = Kit.Quad("Line", stage._Root, 0, -0.3f, 0.5f, 0.02f, Color.white);
+        stage._Locked = Kit.Text("Locked", stage._Root, 0, -0.4f, "LOCKED").gameObject;
+        stage._LockedSelected = Kit.Text("LockedSelected", stage._Root, 0, -0.4f, "LOCKED").gameObject;
+        stage._LockedSelected.SetActive(false);
+        stage._Marker = Kit.Quad("Marker", stage._Root, 0, 0, 0.6f, 0.6f, Color.yellow).gameObject;
+        stage._Marker.SetActive(false);
+        stage._FxSelected = Kit.Node("FxSelected", stage._Root);
+        stage._Laury = new[] { Kit.Quad("LaurLeft", stage._Root, -0.35f, 0, 0.1f, 0.4f, Color.white), Kit.Quad("LaurRight", stage._Root, 0.35f, 0, 0.1f, 0.4f, Color.white) };
+        stage._ColorLaurLocked = Color.gray;
+        stage._ColorLaurNotActive = Color.blue;
+        stage._ColorLaurActive = Color.yellow;
+        stage._PrefabFxUnlocked = Engine.CreatePrefab("FxTournamentUnlocked");
+        stage._ProgressTimer = Kit.Add<TournamentTimer>("ProgressTimer", stage._Root);
+        stage._ProgressTimer._ProgressRoot = Kit.Node("Progress", stage._ProgressTimer.transform);
+        stage._ProgressTimer._ProgressRing = Kit.Quad("Ring", stage._ProgressTimer._ProgressRoot.transform, 0, 0, 0.7f, 0.7f, Color.white);
+        return stage;
+    }
+
+    /// <summary>
+    /// The tournament's details popup (PopUpStageDetails._PopUpTournament), hidden: the time left
+    /// with its ring, or the friends still needed, and the scores of the nearest friends.
+    /// </summary>
+    public static PopUpTournamentsDetails TournamentDetails(Transform parent)
+    {
+        GameObject go = Kit.Node("PopUpTournamentsDetails", parent, 0, -1.5f, -0.5f);
+        PopUpTournamentsDetails popup = go.AddComponent<PopUpTournamentsDetails>();
+        popup._Fade = go.AddComponent<DialogFadeInOut>();
+        popup._Fade._FadeTime = 0.3f;
+        popup._RootUnlocked = Kit.Node("Unlocked", go.transform);
+        popup._TextMeshTimeDescription = Kit.Text("TimeDescription", popup._RootUnlocked.transform, 0, 0.5f, "");
+        popup._TextMeshTimer = Kit.Text("Timer", popup._RootUnlocked.transform, 0, 0.3f, "");
+        popup._ProgressRing = Kit.Quad("Ring", popup._RootUnlocked.transform, 0, 0.3f, 0.6f, 0.6f, Color.white);
+        popup._RootLocked = Kit.Node("Locked", go.transform);
+        popup._TextNumFriendsDescription = Kit.Text("FriendsDescription", popup._RootLocked.transform, 0, 0.5f, "");
+        popup._TextCurrentNumFriends = Kit.Text("Friends", popup._RootLocked.transform, 0, 0.3f, "");
+        popup._UnlockProgressBar = Kit.Quad("UnlockProgress", popup._RootLocked.transform, -1, 0.3f, 0.1f, 0.4f, Color.green).transform;
+        popup._TextIDTournamentActive = "ID_M_TOURNAMENT_ENDS";
+        popup._TextIDTournamentNotActive = "ID_M_TOURNAMENT_STARTS";
+        popup._DialogStatus = Kit.Text("Status", go.transform, 0, 0, "");
+        popup._FriendsList = new PopUpTournamentsDetails.FriendSlot[3];
+        for (int i = 0; i < 3; i++)
+        {
+            Transform slot = Kit.Node("Friend" + (i + 1), go.transform, 0, -0.3f * i).transform;
+            popup._FriendsList[i] = new PopUpTournamentsDetails.FriendSlot
+            {
+                _Rank = Kit.Text("Rank", slot, -1.4f, 0, ""),
+                _Alias = Kit.Text("Alias", slot, -0.6f, 0, ""),
+                _Score = Kit.Text("Score", slot, 1, 0, ""),
+            };
+        }
+        go.SetActive(false);
         return popup;
     }
 }
