@@ -62,7 +62,7 @@ namespace UnityEngine
                 if (type.IsAssignableFrom(typeof(GameObject))) found.Add(go);
                 foreach (Component c in go.m_Components) if (type.IsInstanceOfType(c) && c) found.Add(c);
             }
-            // As in Unity, an array of the type asked for, so that scripts may cast it (Wave[]).
+            // An array of the asked type, as Unity's, so that a cast to Wave[] holds.
             Object[] result = (Object[])System.Array.CreateInstance(typeof(Object).IsAssignableFrom(type) ? type : typeof(Object), found.Count);
             found.CopyTo(result);
             return result;
