@@ -1,4 +1,3 @@
-using System.Reflection;
 using Xunit;
 
 public class ShopTests
@@ -14,14 +13,17 @@ public class ShopTests
         return Open(s);
     }
 
+    /// <summary>
+    /// Stage selection reached as the main menu reaches it (the stage scene loaded with
+    /// ShowStageSelector set while the fade goes), then its shop button.
+    /// </summary>
     static Session Open(Session s)
     {
-        s.Run("wait 3");
+        s.Run("wait 5");
+        s.Call("PlayerPrefsWrapper", "SetInt", null, "ShowStageSelector", 1);
         s.Call("UnityEngine.Application", "LoadLevel", null, "Stage_1");
-        s.Run("wait 2");
-        object dm = s.Type("DialogManager").GetProperty("singleton", BindingFlags.Static | BindingFlags.Public | BindingFlags.FlattenHierarchy).GetValue(null);
-        s.Call("DialogManager", "ShowDialog", dm, "DialogUpgradeShop");
-        s.Run("wait 1");
+        s.Call("FadeScreen", "set_Visible", s.Type("FadeScreen").BaseType.GetProperty("singleton").GetValue(null), false);
+        s.Run("wait 3", "tap BtnSHOP", "wait 2");
         return s;
     }
 

@@ -147,7 +147,7 @@ public static partial class Scenes
         d._FxPressBtnAds = Kit.Node("FxPressBtnAds", d._BtnShowAds.transform);
 
         // The navigation buttons, shown once the opening is over.
-        DialogInOut nav = Kit.Add<DialogInOut>("Navigation", t, 0, -2.9f);
+        DialogInOut nav = Kit.Add<DialogFadeInOut>("Navigation", t, 0, -2.9f);
         d._NavigationButtons = nav;
         d._BtnOptions = Kit.Button<TButton>("BtnOptions", nav.transform, -1.3f, 0, 0.7f, 0.3f, "BACK");
         d._BtnUpgradeShop = Kit.Button<TButton>("BtnSHOP", nav.transform, -0.45f, 0, 0.7f, 0.3f, "SHOP");

@@ -23,7 +23,7 @@ public static partial class Scenes
         {
             Transform t = shop.transform;
             shop._TextPointsLeft = Kit.Text("Stars", t, 0, 1.2f, "0");
-            shop._Scroll = Kit.Add<DialogCOScrollerOpt>("Scroll", t);
+            shop._Scroll = Kit.Fill(Kit.Add<DialogCOScrollerOpt>("Scroll", t));
             shop._BtnNext = Kit.Button<TButton>("BtnClose", t, 0, 0, label: "Back");
             shop._BtnInApp = Kit.Button<TButton>("BtnIAP", t, 0, 0, label: "Get stars");
             shop._UpgradeTextID = "Upgrade";
