@@ -23,7 +23,7 @@ public static partial class Scenes
         {
             Transform t = shop.transform;
             shop._TextPointsLeft = Kit.Text("Stars", t, 0, 1.2f, "0");
-            shop._Scroll = Kit.Add<DialogCOScrollerOpt>("Scroll", t);
+            shop._Scroll = Kit.Fill(Kit.Add<DialogCOScrollerOpt>("Scroll", t));
             shop._BtnNext = Kit.Button<TButton>("BtnClose", t, 0, 0, label: "Back");
             shop._BtnInApp = Kit.Button<TButton>("BtnIAP", t, 0, 0, label: "Get stars");
             shop._UpgradeTextID = "Upgrade";
@@ -57,6 +57,8 @@ public static partial class Scenes
             details._TextConfirm = Kit.Text("Confirm", t, 0, -0.8f, "Buy it?").gameObject;
             details._TextCantBuy = Kit.Text("CantBuy", t, 0, -0.8f, "Not enough stars").gameObject;
             details._TextPrice = Kit.Text("Price", t, 0, -1.1f, "");
+            details._TextConfirm.SetActive(false);
+            details._TextCantBuy.SetActive(false);
         });
     }
 
