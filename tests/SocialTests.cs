@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
 using Xunit;
@@ -7,17 +8,33 @@ public class SocialTests
     const string Friends = "anna | Anna | 12500\nbob | Bob | 300\n";
 
     /// <summary> A player past the intro with two friends, whose scores the game's server keeps, in stage 1. </summary>
+    /// <summary>
+    /// A player past the intro with two friends, whose scores the game's server keeps, at stage
+    /// selection, reached as the main menu reaches it.
+    /// </summary>
     static Session InStage(string online = "yes")
     {
         Session s = new Session(Folder(1, 2));
-        s.Get<System.Collections.Generic.Dictionary<string, string>>("UnityEngine.Engine", "Settings")["CountryCode"] = "PL";
+        s.Call("SaveGame", "set_IsIntroPlayed", null, true);
+        s.Call("SaveGame", "set_ShowTutorial", null, 0);
+        s = s.Restart();
+        Dictionary<string, string> settings = s.Get<Dictionary<string, string>>("UnityEngine.Engine", "Settings");
+        settings["CountryCode"] = "PL";
+        settings["Online"] = online;
+        s.Call("Settings", "Apply");
         Report(s, "GlobalHS", "anna", 12500);
         Report(s, "GlobalHS", "bob", 300);
-        s.Get<System.Collections.Generic.Dictionary<string, string>>("UnityEngine.Engine", "Settings")["Online"] = online;
-        s.Call("Settings", "Apply");
-        s.Call("SaveGame", "set_IsIntroPlayed", null, true);
+        return ToSelection(s);
+    }
+
+    /// <summary> From the title to stage selection, as the main menu's start button goes there. </summary>
+    static Session ToSelection(Session s)
+    {
+        s.Run("wait 5");
+        s.Call("PlayerPrefsWrapper", "SetInt", null, "ShowStageSelector", 1);
         s.Call("UnityEngine.Application", "LoadLevel", null, "Stage_1");
-        s.Run("wait 1");
+        s.Call("FadeScreen", "set_Visible", s.Type("FadeScreen").BaseType.GetProperty("singleton").GetValue(null), false);
+        s.Run("wait 3");
         return s;
     }
 
@@ -57,8 +74,7 @@ public class SocialTests
     public void LeaderboardsSignInToFacebookAndListThePlayerAndFriendsWithRanksAndScores()
     {
         Session s = InStage();
-        s.Call("DialogManager", "ShowDialog", Singleton(s, "DialogManager"), "DialogGameCenter");
-        string screen = s.Run("wait 1", "show");
+        string screen = s.Run("tap BtnGameCenter", "wait 2", "show");
         Assert.Contains("dialog DialogGameCenter", screen);
         Assert.Contains("RootSignInToFB/SignIn", screen);
         screen = s.Run("tap BtnAndroidLogInFb", "wait 2", "show");
@@ -75,20 +91,18 @@ public class SocialTests
     public void AFinishedStagesScoreIsReportedThenListedAfterTheNextLoadAndAmongTheFriendsToBeat()
     {
         Session s = InStage();
-        s.Call("DialogManager", "ShowDialog", Singleton(s, "DialogManager"), "DialogGameCenter");
-        s.Run("wait 1", "tap BtnAndroidLogInFb", "wait 2", "tap BtnBack", "wait 2");
-        // The stage summary's report of the best score, then its Next button's dialog.
+        s.Run("tap BtnGameCenter", "wait 2", "tap BtnAndroidLogInFb", "wait 2", "tap BtnBack", "wait 2");
+        // The stage summary's report of the best score, then the dialog its Next button shows.
         s.Call("IDGameCenterWrapper", "ReportScore", Singleton(s, "IDGameCenterWrapper"), 5000L, "GlobalHS", true);
         s.Run("wait 1");
         s.Call("DialogManager", "ShowDialog", Singleton(s, "DialogManager"), "DialogFriendsToBeat");
-        string screen = s.Run("wait 3", "show");
+        string screen = s.Run("wait 3", "show").Replace("\r", "");
         Assert.Contains("dialog DialogFriendsToBeat", screen);
-        Assert.Contains("Name: PILOT", screen);
+        Assert.Contains("Rank: 01\n  AllItems/Friend(Clone)/Name: ANNA", screen);
+        Assert.Contains("Rank: 02\n  AllItems/Friend(Clone)/Name: PILOT", screen);
 
-        s.Call("UnityEngine.Application", "LoadLevel", null, "Stage_1");
-        s.Run("wait 1");
-        s.Call("DialogManager", "ShowDialog", Singleton(s, "DialogManager"), "DialogGameCenter");
-        screen = s.Run("wait 2", "show");
+        s = ToSelection(s.Restart());
+        screen = s.Run("tap BtnGameCenter", "wait 3", "show");
         Assert.Contains("Rank: 02\n  AllItems/Friend(Clone)/Name: PILOT\n  AllItems/Friend(Clone)/Score: 000 005 000", screen.Replace("\r", ""));
     }
 
@@ -96,8 +110,7 @@ public class SocialTests
     public void WithoutAConnectionTheDialogsSaySo()
     {
         Session s = InStage("no");
-        s.Call("DialogManager", "ShowDialog", Singleton(s, "DialogManager"), "DialogGameCenter");
-        Assert.Contains("Status: ID_M_083", s.Run("wait 1", "show"));
+        Assert.Contains("Status: ID_M_083", s.Run("tap BtnGameCenter", "wait 2", "show"));
         s.Call("DialogManager", "ShowDialog", Singleton(s, "DialogManager"), "DialogFriendsToBeat");
         Assert.Contains("Info: ID_M_083", s.Run("wait 1", "show"));
     }
@@ -126,6 +139,36 @@ public class SocialTests
         Assert.DoesNotContain("Page2/AllItems/Ranked(Clone)/Name: BOB", regional);
         string friends = s.Run("tap Dot_3", "wait 1", "show");
         Assert.Contains("Page3/AllItems/Ranked(Clone)/Name: BOB", friends);
+    }
+
+    [Fact]
+    public void TournamentTimesComeFromTheServerAndCountToTheEndOrToTheNextStart()
+    {
+        // Running for an hour, two more to go: active, the time left counts to the end, its board is its own.
+        Session s = new Session(Folder(1, 2));
+        s.Run("wait 1");
+        object t = s.Get<object>("Tournament", "singleton");
+        Assert.True((bool)s.Call("Tournament", "getTournamentisActive", t));
+        Assert.InRange(((System.TimeSpan)s.Call("Tournament", "getTimeSpan", t)).TotalMinutes, 119, 120);
+        Assert.Equal(3, ((System.TimeSpan)s.Call("Tournament", "getTotalTimeSpan", t)).TotalHours, 2);
+        Assert.Equal(1, (int)s.Call("Tournament", "LeaderboardID", t));
+
+        // Starting in an hour: not active, counting to the start over the gap since the previous one ended.
+        s = new Session(Folder(-1, 2));
+        s.Run("wait 1");
+        t = s.Get<object>("Tournament", "singleton");
+        Assert.False((bool)s.Call("Tournament", "getTournamentisActive", t));
+        Assert.InRange(((System.TimeSpan)s.Call("Tournament", "getTimeSpan", t)).TotalMinutes, 59, 60);
+        Assert.Equal(24, ((System.TimeSpan)s.Call("Tournament", "getTotalTimeSpan", t)).TotalHours, 2);
+        // The board of the last one that ended, the first board when there is none before it.
+        Assert.Equal(1, (int)s.Call("Tournament", "LeaderboardID", t));
+
+        // Ended an hour ago: not active, counting to the next start.
+        s = new Session(Folder(3, -1));
+        s.Run("wait 1");
+        t = s.Get<object>("Tournament", "singleton");
+        Assert.False((bool)s.Call("Tournament", "getTournamentisActive", t));
+        Assert.InRange(((System.TimeSpan)s.Call("Tournament", "getTimeSpan", t)).TotalHours, 22.9, 23);
     }
 
     static object Singleton(Session s, string type)
