@@ -12,10 +12,11 @@ public class SocialTests
     /// A player past the intro with two friends, whose scores the game's server keeps, at stage
     /// selection, reached as the main menu reaches it.
     /// </summary>
-    static Session InStage(string online = "yes")
+    static Session InStage(string online = "yes", string friends = Friends, double hoursTo = 2, bool threeStages = false)
     {
-        Session s = new Session(Folder(1, 2));
+        Session s = new Session(Folder(1, hoursTo, friends));
         s.Call("SaveGame", "set_IsIntroPlayed", null, true);
+        for (int i = 1; threeStages && i <= 3; i++) s.Call("PlayerPrefsWrapper", "SetIntCloud", null, "Stage" + i + "Status", i < 3 ? 2 : 1);
         s.Call("SaveGame", "set_ShowTutorial", null, 0);
         s = s.Restart();
         Dictionary<string, string> settings = s.Get<Dictionary<string, string>>("UnityEngine.Engine", "Settings");
@@ -42,11 +43,11 @@ public class SocialTests
     /// A saved game's folder with the friends file, and the server's data: the tournaments switch
     /// on, tournament 1 running from hoursFrom to hoursTo hours from now.
     /// </summary>
-    static string Folder(double hoursFrom, double hoursTo)
+    static string Folder(double hoursFrom, double hoursTo, string friends = Friends)
     {
         string folder = Path.Combine(Path.GetTempPath(), "game-test-" + System.Guid.NewGuid().ToString("N"));
         Directory.CreateDirectory(folder);
-        File.WriteAllText(Path.Combine(folder, "friends.txt"), Friends);
+        File.WriteAllText(Path.Combine(folder, "friends.txt"), friends);
         System.Func<double, string> at = h => System.DateTime.Now.AddHours(h).ToString("s");
         File.WriteAllText(Path.Combine(folder, "server.json"), "{\"Config\": [\"tournaments\"], \"Tournament\": {\"Start\": \"" + at(-hoursFrom)
             + "\", \"End\": \"" + at(hoursTo) + "\", \"EndPrev\": \"" + at(-hoursFrom - 24) + "\", \"StartNext\": \"" + at(hoursTo + 24) + "\", \"Config\": \"1\"}}");
@@ -139,6 +140,41 @@ public class SocialTests
         Assert.DoesNotContain("Page2/AllItems/Ranked(Clone)/Name: BOB", regional);
         string friends = s.Run("tap Dot_3", "wait 1", "show");
         Assert.Contains("Page3/AllItems/Ranked(Clone)/Name: BOB", friends);
+    }
+
+    [Fact]
+    public void TheTournamentStageOpensWithEnoughFriendsShowsItsTimeAndFriendsAndClosesWhenTimeRunsOut()
+    {
+        const string five = "anna | Anna\nbob | Bob\ncid | Cid\ndan | Dan\neve | Eve\n";
+        System.DateTime end = System.DateTime.Now.AddSeconds(40);
+        Session s = InStage("yes", five, 40.0 / 3600, true);
+        foreach (string player in new[] { "cid", "dan", "local-player" }) Report(s, "GlobalHS", player, 100);
+        Report(s, "tournamentA:1:GLOB", "anna", 9000);
+        Report(s, "tournamentA:1:GLOB", "bob", 3000);
+        Report(s, "tournamentA:1:GLOB", "cid", 1000);
+        s.Run("tap BtnGameCenter", "wait 2", "tap BtnAndroidLogInFb", "wait 2", "tap BtnBack", "wait 2");
+        // The player's score in the tournament, as the game panel reports it at the end of the stage.
+        s.Call("IDGameCenterWrapper", "ReportTournamentScore", Singleton(s, "IDGameCenterWrapper"), 5000);
+        // Four friends play the game: the tournament is shown but locked.
+        string screen = s.Run("tap btnstage_tournament", "wait 2", "show");
+        Assert.Contains("PopUpTournamentsDetails/Locked/Friends: 4 / 5", screen);
+
+        // A fifth friend's score, seen when the leaderboards load again: open, with its time and the nearest friends.
+        Report(s, "GlobalHS", "eve", 100);
+        s.Run("tap btnstage_1", "wait 1", "tap BtnGameCenter", "wait 3", "tap BtnBack", "wait 2");
+        screen = s.Run("tap btnstage_tournament", "wait 2", "show");
+        Assert.Contains("Unlocked/TimeDescription: ID_M_TOURNAMENT_ENDS", screen);
+        Assert.Matches("Unlocked/Timer: 0:00:[0-4][0-9]", screen);
+        Assert.Contains("Friend1/Alias: ANNA", screen);
+        Assert.Contains("Friend3/Alias: BOB", screen);
+        Assert.Contains("Friend2/Rank: 2\n  PopUpStageDetails/PopUpTournamentsDetails/Friend2/Alias: PILOT\n  PopUpStageDetails/PopUpTournamentsDetails/Friend2/Score: 5000", screen.Replace("\r", ""));
+        Assert.Contains("BtnGO/State: GO", screen);
+
+        // Its time runs out: the stage closes and the ring counts to the next one.
+        System.Threading.Thread.Sleep(end - System.DateTime.Now + System.TimeSpan.FromSeconds(1));
+        screen = s.Run("wait 2", "show");
+        Assert.Contains("Unlocked/TimeDescription: ID_M_TOURNAMENT_STARTS", screen);
+        Assert.Contains("BtnGO/State: NOT ACTIVE", screen);
     }
 
     [Fact]

@@ -153,39 +153,27 @@ public static partial class Scenes
     }
 
     /// <summary>
-    /// The tournament stage of stage selection (an entry of DialogSelectStage._TournamentStages):
-    /// its button "btnstage_tournament" at (x, y) under stages, the locked and selected marks, the
-    /// two laurels and the countdown ring.
+    /// The tournament's own parts of its tile in stage selection (an entry of
+    /// DialogSelectStage._TournamentStages, its button, lock and marker made as the other
+    /// stages'): the two laurels and their colours, the countdown ring.
     /// </summary>
-    public static TournamentStageData TournamentStage(Transform stages, float x, float y)
+    static void TournamentStage(TournamentStageData stage)
     {
-        TournamentStageData stage = new TournamentStageData();
-        stage._Root = Kit.Node("StageTournament", stages, x, y).transform;
-        stage._Button = Kit.Button<TButton>("btnstage_tournament", stage._Root, 0, 0, 0.5f, 0.5f, "T");
-        stage._BkgLeft = Kit.Quad("BkgLeft", stage._Root, -0.3f, 0, 0.1f, 0.5f, Color.white);
-        stage._Line = Kit.Quad("Line", stage._Root, 0, -0.3f, 0.5f, 0.02f, Color.white);
-        stage._Locked = Kit.Text("Locked", stage._Root, 0, -0.4f, "LOCKED").gameObject;
-        stage._LockedSelected = Kit.Text("LockedSelected", stage._Root, 0, -0.4f, "LOCKED").gameObject;
-        stage._LockedSelected.SetActive(false);
-        stage._Marker = Kit.Quad("Marker", stage._Root, 0, 0, 0.6f, 0.6f, Color.yellow).gameObject;
-        stage._Marker.SetActive(false);
-        stage._FxSelected = Kit.Node("FxSelected", stage._Root);
-        stage._Laury = new[] { Kit.Quad("LaurLeft", stage._Root, -0.35f, 0, 0.1f, 0.4f, Color.white), Kit.Quad("LaurRight", stage._Root, 0.35f, 0, 0.1f, 0.4f, Color.white) };
+        stage._Laury = new[] { Kit.Quad("LaurLeft", stage._Root, -0.3f, 0, 0.08f, 0.5f, Color.white), Kit.Quad("LaurRight", stage._Root, 0.3f, 0, 0.08f, 0.5f, Color.white) };
         stage._ColorLaurLocked = Color.gray;
         stage._ColorLaurNotActive = Color.blue;
         stage._ColorLaurActive = Color.yellow;
         stage._PrefabFxUnlocked = Engine.CreatePrefab("FxTournamentUnlocked");
-        stage._ProgressTimer = Kit.Add<TournamentTimer>("ProgressTimer", stage._Root);
-        stage._ProgressTimer._ProgressRoot = Kit.Node("Progress", stage._ProgressTimer.transform);
+        stage._ProgressTimer = Kit.Add<TournamentTimer>("Timer", stage._Root);
+        stage._ProgressTimer._ProgressRoot = Kit.Node("Countdown", stage._ProgressTimer.transform);
         stage._ProgressTimer._ProgressRing = Kit.Quad("Ring", stage._ProgressTimer._ProgressRoot.transform, 0, 0, 0.7f, 0.7f, Color.white);
-        return stage;
     }
 
     /// <summary>
     /// The tournament's details popup (PopUpStageDetails._PopUpTournament), hidden: the time left
     /// with its ring, or the friends still needed, and the scores of the nearest friends.
     /// </summary>
-    public static PopUpTournamentsDetails TournamentDetails(Transform parent)
+    static PopUpTournamentsDetails TournamentDetails(Transform parent)
     {
         GameObject go = Kit.Node("PopUpTournamentsDetails", parent, 0, -1.5f, -0.5f);
         PopUpTournamentsDetails popup = go.AddComponent<PopUpTournamentsDetails>();

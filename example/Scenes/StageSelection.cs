@@ -122,8 +122,7 @@ public static partial class Scenes
         Medals(bonus._Root, out bonus._MedalsDefault, out bonus._MedalsHardRoot, out bonus._MedalsHard, out bonus._MedalsInsineRoot, out bonus._MedalsInsine);
         d._BonusStages = new[] { bonus };
         TournamentStageData tournament = StageButton<TournamentStageData>(strip, "btnstage_tournament", "Tournament", d._Stages.Length + 1);
-        tournament._Laury = new[] { Kit.Quad("LaurLeft", tournament._Root), Kit.Quad("LaurRight", tournament._Root) };
-        tournament._ProgressTimer = Kit.Fill(Kit.Add<TournamentTimer>("Timer", tournament._Root));
+        TournamentStage(tournament);
         Kit.Text("Name", tournament._Root, 0, 0.1f, "TOURNAMENT");
         tournament._Root.gameObject.SetActive(false);
         d._TournamentStages = new[] { tournament };
@@ -229,6 +228,7 @@ public static partial class Scenes
         pop._DialogSelectStage = d;
         pop._StageLocalizationID = d._StageLocalizationID;
         pop._BonusStageLocalizationID = d._BonusStageLocalizationID;
+        pop._PopUpTournament = TournamentDetails(pop.transform);
         DialogFadeInOut fade = Kit.Add<DialogFadeInOut>("Details", pop.transform);
         fade._FadeTime = 0.3f;
         pop._DetailsStageName = Kit.Text("StageName", fade.transform, 0, 1.1f, "");
