@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
 using Xunit;
@@ -7,19 +8,50 @@ public class SocialTests
     const string Friends = "anna | Anna | 12500\nbob | Bob | 300\n";
 
     /// <summary> A player past the intro with two friends, whose scores the game's server keeps, in stage 1. </summary>
-    static Session InStage(string online = "yes")
+    /// <summary>
+    /// A player past the intro with two friends, whose scores the game's server keeps, at stage
+    /// selection, reached as the main menu reaches it.
+    /// </summary>
+    static Session InStage(string online = "yes", string friends = Friends, double hoursTo = 2, bool threeStages = false)
     {
-        Session s = new Session();
-        Directory.CreateDirectory(s.Folder);
-        File.WriteAllText(Path.Combine(s.Folder, "friends.txt"), Friends);
+        Session s = new Session(Folder(1, hoursTo, friends));
+        s.Call("SaveGame", "set_IsIntroPlayed", null, true);
+        for (int i = 1; threeStages && i <= 3; i++) s.Call("PlayerPrefsWrapper", "SetIntCloud", null, "Stage" + i + "Status", i < 3 ? 2 : 1);
+        s.Call("SaveGame", "set_ShowTutorial", null, 0);
+        s = s.Restart();
+        Dictionary<string, string> settings = s.Get<Dictionary<string, string>>("UnityEngine.Engine", "Settings");
+        settings["CountryCode"] = "PL";
+        settings["Online"] = online;
+        s.Call("Settings", "Apply");
         Report(s, "GlobalHS", "anna", 12500);
         Report(s, "GlobalHS", "bob", 300);
-        s.Get<System.Collections.Generic.Dictionary<string, string>>("UnityEngine.Engine", "Settings")["Online"] = online;
-        s.Call("Settings", "Apply");
-        s.Call("SaveGame", "set_IsIntroPlayed", null, true);
+        return ToSelection(s);
+    }
+
+    /// <summary> From the title to stage selection, as the main menu's start button goes there. </summary>
+    static Session ToSelection(Session s)
+    {
+        s.Run("wait 5");
+        s.Call("PlayerPrefsWrapper", "SetInt", null, "ShowStageSelector", 1);
         s.Call("UnityEngine.Application", "LoadLevel", null, "Stage_1");
-        s.Run("wait 1");
+        s.Call("FadeScreen", "set_Visible", s.Type("FadeScreen").BaseType.GetProperty("singleton").GetValue(null), false);
+        s.Run("wait 3");
         return s;
+    }
+
+    /// <summary>
+    /// A saved game's folder with the friends file, and the server's data: the tournaments switch
+    /// on, tournament 1 running from hoursFrom to hoursTo hours from now.
+    /// </summary>
+    static string Folder(double hoursFrom, double hoursTo, string friends = Friends)
+    {
+        string folder = Path.Combine(Path.GetTempPath(), "game-test-" + System.Guid.NewGuid().ToString("N"));
+        Directory.CreateDirectory(folder);
+        File.WriteAllText(Path.Combine(folder, "friends.txt"), friends);
+        System.Func<double, string> at = h => System.DateTime.Now.AddHours(h).ToString("s");
+        File.WriteAllText(Path.Combine(folder, "server.json"), "{\"Config\": [\"tournaments\"], \"Tournament\": {\"Start\": \"" + at(-hoursFrom)
+            + "\", \"End\": \"" + at(hoursTo) + "\", \"EndPrev\": \"" + at(-hoursFrom - 24) + "\", \"StartNext\": \"" + at(hoursTo + 24) + "\", \"Config\": \"1\"}}");
+        return folder;
     }
 
     static object Server(Session s)
@@ -30,16 +62,20 @@ public class SocialTests
 
     static void Report(Session s, string board, string player, long score)
     {
+        Call(s, "ReportScore", board, player, score);
+    }
+
+    static void Call(Session s, string method, params object[] args)
+    {
         object server = Server(s);
-        server.GetType().GetMethod("ReportScore").Invoke(server, new object[] { board, player, score });
+        server.GetType().GetMethod(method).Invoke(server, args);
     }
 
     [Fact]
     public void LeaderboardsSignInToFacebookAndListThePlayerAndFriendsWithRanksAndScores()
     {
         Session s = InStage();
-        s.Call("DialogManager", "ShowDialog", Singleton(s, "DialogManager"), "DialogGameCenter");
-        string screen = s.Run("wait 1", "show");
+        string screen = s.Run("tap BtnGameCenter", "wait 2", "show");
         Assert.Contains("dialog DialogGameCenter", screen);
         Assert.Contains("RootSignInToFB/SignIn", screen);
         screen = s.Run("tap BtnAndroidLogInFb", "wait 2", "show");
@@ -56,20 +92,18 @@ public class SocialTests
     public void AFinishedStagesScoreIsReportedThenListedAfterTheNextLoadAndAmongTheFriendsToBeat()
     {
         Session s = InStage();
-        s.Call("DialogManager", "ShowDialog", Singleton(s, "DialogManager"), "DialogGameCenter");
-        s.Run("wait 1", "tap BtnAndroidLogInFb", "wait 2", "tap BtnBack", "wait 2");
-        // The stage summary's report of the best score, then its Next button's dialog.
+        s.Run("tap BtnGameCenter", "wait 2", "tap BtnAndroidLogInFb", "wait 2", "tap BtnBack", "wait 2");
+        // The stage summary's report of the best score, then the dialog its Next button shows.
         s.Call("IDGameCenterWrapper", "ReportScore", Singleton(s, "IDGameCenterWrapper"), 5000L, "GlobalHS", true);
         s.Run("wait 1");
         s.Call("DialogManager", "ShowDialog", Singleton(s, "DialogManager"), "DialogFriendsToBeat");
-        string screen = s.Run("wait 3", "show");
+        string screen = s.Run("wait 3", "show").Replace("\r", "");
         Assert.Contains("dialog DialogFriendsToBeat", screen);
-        Assert.Contains("Name: PILOT", screen);
+        Assert.Contains("Rank: 01\n  AllItems/Friend(Clone)/Name: ANNA", screen);
+        Assert.Contains("Rank: 02\n  AllItems/Friend(Clone)/Name: PILOT", screen);
 
-        s.Call("UnityEngine.Application", "LoadLevel", null, "Stage_1");
-        s.Run("wait 1");
-        s.Call("DialogManager", "ShowDialog", Singleton(s, "DialogManager"), "DialogGameCenter");
-        screen = s.Run("wait 2", "show");
+        s = ToSelection(s.Restart());
+        screen = s.Run("tap BtnGameCenter", "wait 3", "show");
         Assert.Contains("Rank: 02\n  AllItems/Friend(Clone)/Name: PILOT\n  AllItems/Friend(Clone)/Score: 000 005 000", screen.Replace("\r", ""));
     }
 
@@ -77,10 +111,100 @@ public class SocialTests
     public void WithoutAConnectionTheDialogsSaySo()
     {
         Session s = InStage("no");
-        s.Call("DialogManager", "ShowDialog", Singleton(s, "DialogManager"), "DialogGameCenter");
-        Assert.Contains("Status: ID_M_083", s.Run("wait 1", "show"));
+        Assert.Contains("Status: ID_M_083", s.Run("tap BtnGameCenter", "wait 2", "show"));
         s.Call("DialogManager", "ShowDialog", Singleton(s, "DialogManager"), "DialogFriendsToBeat");
         Assert.Contains("Info: ID_M_083", s.Run("wait 1", "show"));
+    }
+
+    [Fact]
+    public void TournamentRankingsShowWorldRegionalAndFriendsFromTheScoresSent()
+    {
+        Session s = InStage();
+        Report(s, "tournamentA:1:GLOB", "anna", 12000);
+        Report(s, "tournamentA:1:PL", "anna", 12000);
+        Report(s, "tournamentA:1:GLOB", "bob", 300);
+        Report(s, "tournamentA:1:DE", "bob", 300);
+        s.Call("DialogManager", "ShowDialog", Singleton(s, "DialogManager"), "DialogTournamentGC");
+        Assert.Contains("RootSignInToFB/SignIn", s.Run("wait 1", "show"));
+        s.Run("tap BtnAndroidLogInFb", "wait 2");
+        // The game panel's report at the end of a tournament stage, then the rankings shown again.
+        s.Call("IDGameCenterWrapper", "ReportTournamentScore", Singleton(s, "IDGameCenterWrapper"), 7000);
+        s.Run("wait 1");
+        s.Call("DialogManager", "ShowDialog", Singleton(s, "DialogManager"), "DialogTournamentGC");
+        string world = s.Run("wait 2", "show").Replace("\r", "");
+        Assert.Contains("Page1/AllItems/Ranked(Clone)/Rank: 01\n  Rankings/Page1/AllItems/Ranked(Clone)/Name: ANNA", world);
+        Assert.Contains("Name: PILOT\n  Rankings/Page1/AllItems/Ranked(Clone)/Score: 000 007 000", world);
+        Assert.Contains("Page1/AllItems/Ranked(Clone)/Name: BOB", world);
+        string regional = s.Run("tap Dot_2", "wait 1", "show");
+        Assert.Contains("Page2/AllItems/Ranked(Clone)/Name: PILOT", regional);
+        Assert.DoesNotContain("Page2/AllItems/Ranked(Clone)/Name: BOB", regional);
+        string friends = s.Run("tap Dot_3", "wait 1", "show");
+        Assert.Contains("Page3/AllItems/Ranked(Clone)/Name: BOB", friends);
+    }
+
+    [Fact]
+    public void TheTournamentStageOpensWithEnoughFriendsShowsItsTimeAndFriendsAndClosesWhenTimeRunsOut()
+    {
+        const string five = "anna | Anna\nbob | Bob\ncid | Cid\ndan | Dan\neve | Eve\n";
+        System.DateTime end = System.DateTime.Now.AddSeconds(40);
+        Session s = InStage("yes", five, 40.0 / 3600, true);
+        foreach (string player in new[] { "cid", "dan", "local-player" }) Report(s, "GlobalHS", player, 100);
+        Report(s, "tournamentA:1:GLOB", "anna", 9000);
+        Report(s, "tournamentA:1:GLOB", "bob", 3000);
+        Report(s, "tournamentA:1:GLOB", "cid", 1000);
+        s.Run("tap BtnGameCenter", "wait 2", "tap BtnAndroidLogInFb", "wait 2", "tap BtnBack", "wait 2");
+        // The player's score in the tournament, as the game panel reports it at the end of the stage.
+        s.Call("IDGameCenterWrapper", "ReportTournamentScore", Singleton(s, "IDGameCenterWrapper"), 5000);
+        // Four friends play the game: the tournament is shown but locked.
+        string screen = s.Run("tap btnstage_tournament", "wait 2", "show");
+        Assert.Contains("PopUpTournamentsDetails/Locked/Friends: 4 / 5", screen);
+
+        // A fifth friend's score, seen when the leaderboards load again: open, with its time and the nearest friends.
+        Report(s, "GlobalHS", "eve", 100);
+        s.Run("tap btnstage_1", "wait 1", "tap BtnGameCenter", "wait 3", "tap BtnBack", "wait 2");
+        screen = s.Run("tap btnstage_tournament", "wait 2", "show");
+        Assert.Contains("Unlocked/TimeDescription: ID_M_TOURNAMENT_ENDS", screen);
+        Assert.Matches("Unlocked/Timer: 0:00:[0-4][0-9]", screen);
+        Assert.Contains("Friend1/Alias: ANNA", screen);
+        Assert.Contains("Friend3/Alias: BOB", screen);
+        Assert.Contains("Friend2/Rank: 2\n  PopUpStageDetails/PopUpTournamentsDetails/Friend2/Alias: PILOT\n  PopUpStageDetails/PopUpTournamentsDetails/Friend2/Score: 5000", screen.Replace("\r", ""));
+        Assert.Contains("BtnGO/State: GO", screen);
+
+        // Its time runs out: the stage closes and the ring counts to the next one.
+        System.Threading.Thread.Sleep(end - System.DateTime.Now + System.TimeSpan.FromSeconds(1));
+        screen = s.Run("wait 2", "show");
+        Assert.Contains("Unlocked/TimeDescription: ID_M_TOURNAMENT_STARTS", screen);
+        Assert.Contains("BtnGO/State: NOT ACTIVE", screen);
+    }
+
+    [Fact]
+    public void TournamentTimesComeFromTheServerAndCountToTheEndOrToTheNextStart()
+    {
+        // Running for an hour, two more to go: active, the time left counts to the end, its board is its own.
+        Session s = new Session(Folder(1, 2));
+        s.Run("wait 1");
+        object t = s.Get<object>("Tournament", "singleton");
+        Assert.True((bool)s.Call("Tournament", "getTournamentisActive", t));
+        Assert.InRange(((System.TimeSpan)s.Call("Tournament", "getTimeSpan", t)).TotalMinutes, 119, 120);
+        Assert.Equal(3, ((System.TimeSpan)s.Call("Tournament", "getTotalTimeSpan", t)).TotalHours, 2);
+        Assert.Equal(1, (int)s.Call("Tournament", "LeaderboardID", t));
+
+        // Starting in an hour: not active, counting to the start over the gap since the previous one ended.
+        s = new Session(Folder(-1, 2));
+        s.Run("wait 1");
+        t = s.Get<object>("Tournament", "singleton");
+        Assert.False((bool)s.Call("Tournament", "getTournamentisActive", t));
+        Assert.InRange(((System.TimeSpan)s.Call("Tournament", "getTimeSpan", t)).TotalMinutes, 59, 60);
+        Assert.Equal(24, ((System.TimeSpan)s.Call("Tournament", "getTotalTimeSpan", t)).TotalHours, 2);
+        // The board of the last one that ended, the first board when there is none before it.
+        Assert.Equal(1, (int)s.Call("Tournament", "LeaderboardID", t));
+
+        // Ended an hour ago: not active, counting to the next start.
+        s = new Session(Folder(3, -1));
+        s.Run("wait 1");
+        t = s.Get<object>("Tournament", "singleton");
+        Assert.False((bool)s.Call("Tournament", "getTournamentisActive", t));
+        Assert.InRange(((System.TimeSpan)s.Call("Tournament", "getTimeSpan", t)).TotalHours, 22.9, 23);
     }
 
     static object Singleton(Session s, string type)

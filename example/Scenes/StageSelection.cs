@@ -122,8 +122,7 @@ public static partial class Scenes
         Medals(bonus._Root, out bonus._MedalsDefault, out bonus._MedalsHardRoot, out bonus._MedalsHard, out bonus._MedalsInsineRoot, out bonus._MedalsInsine);
         d._BonusStages = new[] { bonus };
         TournamentStageData tournament = StageButton<TournamentStageData>(strip, "btnstage_tournament", "Tournament", d._Stages.Length + 1);
-        tournament._Laury = new[] { Kit.Quad("LaurLeft", tournament._Root), Kit.Quad("LaurRight", tournament._Root) };
-        tournament._ProgressTimer = Kit.Fill(Kit.Add<TournamentTimer>("Timer", tournament._Root));
+        TournamentStage(tournament);
         Kit.Text("Name", tournament._Root, 0, 0.1f, "TOURNAMENT");
         tournament._Root.gameObject.SetActive(false);
         d._TournamentStages = new[] { tournament };
@@ -147,7 +146,7 @@ public static partial class Scenes
         d._FxPressBtnAds = Kit.Node("FxPressBtnAds", d._BtnShowAds.transform);
 
         // The navigation buttons, shown once the opening is over.
-        DialogInOut nav = Kit.Add<DialogInOut>("Navigation", t, 0, -2.9f);
+        DialogInOut nav = Kit.Add<DialogFadeInOut>("Navigation", t, 0, -2.9f);
         d._NavigationButtons = nav;
         d._BtnOptions = Kit.Button<TButton>("BtnOptions", nav.transform, -1.3f, 0, 0.7f, 0.3f, "BACK");
         d._BtnUpgradeShop = Kit.Button<TButton>("BtnSHOP", nav.transform, -0.45f, 0, 0.7f, 0.3f, "SHOP");
@@ -229,6 +228,7 @@ public static partial class Scenes
         pop._DialogSelectStage = d;
         pop._StageLocalizationID = d._StageLocalizationID;
         pop._BonusStageLocalizationID = d._BonusStageLocalizationID;
+        pop._PopUpTournament = TournamentDetails(pop.transform);
         DialogFadeInOut fade = Kit.Add<DialogFadeInOut>("Details", pop.transform);
         fade._FadeTime = 0.3f;
         pop._DetailsStageName = Kit.Text("StageName", fade.transform, 0, 1.1f, "");
