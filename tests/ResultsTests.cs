@@ -107,7 +107,7 @@ public class ResultsTests
         Assert.DoesNotContain("[BtnNextStage]", counting);
         string summary = s.Run("wait 8", "show");
         Assert.Contains("StarsValue/Text: " + 100 * stars / starsTotal, summary);
-        Assert.Contains("TotalTitle: ID_GM_001", summary);
+        Assert.Contains("TotalTitle: NEW HIGH SCORE!", summary);
         Assert.Contains("dialog DialogSummaryStage [BtnNextStage]", summary);
         int total = (int)s.Call("PlayerPrefsWrapper", "GetIntSecureCloud", null, "St_1_HiS", 0);
         Assert.Contains("Total/Text: " + total, summary);
@@ -119,10 +119,7 @@ public class ResultsTests
 
         // Restarted, the player opens stage selection as the main menu opens it.
         s = s.Restart();
-        s.Run("wait 5");
-        s.Call("PlayerPrefsWrapper", "SetInt", null, "ShowStageSelector", 1);
-        s.Call("UnityEngine.Application", "LoadLevel", null, "Stage_1");
-        s.Call("FadeScreen", "set_Visible", Single(s, "FadeScreen"), false);
+        s.ToStageSelection();
         string selection = s.Run("wait 3", "show");
         Assert.Contains("BestScore: " + total.ToString("000 000 000"), selection);
         for (int i = 0; i < 3; i++) Assert.Equal(medals[i] == 2, selection.Contains($"Mission{i + 1}/New: new!"));
@@ -174,12 +171,12 @@ public class ResultsTests
         Session s = StartStage(new Session(), 1);
         s.Call("PlayerPrefsWrapper", "SetIntSecureCloud", null, "St_1_HiS", 5000);
         Figures(s, 0, 10, 0, 2, 0, 10, 5000);
-        Assert.Contains("TotalTitle: ID_GM_002", End(s, false));
+        Assert.Contains("TotalTitle: TOTAL SCORE", End(s, false));
         Assert.Equal(5000, (int)s.Call("PlayerPrefsWrapper", "GetIntSecureCloud", null, "St_1_HiS", 0));
 
         s = StartStage(s.Restart(), 1);
         Figures(s, 0, 10, 0, 2, 0, 10, 5001);
-        Assert.Contains("TotalTitle: ID_GM_001", End(s, false));
+        Assert.Contains("TotalTitle: NEW HIGH SCORE!", End(s, false));
         Assert.Equal(5001, (int)s.Call("PlayerPrefsWrapper", "GetIntSecureCloud", null, "St_1_HiS", 0));
     }
 

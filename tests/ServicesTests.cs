@@ -94,7 +94,9 @@ public class ServicesTests
     [Fact]
     public void PurchasesEndUnpaidUnlessTheBillingServicePays()
     {
-        Session s = InStage();
+        Session s = new Session();
+        s.Call("SaveGame", "set_IsIntroPlayed", null, true);
+        s = s.Restart().ToStageSelection();
         s.Call("DialogManager", "ShowDialog", Singleton(s, "DialogManager"), "DialogIAP");
         string shown = s.Run("wait 1", "tap BtnRemoveAds", "tap BtnStarsMultiplier", "tap BtnHangarUpgrade", "frames 2", "show");
         Assert.Contains("RemoveAds: $1.99", shown);

@@ -44,6 +44,13 @@ public class Session
         return Output.ToString().Substring(start);
     }
 
+    /// <summary> From the title through the main menu's start button to stage selection, as a player goes. </summary>
+    public Session ToStageSelection()
+    {
+        Run("wait 5", "tap BtnStartGame", "wait 4");
+        return this;
+    }
+
     /// <summary> The program started again on the same saved data, as a new process. </summary>
     public Session Restart()
     {

@@ -19,10 +19,7 @@ public class ShopTests
     /// </summary>
     static Session Open(Session s)
     {
-        s.Run("wait 5");
-        s.Call("PlayerPrefsWrapper", "SetInt", null, "ShowStageSelector", 1);
-        s.Call("UnityEngine.Application", "LoadLevel", null, "Stage_1");
-        s.Call("FadeScreen", "set_Visible", s.Type("FadeScreen").BaseType.GetProperty("singleton").GetValue(null), false);
+        s.ToStageSelection();
         s.Run("wait 3", "tap BtnSHOP", "wait 2");
         return s;
     }

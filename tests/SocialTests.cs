@@ -31,10 +31,7 @@ public class SocialTests
     /// <summary> From the title to stage selection, as the main menu's start button goes there. </summary>
     static Session ToSelection(Session s)
     {
-        s.Run("wait 5");
-        s.Call("PlayerPrefsWrapper", "SetInt", null, "ShowStageSelector", 1);
-        s.Call("UnityEngine.Application", "LoadLevel", null, "Stage_1");
-        s.Call("FadeScreen", "set_Visible", s.Type("FadeScreen").BaseType.GetProperty("singleton").GetValue(null), false);
+        s.ToStageSelection();
         s.Run("wait 3");
         return s;
     }
@@ -85,7 +82,7 @@ public class SocialTests
         Assert.Contains("Rank: 01", screen);
         Assert.Contains("Name: BOB", screen);
         Assert.Contains("Rank: 02", screen);
-        Assert.Contains("[e-mail] to (to be chosen): ID_INVITE_EMAIL_TITLE\nID_INVITE_EMAIL_BODY", s.Run("tap 0", "wait 1").Replace("\r", ""));
+        Assert.Contains("[e-mail] to (to be chosen): Fly with me!\nI am playing this shoot-'em-up. Get it and try to beat my score!", s.Run("tap 0", "wait 1").Replace("\r", ""));
     }
 
     [Fact]
@@ -111,9 +108,9 @@ public class SocialTests
     public void WithoutAConnectionTheDialogsSaySo()
     {
         Session s = InStage("no");
-        Assert.Contains("Status: ID_M_083", s.Run("tap BtnGameCenter", "wait 2", "show"));
+        Assert.Contains("Status: No internet connection.", s.Run("tap BtnGameCenter", "wait 2", "show"));
         s.Call("DialogManager", "ShowDialog", Singleton(s, "DialogManager"), "DialogFriendsToBeat");
-        Assert.Contains("Info: ID_M_083", s.Run("wait 1", "show"));
+        Assert.Contains("Info: No internet connection.", s.Run("wait 1", "show"));
     }
 
     [Fact]

@@ -12,10 +12,7 @@ public class StageSelectionTests
         s.Call("SaveGame", "set_IsIntroPlayed", null, true);
         save?.Invoke(s);
         s = s.Restart();
-        s.Run("wait 5");
-        s.Call("PlayerPrefsWrapper", "SetInt", null, "ShowStageSelector", 1);
-        s.Call("UnityEngine.Application", "LoadLevel", null, "Stage_" + s.Get<int>("GameSettings", "SelectedStage"));
-        s.Call("FadeScreen", "set_Visible", s.Type("FadeScreen").BaseType.GetProperty("singleton").GetValue(null), false);
+        s.ToStageSelection();
         s.Run("wait 3");
         return s;
     }
