@@ -10,7 +10,7 @@ public static class StagePrinter
     {
         Stage stage = Stage.singleton;
         Player player = Player.singleton;
-        if (!stage || !player) return;
+        if (!stage || !player || !Camera.main) return;
         sb.AppendLine("stage: points " + stage.Points + ", lives " + stage.Lifes + ", stars " + stage._Stats_StarsCollected
             + ", shield " + Mathf.CeilToInt(player.Shield01() * 100.0f) + "%, people rescued " + stage._Stats_HumanRescued
             + (stage.isGameCompleted() ? ", completed" : stage.isGameOver() ? ", over" : ""));

@@ -8,8 +8,6 @@ public static partial class Scenes
 
     static void StageSelection(Transform gui, DialogManager dm)
     {
-        // The intro (Stage_0) flies straight in, with no stage to choose.
-        if (Application.loadedLevelName == "Stage_0") return;
         Panel<DialogSelectStage>(dm, gui, "DialogSelectStage", true, SelectStage);
         Panel<DialogNews>(dm, gui, "DialogNews", false, d =>
         {
@@ -21,8 +19,8 @@ public static partial class Scenes
     }
 
     /// <summary>
-    /// The hangar, kept across loads: 5 planes at most, a new one every 2 minutes (60 s and 12 s
-    /// for each of the five upgrades at level 0), a speed-up for 10 stars a minute left.
+    /// The hangar, kept across loads: 5 planes at most, a new one every 60 s and 12 s more for
+    /// each upgrade level owned (84 s for a new pilot), a speed-up for 10 stars a minute left.
     /// </summary>
     static void PersistentHangar()
     {

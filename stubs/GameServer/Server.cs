@@ -149,7 +149,7 @@ namespace GameServer
                 try { context = listener.GetContext(); }
                 catch (Exception) { return; }       // the listener was closed by Stop
                 try { Answer(context); }
-                catch (Exception e) when (e is ObjectDisposedException || e is HttpListenerException) { return; }     // closed by Stop while answering
+                catch (Exception e) when (e is ObjectDisposedException || e is HttpListenerException || e is InvalidOperationException) { return; }     // closed by Stop while answering
             }
         }
 
