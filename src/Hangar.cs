@@ -235,7 +235,8 @@ public class Hangar : TSingleton<Hangar>
 		
 	/// <summary>
 	/// Leaving a full hangar restarts the production from zero at the present production time, so
-	/// time spent while full never counts toward a plane. The count is clamped to 0.._MaxNUmPlanesInhangar and saved.
+	/// time spent while full never counts toward a plane. The count is clamped to
+	/// 0.._MaxNUmPlanesInhangar and saved.
 	/// </summary>
 	public int NumPlanesInHangar
 	{
