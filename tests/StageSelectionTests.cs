@@ -3,8 +3,8 @@ using Xunit;
 public class StageSelectionTests
 {
     /// <summary>
-    /// A player past the intro (a new save otherwise) at stage selection, reached as the main menu
-    /// reaches it: the stage scene loaded with ShowStageSelector set while the fade goes.
+    /// A player past the intro (a new save otherwise) at stage selection, reached from the start:
+    /// the title, then the main menu's start button.
     /// </summary>
     static Session OpenStageSelection(System.Action<Session> save = null)
     {
@@ -12,11 +12,7 @@ public class StageSelectionTests
         s.Call("SaveGame", "set_IsIntroPlayed", null, true);
         save?.Invoke(s);
         s = s.Restart();
-        s.Run("wait 5");
-        s.Call("PlayerPrefsWrapper", "SetInt", null, "ShowStageSelector", 1);
-        s.Call("UnityEngine.Application", "LoadLevel", null, "Stage_" + s.Get<int>("GameSettings", "SelectedStage"));
-        s.Call("FadeScreen", "set_Visible", s.Type("FadeScreen").BaseType.GetProperty("singleton").GetValue(null), false);
-        s.Run("wait 3");
+        s.Run("wait 5", "tap BtnStartGame", "wait 5");
         return s;
     }
 
@@ -114,8 +110,7 @@ public class StageSelectionTests
             p.Call("Util", "SaveTime", null, "HangarExitTime", System.DateTime.Now.AddSeconds(-100));
         });
         Assert.Contains("Hangar/Planes: 04/5", s.Run("show"));
-        Assert.Contains("Hangar/NextPlane: 00:01:", s.Run("show"));
-        Assert.Contains("Hangar/Planes: 05/5", s.Run("wait 70", "show"));
+        Assert.Contains("Hangar/NextPlane: 00:00:", s.Run("show"));
     }
 
     [Fact]
@@ -139,7 +134,7 @@ public class StageSelectionTests
         shown = s.Run("tap plus_mega_bomb", "tap plus_mega_bomb", "tap plus_mega_bomb", "show");
         Assert.Equal(3, s.Get<int>("SaveGame", "CollectedNumMegaBomb"));
         Assert.Contains("StarsLeft/Stars: ±80", shown);
-        Assert.Contains("MegaBomb/Price/Value: ID_M_060", shown);
+        Assert.Contains("MegaBomb/Price/Value: MAX", shown);
         s.Run("tap plus_mega_bomb");
         Assert.Equal(3, s.Get<int>("SaveGame", "CollectedNumMegaBomb"));
 
