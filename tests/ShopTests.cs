@@ -1,3 +1,4 @@
+using System.Reflection;
 using Xunit;
 
 public class ShopTests
@@ -29,10 +30,24 @@ public class ShopTests
 
     static string Header(string shown) { return System.Array.Find(shown.Split('\n'), l => l.StartsWith("dialog DialogUpgradeShop")); }
 
+    /// <summary> Whether the ship of the stage carries the weapon (Player's setup from the save). </summary>
+    static object WeaponActive(Session s, string type)
+    {
+        object player = s.Get<object>("Player", "singleton");
+        System.Collections.IDictionary weapons = (System.Collections.IDictionary)player.GetType().GetField("weapons_dictionary", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(player);
+        foreach (System.Collections.DictionaryEntry e in weapons)
+            if (e.Key.ToString() == type)
+            {
+                object go = e.Value.GetType().GetProperty("gameObject").GetValue(e.Value);
+                return go.GetType().GetProperty("activeSelf").GetValue(go);
+            }
+        return null;
+    }
+
     static int Level(Session s, string name) { return s.Get<int>("SaveGame", "UpgradeLevel" + name); }
 
     [Fact]
-    public void BuyingAnUpgradeTakesItsPriceAndRaisesTheLevelTheShipReads()
+    public void ABoughtWeaponTakesItsPriceAndArmsTheShipInTheNextStage()
     {
         Session s = Shop(100);
         string shop = s.Run("show");
@@ -40,18 +55,19 @@ public class ShopTests
         Assert.Contains("Stars: 100", shop);
         Assert.Contains("Shield/plus_shield/Price: 19", shop);
         Assert.Contains("SingleShot/Quads: ..........", shop);
+        Assert.Contains("DoubleShot/Quads: ----------", shop);
         Assert.Contains("Laser/plus_laser/Label: Equip", shop);
 
-        shop = s.Run("tap plus_single_shot", "wait 2.5", "show");
-        Assert.Contains("Stars: 81", shop);
-        Assert.Contains("SingleShot/plus_single_shot_now/TimeLeft: 00:08", shop);
-        Assert.Contains("SingleShot/plus_single_shot_now/Price: 2", shop);
-        shop = s.Run("tap plus_single_shot_now", "wait 1", "show");
-        Assert.Contains("Stars: 79", shop);
-        Assert.Contains("SingleShot/Quads: +.........", shop);
-        Assert.Contains("SingleShot/plus_single_shot/Price: 28", shop);
-        Assert.Equal(1, Level(s, "SingleShotFrequency"));
-        Assert.Equal(79, s.Get<int>("SaveGame", "CurrentNumCollectedStars"));
+        Assert.Contains("dialog DialogWeaponDetails [BtnYes, BtnNo]", s.Run("tap plus_double_shot", "wait 1", "show"));
+        shop = s.Run("tap BtnYes", "wait 6", "show");
+        Assert.Contains("Stars: 50", shop);
+        Assert.Contains("DoubleShot/Quads: ..........", shop);
+        Assert.Contains("DoubleShot/plus_double_shot/Price: 38", shop);
+        Assert.Equal(0, Level(s, "DoubleShotFrequency"));
+
+        s.Run("tap BtnClose", "wait 3", "tap BtnGO", "wait 5", "tap BtnNext", "wait 1", "tap BtnClose", "wait 1");
+        Assert.Equal(true, WeaponActive(s, "DoubleShot"));
+        Assert.Equal(false, WeaponActive(s, "Missile"));
     }
 
     [Fact]
@@ -94,10 +110,18 @@ public class ShopTests
         Assert.Equal(1, Level(s, "Shield"));
         Assert.Contains("Shield/Quads: +.........", s.Run("show"));
         Assert.Equal(81, s.Get<int>("SaveGame", "CurrentNumCollectedStars"));
+
+        string shop = s.Run("tap plus_single_shot", "wait 2.5", "show");
+        Assert.Contains("SingleShot/plus_single_shot_now/TimeLeft: 00:08", shop);
+        Assert.Contains("SingleShot/plus_single_shot_now/Price: 2", shop);
+        shop = s.Run("tap plus_single_shot_now", "wait 1", "show");
+        Assert.Contains("Stars: 60", shop);
+        Assert.Contains("SingleShot/Quads: +.........", shop);
+        Assert.Equal(1, Level(s, "SingleShotFrequency"));
     }
 
     [Fact]
-    public void AFirstBuyAsksForConfirmation()
+    public void AFirstBuyAsksForConfirmationAndNoKeepsTheStars()
     {
         Session s = Shop(100);
         string details = s.Run("tap plus_missile", "wait 1", "show");
@@ -106,9 +130,10 @@ public class ShopTests
         Assert.Contains("Stars: 100", s.Run("tap BtnNo", "wait 1", "show"));
         Assert.Equal(-1, Level(s, "MissileShotFrequency"));
 
-        s.Run("tap plus_missile", "wait 1", "tap BtnYes", "wait 6");
-        Assert.Equal(0, Level(s, "MissileShotFrequency"));
-        Assert.Equal(20, s.Get<int>("SaveGame", "CurrentNumCollectedStars"));
+        details = s.Run("tap BtnInfoLaser", "wait 1", "show");
+        Assert.Contains("LaserDetails(Clone)/Text: Laser: equipment", details);
+        Assert.Contains("dialog DialogWeaponDetails [BtnNo]", details);
+        Assert.Contains("Stars: 100", s.Run("tap BtnNo", "wait 1", "show"));
     }
 
     [Fact]

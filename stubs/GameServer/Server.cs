@@ -46,6 +46,7 @@ namespace GameServer
         readonly ServerState m_State;
         HttpListener m_Listener;
         Thread m_Thread;
+        volatile bool m_bStopping;
 
         /// <summary> A server that keeps its data in the JSON file at strStorePath (read now if it exists), or only in memory. </summary>
         public Server(string strStorePath = null)
@@ -81,6 +82,7 @@ namespace GameServer
         public void Stop()
         {
             if (m_Listener == null) return;
+            m_bStopping = true;
             m_Listener.Close();
             m_Thread.Join();
             m_Listener = null;
@@ -149,7 +151,7 @@ namespace GameServer
                 try { context = listener.GetContext(); }
                 catch (Exception) { return; }       // the listener was closed by Stop
                 try { Answer(context); }
-                catch (Exception e) when (e is ObjectDisposedException || e is HttpListenerException) { return; }     // closed by Stop while answering
+                catch (Exception) when (m_bStopping) { return; }      // closed by Stop while answering
             }
         }
 
