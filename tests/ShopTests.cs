@@ -14,17 +14,10 @@ public class ShopTests
         return Open(s);
     }
 
-    /// <summary>
-    /// Stage selection reached as the main menu reaches it (the stage scene loaded with
-    /// ShowStageSelector set while the fade goes), then its shop button.
-    /// </summary>
+    /// <summary> From the title through the main menu's start to stage selection, then its shop button. </summary>
     static Session Open(Session s)
     {
-        s.Run("wait 5");
-        s.Call("PlayerPrefsWrapper", "SetInt", null, "ShowStageSelector", 1);
-        s.Call("UnityEngine.Application", "LoadLevel", null, "Stage_1");
-        s.Call("FadeScreen", "set_Visible", s.Type("FadeScreen").BaseType.GetProperty("singleton").GetValue(null), false);
-        s.Run("wait 3", "tap BtnSHOP", "wait 2");
+        s.Run("wait 5", "tap BtnStartGame", "wait 4", "tap BtnSHOP", "wait 2");
         return s;
     }
 
