@@ -34,7 +34,7 @@ public static partial class Scenes
         Kit.Add<GameInput>("GameInput", gui.transform)._DialogManager = dialogs;
 
         StageWorld(root.transform, number, type);
-        StageSelection(gui.transform, dialogs);
+        if (number > 0) StageSelection(gui.transform, dialogs);
         StageHud(gui.transform, dialogs);
         StageResults(gui.transform, dialogs);
         StageShop(gui.transform, dialogs);
