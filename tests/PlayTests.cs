@@ -38,7 +38,8 @@ public class PlayTests
         int x = ShipX(flying);
         Assert.True(ShipX(s.Run("key RightArrow", "wait 0.5", "show")) > x);
         Assert.True(ShipX(s.Run("touch down 100 300", "wait 0.5", "touch up 100 300", "show")) < x);
-        string end = s.Run("touch down 365 300", "wait 0.5", "touch up 365 300", "wait 40", "show");
+        // A finger held down flies on; lifting it slows time down and shows the power-up buttons.
+        string end = s.Run("touch down 365 300", "wait 40", "show");
         Assert.Contains("completed", end);
         Assert.True(Number(end, "points") > 5000 && Number(end, "stars") > 0);
     }
