@@ -267,6 +267,7 @@ public class Stage : MonoBehaviour
 		Enemy.onSpawnedEvent += this.OnEnemySpawned;
 		Enemy.onKilledEvent += this.OnEnemyKilled;
 		Player.EventHealthChanged += EvHealthChanged;
+		Player.EventShipTookDamage += EvShipTookDamage;
 		Bonus.EventCreated += OnBonusSpawned;
 		Bonus.EventDestroyed += OnBonusDestroyed;
 		DialogQuitStage.EventQuitStage += EvQuitStage;
@@ -283,6 +284,7 @@ public class Stage : MonoBehaviour
 		Enemy.onSpawnedEvent -= this.OnEnemySpawned;
 		Enemy.onKilledEvent -= this.OnEnemyKilled;
 		Player.EventHealthChanged -= EvHealthChanged;
+		Player.EventShipTookDamage -= EvShipTookDamage;
 		Bonus.EventCreated -= OnBonusSpawned;
 		Bonus.EventDestroyed -= OnBonusDestroyed;
 		DialogQuitStage.EventQuitStage -= EvQuitStage;
@@ -314,6 +316,9 @@ public class Stage : MonoBehaviour
 		}
 
 		AddPoints( enemy.points );
+		// Each kill counts toward the combo; a level reached shows its popup at once.
+		AddPornoPoints( 1 );
+		UsePornoPoints();
 
 		if ( EventNumDestroyedObjectsChanged != null )
 		{
@@ -326,6 +331,12 @@ public class Stage : MonoBehaviour
 		{
 			GameCompleted();
 		}
+	}
+
+	/// <summary> A hit loses the combo. </summary>
+	private void EvShipTookDamage()
+	{
+		ResetPornoPoints( true );
 	}
 
 	private void EvHealthChanged( float fHealth01 )

@@ -67,6 +67,7 @@ public static partial class Scenes
             set._FadeMegaBomb = set._BtnMegaBomb.transform.Find("bar").GetComponent<DialogFadeInOut>();
             set._FadeEnergyShield = set._BtnEnergyShield.transform.Find("bar").GetComponent<DialogFadeInOut>();
         }
+        hud._BtnPowerUpWidth = 1;
         hud._ColorLaserActive = hud._ColorEnergyShieldActive = hud._ColorCircleActive = hud._ColorLineActive = Color.white;
         hud._ColorLaserNotActive = hud._ColorMegabombNotActive = hud._ColorEnergyShieldNotActive = hud._ColorCircleNotActive = hud._ColorLineNotActive = Color.gray;
 

@@ -98,12 +98,13 @@ public static partial class Scenes
     /// </summary>
     static void Layout(Transform root, global::Stage stage, int number, GameSettings.EStageType type)
     {
+        // Enemies come down on one side, fire inward at an angle and leave upward: a ship that
+        // stays in the middle is hit, one that moves under them shoots them down.
         Transform waves = Kit.Node("Wave", root).transform;
-        GameObject enemy = EnemyPrefab("Enemy", 20, 100, 2, new[] { eBonusType.WeaponSingleShoot, eBonusType.Shield });
-        string path = "0 0 0\n0 0 -3\n-3 0 -3\n3 0 -3\n3 0 -5\n-3 0 -5\n-3 0 12\n";
-        Wave(waves, "Wave1", 0, 15, enemy, 3, path);
-        Wave(waves, "Wave2", 0, 35, enemy, 4, path.Replace("-3 0", "-2 0"));
-
+        eBonusType[] drops = { eBonusType.WeaponSingleShoot, eBonusType.Shield };
+        string path = "0 0 0\n0 0 -4\n0 0 -4.5\n0 0 -4\n0 0 14\n";
+        Wave(waves, "Wave1", -2.5f, 15, EnemyPrefab("EnemyLeft", 30, 100, 2, drops, -19), 3, path);
+        Wave(waves, "Wave2", 2.5f, 35, EnemyPrefab("EnemyRight", 30, 100, 2, drops, 19), 4, path);
         Transform things = Kit.Node("Terrain", root).transform;
         for (int i = 0; i < 3; i++) Human(things, -2 + 2 * i, 12 + 8 * i);
         for (int i = 0; i < 5; i++) Placed(root, things, "BonusStar", -1 + 0.5f * i, 20);
@@ -209,18 +210,20 @@ public static partial class Scenes
         return b;
     }
 
-    static WeaponHostile HostileGun(Transform parent)
+    /// <summary> A gun that fires at the given angle from straight down the screen (toward the player's side). </summary>
+    static WeaponHostile HostileGun(Transform parent, float angle = 0)
     {
         Weapon_HostileSingleShot gun = Kit.Add<Weapon_HostileSingleShot>("Gun", parent);
+        gun.transform.localRotation = Quaternion.Euler(0, 180 + angle, 0);
         gun._BulletPrefab = gun._BulletPrefabLowQuality = BulletPrefab("EnemyBullet", ENEMY_BULLET_LAYER, 4);
         gun._BulletSpeed = 4;
-        gun._BulletDamage = 1;
+        gun._BulletDamage = 4;
         gun._SfxFire = Sfx("SfxFire");
         Kit.Fill(gun);
         return gun;
     }
 
-    static GameObject EnemyPrefab(string name, float health, int points, int stars, eBonusType[] drops)
+    static GameObject EnemyPrefab(string name, float health, int points, int stars, eBonusType[] drops, float angle)
     {
         GameObject go = Prefab(name, GameSettings.EnemyLayer);
         Sphere(go, 0.5f, false, true);
@@ -230,7 +233,7 @@ public static partial class Scenes
         e._BonusStars = stars;
         e._BonusDrops = drops;
         e._Speed = 2.5f;
-        e.weaponSlots = new[] { new Enemy.WeaponSlot { weapon = HostileGun(go.transform), fireRate = 3, delay = 1 } };
+        e.weaponSlots = new[] { new Enemy.WeaponSlot { weapon = HostileGun(go.transform, angle), fireRate = 0.8f, delay = 0.3f, inheritScrollSpeed = true } };
         return go;
     }
 
@@ -257,7 +260,7 @@ public static partial class Scenes
             e.health = 40;
             e.points = 500;
             e._BonusStars = 2;
-            e.weaponSlots = new[] { new Enemy.WeaponSlot { weapon = HostileGun(tower.transform), fireRate = 1.5f, delay = 0.5f * i } };
+            e.weaponSlots = new[] { new Enemy.WeaponSlot { weapon = HostileGun(tower.transform, i == 0 ? -15 : 15), fireRate = 1, delay = 0.5f * i, inheritScrollSpeed = true } };
             boss.towerSlots[i] = new Boss.TowerSlot { pivot = tower.transform, stageIdx = i };
         }
         EnemyPanel panel = Kit.Add<EnemyPanel>("EnemyPanel", go.transform);
@@ -361,8 +364,13 @@ public static partial class Scenes
         box.isTrigger = true;
         box.size = new Vector3(0.3f, 1, 14);
         box.center = new Vector3(0, 0, 7);
+        beam.AddComponent<AudioSource>();
+        beam.AddComponent<SfxStage>();
+        beam.AddComponent<Animation>();
         BulletLaser bullet = beam.AddComponent<BulletLaser>();
+        bullet.ttl = 0;
         Kit.Fill(bullet);
+        ClipEvent.Add(beam, "LaserGoHome", 0.3f, "Deactivate");
         laser._WeaponLevels = new[] { new Weapon_Laser.WeaponLevel_Laser { _Prefab = bullet, _Damage = 60, _ChargeTime = 3 } };
         return laser;
     }
@@ -371,7 +379,42 @@ public static partial class Scenes
     {
         Weapon_MegaBomb bomb = Engine.CreatePrefab("WeaponMegaBomb").AddComponent<Weapon_MegaBomb>();
         bomb.type = eWeaponType.MegaBomb;
-        bomb._WeaponLevels = new[] { new Weapon_MegaBomb.WeaponLevel_MegaBomb { _Damage = 200, _Range = 10 } };
+        GameObject go = Engine.CreatePrefab("MegaBombWave");
+        go.layer = PLAYER_BULLET_LAYER;
+        MegaBombWave wave = go.AddComponent<MegaBombWave>();
+        wave._BulletKillCollider = Sphere(go, 1, true, false);
+        wave.GrowthSpeed = 8;
+        wave._DamageOnEnter = 100;
+        wave.enabled = false;
+        bomb._WeaponLevels = new[] { new Weapon_MegaBomb.WeaponLevel_MegaBomb { _Prefab = wave, _Damage = 200, _Range = 10 } };
         return bomb;
+    }
+}
+
+/// <summary>
+/// Unity's animation events, which the clips here lack: once the named clip has played for its
+/// length, the object gets the message, and the clip ends.
+/// </summary>
+public class ClipEvent : MonoBehaviour
+{
+    public string _Clip, _Message;
+    public float _Length;
+    float m_fTime;
+
+    public static void Add(GameObject go, string clip, float length, string message)
+    {
+        ClipEvent e = go.AddComponent<ClipEvent>();
+        e._Clip = clip;
+        e._Length = length;
+        e._Message = message;
+    }
+
+    void Update()
+    {
+        Animation anim = GetComponent<Animation>();
+        if (!anim.IsPlaying(_Clip)) { m_fTime = 0; return; }
+        if ((m_fTime += Time.deltaTime) < _Length) return;
+        anim.Stop(_Clip);
+        SendMessage(_Message);
     }
 }
