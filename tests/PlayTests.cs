@@ -7,9 +7,10 @@ public class PlayTests
     /// A stage as the game starts it once stage selection fires EventStartStage (a later run, with
     /// the intro played): the stage scene loaded, then the start.
     /// </summary>
-    static Session StartStage(int stage, string scene = null, int charges = 0)
+    static Session StartStage(int stage, string scene = null, int charges = 0, int control = 0)
     {
         Session s = new Session();
+        s.Call("GameSettings", "set_ControlType", null, System.Enum.ToObject(s.Type("GameSettings+EControlType"), control));
         s.Call("SaveGame", "set_IsIntroPlayed", null, true);
         // The power-up charges as a save holds them.
         foreach (string power in new[] { "Laser", "MegaBomb", "EnergyShield" }) s.Call("SaveGame", "set_CollectedNum" + power, null, charges);
@@ -112,5 +113,36 @@ public class PlayTests
         string hit = s.Run("wait 5", "show");
         Assert.True(Number(hit, "shield") < 100);
         Assert.DoesNotContain("ComboLevel: GOOD", hit);
+    }
+
+    [Fact]
+    public void TheBonusStageAndTheEndlessStagePlayTheSameWayTheEndlessOneLoopsHarderWaves()
+    {
+        Session bonus = StartStage(1, "Stage_Bonus1");
+        string end = bonus.Run(s_Mover);
+        Assert.Contains("[screen] Stage_Bonus1", end);
+        Assert.Contains("boss Boss", end);
+        Assert.True(Number(end, "points") > 1000 && Number(end, "stars") > 0);
+        // The tournament's endless stage: after a lap the waves come again, their enemies tougher.
+        Session endless = StartStage(1, "Stage_Tournament1");
+        string lap = endless.Run("wait 2", "touch down 155 300", "wait 6", "touch move 561 300", "wait 7", "touch move 155 300", "wait 6", "touch move 561 300", "wait 7", "touch move 155 300", "wait 6", "show");
+        Assert.Contains("enemy EnemyRight 60", lap);
+        Assert.DoesNotContain("completed", lap);
+    }
+
+    [Fact]
+    public void TouchMovesTheShipByEachControlSchemeAndKeysToo()
+    {
+        // Relative touch: the ship keeps its place on touch down and follows the finger's moves.
+        Session s = StartStage(1, control: 1);
+        int x = ShipX(s.Run("wait 2", "touch down 100 300", "wait 0.3", "show"));
+        Assert.True(x > 300);
+        Assert.True(ShipX(s.Run("touch move 300 300", "wait 0.3", "show")) > x + 150);
+        // Joystick: a finger on the stick's zone in the lower left pushes the ship its way.
+        s = StartStage(1, control: 2);
+        x = ShipX(s.Run("wait 2", "touch down 160 200", "wait 0.3", "show"));
+        Assert.True(ShipX(s.Run("touch move 280 200", "wait 0.3", "show")) > x + 100);
+        x = ShipX(s.Run("touch up 280 200", "show"));
+        Assert.True(ShipX(s.Run("key LeftArrow", "show")) < x);
     }
 }

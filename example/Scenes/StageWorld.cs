@@ -105,17 +105,31 @@ public static partial class Scenes
         string path = "0 0 0\n0 0 -4\n0 0 -4.5\n0 0 -4\n0 0 14\n";
         Wave(waves, "Wave1", -2.5f, 15, EnemyPrefab("EnemyLeft", 30, 100, 2, drops, -19), 3, path);
         Wave(waves, "Wave2", 2.5f, 35, EnemyPrefab("EnemyRight", 30, 100, 2, drops, 19), 4, path);
+        // The endless stage (the tournament's) loops its map and waves, with the people to
+        // rescue among the waves, and has no boss and no end.
+        bool endless = type == GameSettings.EStageType.TOURNAMENT;
         Transform things = Kit.Node("Terrain", root).transform;
-        for (int i = 0; i < 3; i++) Human(things, -2 + 2 * i, 12 + 8 * i);
+        for (int i = 0; i < 3; i++) Human(endless ? waves : things, -2 + 2 * i, 12 + 8 * i);
         for (int i = 0; i < 5; i++) Placed(root, things, "BonusStar", -1 + 0.5f * i, 20);
         string[] pickups = { "BonusSingleShot", "BonusShield", "BonusEnergyShield", "BonusMagnet", "BonusMegaBomb", "BonusLaser", "BonusLife" };
         for (int i = 0; i < pickups.Length; i++) Placed(root, things, pickups[i], 0, 26 + 3 * i);
 
+        stage._SfxPornoPointsLost = Sfx("SfxPornoPointsLost");
+        if (endless)
+        {
+            stage._Endless = true;
+            MapLooper map = Kit.Add<MapLooper>("Map", root);
+            for (int i = 0; i < 2; i++) Kit.Node("Piece" + i, map.transform, 0, 0, map._PieceLength * i);
+            WaveLooper looper = waves.gameObject.AddComponent<WaveLooper>();
+            looper._Map = map;
+            looper._CameraPivot = root.GetComponentInChildren<GameCamera>()._Pivot;
+            Kit.Fill(looper);
+            return;
+        }
         Wave boss = Wave(waves, "BossWave", 0, 60, BossPrefab(), 1, "0 0 0\n0 0 -2\n");
         stage.FinalBossLevelEnder = new[] { boss };
         stage.LevelEnder = Kit.Node("LevelEnder", root, 0, 0, 80);
         stage.LevelEnderDelay = LevelEnderDelay;
-        stage._SfxPornoPointsLost = Sfx("SfxPornoPointsLost");
         if (number == 0) Kit.Add<Intro>("Intro", root);
     }
 
@@ -260,7 +274,7 @@ public static partial class Scenes
             e.health = 40;
             e.points = 500;
             e._BonusStars = 2;
-            e.weaponSlots = new[] { new Enemy.WeaponSlot { weapon = HostileGun(tower.transform, i == 0 ? -15 : 15), fireRate = 1, delay = 0.5f * i, inheritScrollSpeed = true } };
+            e.weaponSlots = new[] { new Enemy.WeaponSlot { weapon = HostileGun(tower.transform, i == 0 ? 15 : -15), fireRate = 1, delay = 0.5f * i, inheritScrollSpeed = true } };
             boss.towerSlots[i] = new Boss.TowerSlot { pivot = tower.transform, stageIdx = i };
         }
         EnemyPanel panel = Kit.Add<EnemyPanel>("EnemyPanel", go.transform);
