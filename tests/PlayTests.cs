@@ -34,7 +34,7 @@ public class PlayTests
     }
 
     /// <summary> A player who follows the waves: under the left wave, then the right one, then the boss. </summary>
-    static readonly string[] s_Mover = { "touch down 155 300", "wait 6", "touch move 561 300", "wait 7", "touch move 365 300", "wait 25", "show" };
+    static readonly string[] s_Mover = { "touch down 230 300", "wait 6", "touch move 500 300", "wait 7", "touch move 365 300", "wait 25", "show" };
 
     [Fact]
     public void AStageFliesTheShipInMovesByKeysAndTouchAndEndsWhenTheBossIsDestroyed()
@@ -72,6 +72,9 @@ public class PlayTests
         string over = s.Run("wait 8", "show");
         Assert.Equal(0, Number(over, "lives"));
         Assert.Contains(", over", over);
+        // On its way it picked up the mega bomb and energy shield lying there: a charge each, saved.
+        Assert.Equal(1, Number(over, "mega bomb"));
+        Assert.Equal(1, s.Get<int>("SaveGame", "CollectedNumEnergyShield"));
     }
 
     [Fact]
@@ -121,11 +124,11 @@ public class PlayTests
         Session bonus = StartStage(1, "Stage_Bonus1");
         string end = bonus.Run(s_Mover);
         Assert.Contains("[screen] Stage_Bonus1", end);
-        Assert.Contains("boss Boss", end);
+        Assert.Contains("completed", end);
         Assert.True(Number(end, "points") > 1000 && Number(end, "stars") > 0);
         // The tournament's endless stage: after a lap the waves come again, their enemies tougher.
         Session endless = StartStage(1, "Stage_Tournament1");
-        string lap = endless.Run("wait 2", "touch down 155 300", "wait 6", "touch move 561 300", "wait 7", "touch move 155 300", "wait 6", "touch move 561 300", "wait 7", "touch move 155 300", "wait 6", "show");
+        string lap = endless.Run("wait 2", "touch down 230 300", "wait 6", "touch move 500 300", "wait 7", "touch move 230 300", "wait 6", "touch move 500 300", "wait 7", "touch move 230 300", "wait 6", "show");
         Assert.Contains("enemy EnemyRight 60", lap);
         Assert.DoesNotContain("completed", lap);
     }

@@ -111,7 +111,7 @@ public static partial class Scenes
         Transform things = Kit.Node("Terrain", root).transform;
         for (int i = 0; i < 3; i++) Human(endless ? waves : things, -2 + 2 * i, 12 + 8 * i);
         for (int i = 0; i < 5; i++) Placed(root, things, "BonusStar", -1 + 0.5f * i, 20);
-        string[] pickups = { "BonusSingleShot", "BonusShield", "BonusEnergyShield", "BonusMagnet", "BonusMegaBomb", "BonusLaser", "BonusLife" };
+        string[] pickups = { "BonusSingleShot", "BonusShield", "BonusEnergyShield", "BonusMagnet", "BonusMegaBomb", "BonusLaser", "BonusLife", "BonusMissile" };
         for (int i = 0; i < pickups.Length; i++) Placed(root, things, pickups[i], 0, 26 + 3 * i);
 
         stage._SfxPornoPointsLost = Sfx("SfxPornoPointsLost");
@@ -198,7 +198,7 @@ public static partial class Scenes
         {
             "BonusSingleShot" => bm.WeaponSingleShootPrefab, "BonusShield" => bm.ShieldPrefab, "BonusEnergyShield" => bm.EnergyShieldPrefab,
             "BonusMagnet" => bm.MagnetPrefab, "BonusMegaBomb" => bm.WeaponMegaBombPrefab, "BonusLaser" => bm.WeaponLaserPrefab,
-            "BonusLife" => bm.LifePrefab, _ => bm.StarPrefab
+            "BonusLife" => bm.LifePrefab, "BonusMissile" => bm.WeaponMissilePrefab, _ => bm.StarPrefab
         };
         GameObject go = (GameObject)Object.Instantiate(prefab, new Vector3(x, 0, z), Quaternion.identity);
         go.name = name;
@@ -326,7 +326,7 @@ public static partial class Scenes
             {
                 Slot(go, eWeaponType.SingleShot, Gun<Weapon_DoubleShot>(eWeaponType.SingleShot, 0, 0.25f, 10)),
                 Slot(go, eWeaponType.DoubleShot, Gun<Weapon_DoubleShot>(eWeaponType.DoubleShot, 0.3f, 0.35f, 6)),
-                Slot(go, eWeaponType.Missile, Gun<Weapon_DoubleShot>(eWeaponType.Missile, 0.5f, 0.8f, 15)),
+                Slot(go, eWeaponType.Missile, Gun<Weapon_DoubleShot>(eWeaponType.Missile, 0.5f, 1.0f, 5, Missile())),
                 Slot(go, eWeaponType.Laser, Laser()),
                 Slot(go, eWeaponType.MegaBomb, MegaBomb()),
             };
@@ -358,15 +358,32 @@ public static partial class Scenes
         return new Player.PlayerWeaponSlot { _WeaponPrefab = weapon, _Pivot = Kit.Node("Pivot" + type, ship.transform, 0, 0, 0.3f).transform };
     }
 
-    static T Gun<T>(eWeaponType type, float offset, float fireRate, float damage) where T : Weapon_DoubleShot
+    /// <summary> A gun of the ship: each upgrade tier fires its bullets (plain shots, or the given missiles) in a pair at the offset. </summary>
+    static T Gun<T>(eWeaponType type, float offset, float fireRate, float damage, Bullet bullet = null) where T : Weapon_DoubleShot
     {
         T gun = Engine.CreatePrefab("Weapon" + type).AddComponent<T>();
         gun.type = type;
-        Bullet bullet = BulletPrefab("Bullet" + type, PLAYER_BULLET_LAYER, 1.5f);
+        bullet = bullet ?? BulletPrefab("Bullet" + type, PLAYER_BULLET_LAYER, 1.5f);
         gun._WeaponLevels = new Weapon_DoubleShot.WeaponLevel_DobleShot[3];
         for (int i = 0; i < 3; i++)
             gun._WeaponLevels[i] = new Weapon_DoubleShot.WeaponLevel_DobleShot { _Prefab = bullet, _Damage = damage * (1 + i), _FireRate = fireRate / (1 + 0.5f * i), _MinMaxScale = Vector2.one, _Speed = 25, _Offset = offset };
         return gun;
+    }
+
+    /// <summary> A homing missile: it speeds up and turns toward the sturdiest enemy in view. </summary>
+    static Bullet Missile()
+    {
+        GameObject go = Prefab("BulletMissile", PLAYER_BULLET_LAYER);
+        Sphere(go, 0.15f, true, false);
+        BulletMissile missile = go.AddComponent<BulletMissile>();
+        missile.ttl = 2;
+        missile.endSpeed = 14;
+        missile.accel = 1.05f;
+        missile.startDRot = 2;
+        missile.deltaDRot = 120;
+        missile.maxDRot = 8;
+        missile.returnDRot = 2;
+        return missile;
     }
 
     static WeaponPlayer Laser()
