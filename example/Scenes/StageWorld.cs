@@ -98,23 +98,38 @@ public static partial class Scenes
     /// </summary>
     static void Layout(Transform root, global::Stage stage, int number, GameSettings.EStageType type)
     {
+        // Enemies come down on one side, fire inward at an angle and leave upward: a ship that
+        // stays in the middle is hit, one that moves under them shoots them down.
         Transform waves = Kit.Node("Wave", root).transform;
-        GameObject enemy = EnemyPrefab("Enemy", 20, 100, 2, new[] { eBonusType.WeaponSingleShoot, eBonusType.Shield });
-        string path = "0 0 0\n0 0 -3\n-3 0 -3\n3 0 -3\n3 0 -5\n-3 0 -5\n-3 0 12\n";
-        Wave(waves, "Wave1", 0, 15, enemy, 3, path);
-        Wave(waves, "Wave2", 0, 35, enemy, 4, path.Replace("-3 0", "-2 0"));
-
+        eBonusType[] drops = { eBonusType.WeaponSingleShoot, eBonusType.Shield };
+        string path = "0 0 0\n0 0 -4\n0 0 -4.5\n0 0 -4\n0 0 14\n";
+        Wave(waves, "Wave1", -2.5f, 15, EnemyPrefab("EnemyLeft", 30, 100, 2, drops, -19), 3, path);
+        Wave(waves, "Wave2", 2.5f, 35, EnemyPrefab("EnemyRight", 30, 100, 2, drops, 19), 4, path);
+        // The endless stage (the tournament's) loops its map and waves, with the people to
+        // rescue among the waves, and has no boss and no end.
+        bool endless = type == GameSettings.EStageType.TOURNAMENT;
         Transform things = Kit.Node("Terrain", root).transform;
-        for (int i = 0; i < 3; i++) Human(things, -2 + 2 * i, 12 + 8 * i);
+        for (int i = 0; i < 3; i++) Human(endless ? waves : things, -2 + 2 * i, 12 + 8 * i);
         for (int i = 0; i < 5; i++) Placed(root, things, "BonusStar", -1 + 0.5f * i, 20);
-        string[] pickups = { "BonusSingleShot", "BonusShield", "BonusEnergyShield", "BonusMagnet", "BonusMegaBomb", "BonusLaser", "BonusLife" };
+        string[] pickups = { "BonusSingleShot", "BonusShield", "BonusEnergyShield", "BonusMagnet", "BonusMegaBomb", "BonusLaser", "BonusLife", "BonusMissile" };
         for (int i = 0; i < pickups.Length; i++) Placed(root, things, pickups[i], 0, 26 + 3 * i);
 
+        stage._SfxPornoPointsLost = Sfx("SfxPornoPointsLost");
+        if (endless)
+        {
+            stage._Endless = true;
+            MapLooper map = Kit.Add<MapLooper>("Map", root);
+            for (int i = 0; i < 2; i++) Kit.Node("Piece" + i, map.transform, 0, 0, map._PieceLength * i);
+            WaveLooper looper = waves.gameObject.AddComponent<WaveLooper>();
+            looper._Map = map;
+            looper._CameraPivot = root.GetComponentInChildren<GameCamera>()._Pivot;
+            Kit.Fill(looper);
+            return;
+        }
         Wave boss = Wave(waves, "BossWave", 0, 60, BossPrefab(), 1, "0 0 0\n0 0 -2\n");
         stage.FinalBossLevelEnder = new[] { boss };
         stage.LevelEnder = Kit.Node("LevelEnder", root, 0, 0, 80);
         stage.LevelEnderDelay = LevelEnderDelay;
-        stage._SfxPornoPointsLost = Sfx("SfxPornoPointsLost");
         if (number == 0) Kit.Add<Intro>("Intro", root);
     }
 
@@ -183,7 +198,7 @@ public static partial class Scenes
         {
             "BonusSingleShot" => bm.WeaponSingleShootPrefab, "BonusShield" => bm.ShieldPrefab, "BonusEnergyShield" => bm.EnergyShieldPrefab,
             "BonusMagnet" => bm.MagnetPrefab, "BonusMegaBomb" => bm.WeaponMegaBombPrefab, "BonusLaser" => bm.WeaponLaserPrefab,
-            "BonusLife" => bm.LifePrefab, _ => bm.StarPrefab
+            "BonusLife" => bm.LifePrefab, "BonusMissile" => bm.WeaponMissilePrefab, _ => bm.StarPrefab
         };
         GameObject go = (GameObject)Object.Instantiate(prefab, new Vector3(x, 0, z), Quaternion.identity);
         go.name = name;
@@ -209,18 +224,20 @@ public static partial class Scenes
         return b;
     }
 
-    static WeaponHostile HostileGun(Transform parent)
+    /// <summary> A gun that fires at the given angle from straight down the screen (toward the player's side). </summary>
+    static WeaponHostile HostileGun(Transform parent, float angle = 0)
     {
         Weapon_HostileSingleShot gun = Kit.Add<Weapon_HostileSingleShot>("Gun", parent);
+        gun.transform.localRotation = Quaternion.Euler(0, 180 + angle, 0);
         gun._BulletPrefab = gun._BulletPrefabLowQuality = BulletPrefab("EnemyBullet", ENEMY_BULLET_LAYER, 4);
         gun._BulletSpeed = 4;
-        gun._BulletDamage = 1;
+        gun._BulletDamage = 4;
         gun._SfxFire = Sfx("SfxFire");
         Kit.Fill(gun);
         return gun;
     }
 
-    static GameObject EnemyPrefab(string name, float health, int points, int stars, eBonusType[] drops)
+    static GameObject EnemyPrefab(string name, float health, int points, int stars, eBonusType[] drops, float angle)
     {
         GameObject go = Prefab(name, GameSettings.EnemyLayer);
         Sphere(go, 0.5f, false, true);
@@ -230,7 +247,7 @@ public static partial class Scenes
         e._BonusStars = stars;
         e._BonusDrops = drops;
         e._Speed = 2.5f;
-        e.weaponSlots = new[] { new Enemy.WeaponSlot { weapon = HostileGun(go.transform), fireRate = 3, delay = 1 } };
+        e.weaponSlots = new[] { new Enemy.WeaponSlot { weapon = HostileGun(go.transform, angle), fireRate = 0.8f, delay = 0.3f, inheritScrollSpeed = true } };
         return go;
     }
 
@@ -257,7 +274,7 @@ public static partial class Scenes
             e.health = 40;
             e.points = 500;
             e._BonusStars = 2;
-            e.weaponSlots = new[] { new Enemy.WeaponSlot { weapon = HostileGun(tower.transform), fireRate = 1.5f, delay = 0.5f * i } };
+            e.weaponSlots = new[] { new Enemy.WeaponSlot { weapon = HostileGun(tower.transform, i == 0 ? 15 : -15), fireRate = 1, delay = 0.5f * i, inheritScrollSpeed = true } };
             boss.towerSlots[i] = new Boss.TowerSlot { pivot = tower.transform, stageIdx = i };
         }
         EnemyPanel panel = Kit.Add<EnemyPanel>("EnemyPanel", go.transform);
@@ -309,7 +326,7 @@ public static partial class Scenes
             {
                 Slot(go, eWeaponType.SingleShot, Gun<Weapon_DoubleShot>(eWeaponType.SingleShot, 0, 0.25f, 10)),
                 Slot(go, eWeaponType.DoubleShot, Gun<Weapon_DoubleShot>(eWeaponType.DoubleShot, 0.3f, 0.35f, 6)),
-                Slot(go, eWeaponType.Missile, Gun<Weapon_DoubleShot>(eWeaponType.Missile, 0.5f, 0.8f, 15)),
+                Slot(go, eWeaponType.Missile, Gun<Weapon_DoubleShot>(eWeaponType.Missile, 0.5f, 1.0f, 5, Missile())),
                 Slot(go, eWeaponType.Laser, Laser()),
                 Slot(go, eWeaponType.MegaBomb, MegaBomb()),
             };
@@ -341,15 +358,32 @@ public static partial class Scenes
         return new Player.PlayerWeaponSlot { _WeaponPrefab = weapon, _Pivot = Kit.Node("Pivot" + type, ship.transform, 0, 0, 0.3f).transform };
     }
 
-    static T Gun<T>(eWeaponType type, float offset, float fireRate, float damage) where T : Weapon_DoubleShot
+    /// <summary> A gun of the ship: each upgrade tier fires its bullets (plain shots, or the given missiles) in a pair at the offset. </summary>
+    static T Gun<T>(eWeaponType type, float offset, float fireRate, float damage, Bullet bullet = null) where T : Weapon_DoubleShot
     {
         T gun = Engine.CreatePrefab("Weapon" + type).AddComponent<T>();
         gun.type = type;
-        Bullet bullet = BulletPrefab("Bullet" + type, PLAYER_BULLET_LAYER, 1.5f);
+        bullet = bullet ?? BulletPrefab("Bullet" + type, PLAYER_BULLET_LAYER, 1.5f);
         gun._WeaponLevels = new Weapon_DoubleShot.WeaponLevel_DobleShot[3];
         for (int i = 0; i < 3; i++)
             gun._WeaponLevels[i] = new Weapon_DoubleShot.WeaponLevel_DobleShot { _Prefab = bullet, _Damage = damage * (1 + i), _FireRate = fireRate / (1 + 0.5f * i), _MinMaxScale = Vector2.one, _Speed = 25, _Offset = offset };
         return gun;
+    }
+
+    /// <summary> A homing missile: it speeds up and turns toward the sturdiest enemy in view. </summary>
+    static Bullet Missile()
+    {
+        GameObject go = Prefab("BulletMissile", PLAYER_BULLET_LAYER);
+        Sphere(go, 0.15f, true, false);
+        BulletMissile missile = go.AddComponent<BulletMissile>();
+        missile.ttl = 2;
+        missile.endSpeed = 14;
+        missile.accel = 1.05f;
+        missile.startDRot = 2;
+        missile.deltaDRot = 120;
+        missile.maxDRot = 8;
+        missile.returnDRot = 2;
+        return missile;
     }
 
     static WeaponPlayer Laser()
@@ -361,8 +395,13 @@ public static partial class Scenes
         box.isTrigger = true;
         box.size = new Vector3(0.3f, 1, 14);
         box.center = new Vector3(0, 0, 7);
+        beam.AddComponent<AudioSource>();
+        beam.AddComponent<SfxStage>();
+        beam.AddComponent<Animation>();
         BulletLaser bullet = beam.AddComponent<BulletLaser>();
+        bullet.ttl = 0;
         Kit.Fill(bullet);
+        ClipEvent.Add(beam, "LaserGoHome", 0.3f, "Deactivate");
         laser._WeaponLevels = new[] { new Weapon_Laser.WeaponLevel_Laser { _Prefab = bullet, _Damage = 60, _ChargeTime = 3 } };
         return laser;
     }
@@ -371,7 +410,42 @@ public static partial class Scenes
     {
         Weapon_MegaBomb bomb = Engine.CreatePrefab("WeaponMegaBomb").AddComponent<Weapon_MegaBomb>();
         bomb.type = eWeaponType.MegaBomb;
-        bomb._WeaponLevels = new[] { new Weapon_MegaBomb.WeaponLevel_MegaBomb { _Damage = 200, _Range = 10 } };
+        GameObject go = Engine.CreatePrefab("MegaBombWave");
+        go.layer = PLAYER_BULLET_LAYER;
+        MegaBombWave wave = go.AddComponent<MegaBombWave>();
+        wave._BulletKillCollider = Sphere(go, 1, true, false);
+        wave.GrowthSpeed = 8;
+        wave._DamageOnEnter = 100;
+        wave.enabled = false;
+        bomb._WeaponLevels = new[] { new Weapon_MegaBomb.WeaponLevel_MegaBomb { _Prefab = wave, _Damage = 200, _Range = 10 } };
         return bomb;
+    }
+}
+
+/// <summary>
+/// Unity's animation events, which the clips here lack: once the named clip has played for its
+/// length, the object gets the message, and the clip ends.
+/// </summary>
+public class ClipEvent : MonoBehaviour
+{
+    public string _Clip, _Message;
+    public float _Length;
+    float m_fTime;
+
+    public static void Add(GameObject go, string clip, float length, string message)
+    {
+        ClipEvent e = go.AddComponent<ClipEvent>();
+        e._Clip = clip;
+        e._Length = length;
+        e._Message = message;
+    }
+
+    void Update()
+    {
+        Animation anim = GetComponent<Animation>();
+        if (!anim.IsPlaying(_Clip)) { m_fTime = 0; return; }
+        if ((m_fTime += Time.deltaTime) < _Length) return;
+        anim.Stop(_Clip);
+        SendMessage(_Message);
     }
 }
