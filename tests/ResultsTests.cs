@@ -37,6 +37,7 @@ public class ResultsTests
         s.Call("GameSettings", "set_SelectedStage", null, n);
         s.Call("UnityEngine.Application", "LoadLevel", null, "Stage_" + n);
         s.Run("wait 1");
+        foreach (string d in new[] { "DialogSelectStage", "DialogNews" }) s.Call("DialogManager", "HideDialog", s.Type("DialogManager").BaseType.GetProperty("singleton").GetValue(null), d);
         Raise(s, "DialogSelectStage", "EventStartStage");
         s.Run("wait 0.5");
         return s;
@@ -96,7 +97,8 @@ public class ResultsTests
     public void CompletingAStageCountsUpTheSummarySavesBestMedalsAndStarsSeenAgainInStageSelection()
     {
         Session s = StartStage(new Session(), 1);
-        string played = s.Run("wait 3", "touch down 365 300", "wait 0.5", "touch up 365 300", "wait 45", "show");
+        // A player who follows the waves: under the left one, then the right one, then the boss.
+        string played = s.Run("touch down 230 300", "wait 6", "touch move 500 300", "wait 7", "touch move 365 300", "wait 25", "show");
         Assert.Contains(", completed", played);
         object stage = Stage(s);
         int points = (int)s.Call("Stage", "get_Points", stage), stars = (int)stage.GetType().GetField("_Stats_StarsCollected").GetValue(stage);
