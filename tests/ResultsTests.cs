@@ -65,8 +65,7 @@ public class ResultsTests
     public void PauseShowsTheMissionsAndVolumesResumesAndQuitsAfterItsPrompt()
     {
         Session s = StartStage(new Session(), 1);
-        s.Call("DialogManager", "ShowDialog", Single(s, "DialogManager"), "DialogQuitGame");
-        string shown = s.Run("wait 1", "show");
+        string shown = s.Run("wait 3", "key back", "wait 1", "show");
         Assert.Contains("dialog DialogQuitGame [SliderMusic, SliderSfx, SliderControl, A, B, BtnResume, BtnRestart, BtnMainMenu]", shown);
         Assert.Contains("Mission1/Description: COLLECT 80% OF THE STARS", shown);
         Assert.Contains("Mission3/Description: SAVE ALL PEOPLE", shown);
@@ -81,8 +80,7 @@ public class ResultsTests
         Assert.DoesNotContain("Are you sure?", s.Run("key back", "wait 1", "show"));
         Assert.DoesNotContain("DialogQuitGame", s.Run("tap BtnResume", "wait 1", "show"));
 
-        s.Call("DialogManager", "ShowDialog", Single(s, "DialogManager"), "DialogQuitGame");
-        s.Run("wait 5", "tap BtnRestart", "wait 1", "tap BtnYes", "wait 3");
+        s.Run("key back", "wait 5", "tap BtnRestart", "wait 1", "tap BtnYes", "wait 3");
         Assert.Equal("Intro", Stage(s).GetType().GetField("stage_state", ALL).GetValue(Stage(s)).ToString());
 
         StartStage(s, 1);
