@@ -37,6 +37,7 @@ public static partial class Scenes
         Kit.Label(statistics.GetDialogComponent("BtnNext").transform, "ID_NEXT");
 
         SocialDialogs(gui.transform, dialogs);
+        MenuExtras(guiCamera._GUICamera);
         // Awake in the scene, as Unity's scene holds it: its Start hides it until it is shown.
         dialogs.GetDialog("DialogFriendsToBeat").gameObject.SetActive(true);
     }

@@ -63,6 +63,7 @@ public static partial class Scenes
         gui._GUICamera = Kit.GuiCamera(gui.transform);
         gui._GUICamera.tag = "MainCamera";
         gui._Vignette = Kit.Node("Vignette", gui.transform);
+        MenuExtras(gui._GUICamera);
 
         Kit.Add<GameTime>("GameTime", root.transform);
         DialogManager dialogs = Kit.Add<DialogManager>("DialogManager", root.transform);

@@ -40,6 +40,7 @@ public static partial class Scenes
         StageShop(gui.transform, dialogs);
         SocialDialogs(gui.transform, dialogs);
         StageServices(root.transform, gui.transform, dialogs);
+        StageExtras(root.transform, gui.transform);
     }
 
     /// <summary> The managers that every scene holds (they are not kept across loads). </summary>
