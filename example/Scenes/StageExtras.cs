@@ -48,13 +48,12 @@ public static partial class Scenes
         HostileWaves(waves);
         Wave(waves, "MiniBossWave", 0, 45, MiniBossPrefab(), 1, "0 0 0\n0 0 -2\n2 0 -2\n-2 0 -2\n0 0 8\n");
 
-        // The player's ships hold a flamethrower kept off (no weapon slot fires it) and cast shadows.
+        // The player's ships cast shadows.
         for (int n = 1; n <= 4; n++)
         {
             GameObject ship = (GameObject)Resources.Load("PlayerShips/PlayerShip" + n);
             if (ship.GetComponent<ShadowCaster>()) continue;
             ship.AddComponent<ShadowCaster>();
-            Kit.Add<Weapon_Flamethrower>("Flamethrower", ship.transform).enabled = false;
         }
         ShopTutorialTimer(gui);
     }
