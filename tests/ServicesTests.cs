@@ -94,11 +94,15 @@ public class ServicesTests
     [Fact]
     public void PurchasesEndUnpaidUnlessTheBillingServicePays()
     {
+        // A thousand stars spent in the shop show its in-app button.
         Session s = new Session();
         s.Call("SaveGame", "set_IsIntroPlayed", null, true);
+        s.Call("SaveGame", "set_StarsSpentInShop", null, 1000);
+        s.Call("SaveGame", "set_ShowTutorial", null, 0);
         s = s.Restart().ToStageSelection();
-        s.Call("DialogManager", "ShowDialog", Singleton(s, "DialogManager"), "DialogIAP");
-        string shown = s.Run("wait 1", "tap BtnRemoveAds", "tap BtnStarsMultiplier", "tap BtnHangarUpgrade", "frames 2", "show");
+        string shown = s.Run("tap BtnSHOP", "wait 2", "tap BtnIAP", "wait 2", "show");
+        Assert.Contains("dialog DialogIAP [BtnRemoveAds, BtnStarsMultiplier, BtnHangarUpgrade, BtnBack]", shown);
+        shown = s.Run("tap BtnRemoveAds", "tap BtnStarsMultiplier", "tap BtnHangarUpgrade", "frames 2", "show");
         Assert.Contains("RemoveAds: $1.99", shown);
         Assert.Contains("HangarUpgrade: $0.99", shown);
         Assert.False(s.Get<bool>("BillingManager", "IAPRemoveAds"));
@@ -106,9 +110,10 @@ public class ServicesTests
 
         s.Call("GoogleIAB", "SetPurchaseAnswerForTest", null, true);
         Assert.Contains("RemoveAds: OWNED", s.Run("tap BtnRemoveAds", "frames 2", "show"));
-        s = InStage(s.Restart());
-        Assert.True(s.Get<bool>("BillingManager", "IAPRemoveAds"));
-        Assert.False(s.Get<bool>("BillingManager", "IAPStarsMultiplier"));
+        s = s.Restart().ToStageSelection();
+        shown = s.Run("tap BtnSHOP", "wait 2", "tap BtnIAP", "wait 2", "show");
+        Assert.Contains("RemoveAds: OWNED", shown);
+        Assert.Contains("StarsMultiplier: $2.99", shown);
     }
 
     [Fact]
