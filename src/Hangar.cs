@@ -19,6 +19,7 @@ public class Hangar : TSingleton<Hangar>
 			Stage.EventGameCompleted                    += EvGameCompleted;
 			Stage.EventGameOver                         += EvGameOver;
 			IDAdsAdapter_Vungle.EventVungleDidFinish    += EvNewPlaneFromAd;
+			VungleCombo.EventNewPlaneFromAd             += EvNewPlaneFromAd;
 			IDAdsAdapter_Supersonic.EventSupersonicDidFinish    += EvNewPlaneFromAd; 
 			BillingManager.EventHangarUpgradePurchased	+= EvHangarUpgradePurchased;
 
@@ -70,6 +71,7 @@ public class Hangar : TSingleton<Hangar>
 			Stage.EventGameCompleted                    -= EvGameCompleted;
 			Stage.EventGameOver                         -= EvGameOver;
 			IDAdsAdapter_Vungle.EventVungleDidFinish    -= EvNewPlaneFromAd;
+			VungleCombo.EventNewPlaneFromAd             -= EvNewPlaneFromAd;
 			IDAdsAdapter_Supersonic.EventSupersonicDidFinish    -= EvNewPlaneFromAd;
 			BillingManager.EventHangarUpgradePurchased	-= EvHangarUpgradePurchased;
 		}

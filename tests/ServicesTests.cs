@@ -101,6 +101,7 @@ public class ServicesTests
         s.Call("SaveGame", "set_ShowTutorial", null, 0);
         s = s.Restart().ToStageSelection();
         string shown = s.Run("tap BtnSHOP", "wait 2", "tap BtnIAP", "wait 2", "show");
+        Assert.Contains("[ad] AdMob banner shows", s.Output.ToString());
         Assert.Contains("dialog DialogIAP [BtnRemoveAds, BtnStarsMultiplier, BtnHangarUpgrade, BtnBack]", shown);
         shown = s.Run("tap BtnRemoveAds", "tap BtnStarsMultiplier", "tap BtnHangarUpgrade", "frames 2", "show");
         Assert.Contains("RemoveAds: $1.99", shown);
@@ -114,10 +115,39 @@ public class ServicesTests
         shown = s.Run("tap BtnSHOP", "wait 2", "tap BtnIAP", "wait 2", "show");
         Assert.Contains("RemoveAds: OWNED", shown);
         Assert.Contains("StarsMultiplier: $2.99", shown);
+        Assert.DoesNotContain("[ad]", s.Output.ToString());
     }
 
     [Fact]
-    public void AdsShowThroughTheAdaptersAndTheVideoGivesPlanesUpToItsLimit()
+    public void TheAdButtonOfAnEmptyHangarGivesAPlaneThroughVungleUpToItsLimit()
+    {
+        // An empty hangar with four of the five ads already watched in the last hours.
+        Session s = new Session();
+        s.Call("SaveGame", "set_IsIntroPlayed", null, true);
+        s.Call("SaveGame", "set_ShowTutorial", null, 0);
+        s.Call("PlayerPrefsWrapper", "SetIntSecure", null, "HangarNumPlanes", 0);
+        s.Call("PlayerPrefsWrapper", "SetIntSecure", null, "VG_AdsDisplayed", 4);
+        s.Call("PlayerPrefsWrapper", "SetStringSecure", null, "VG_AdsDisplayTime", System.DateTime.Now.ToString("yyyy/MM/dd/HH/mm"));
+        s = s.Restart().ToStageSelection();
+        string shown = s.Run("wait 1", "show");
+        Assert.Contains("BtnGO/State: NO PLANES", shown);
+        Assert.Contains("FullScreenAds/Watch: WATCH AN AD FOR A PLANE?", s.Run("tap BtnAdsForShip", "wait 1", "show"));
+        shown = s.Run("tap BtnAdsShow", "wait 3", "show");
+        Assert.Contains("[ad] Vungle rewarded video ad plays", s.Output.ToString());
+        Assert.Contains("Hangar/Planes: 01/5", shown);
+        Assert.Contains("BtnGO/State: GO", shown);
+
+        // The fifth ad was the last one for now: the button of an empty hangar is off.
+        s.Call("PlayerPrefsWrapper", "SetIntSecure", null, "HangarNumPlanes", 0);
+        s = s.Restart().ToStageSelection();
+        shown = s.Run("wait 1", "show");
+        Assert.Contains("Hangar/Planes: 00/5", shown);
+        Assert.DoesNotContain("BtnAdsForShip,", shown);
+        Assert.DoesNotContain("FullScreenAds/Watch", s.Run("tap BtnAdsForShip", "wait 1", "show"));
+    }
+
+    [Fact]
+    public void AdsShowThroughTheAdaptersUntilAdsAreRemoved()
     {
         Session s = InStage();
         object ads = Singleton(s, "IDAdsManager");
@@ -131,20 +161,6 @@ public class ServicesTests
         string played = s.Output.ToString().Substring(start);
         Assert.Contains("[ad] AdMob banner shows", played);
         Assert.Contains("[ad] Chartboost interstitial plays at StageSelector", played);
-
-        s.Call("IDAdsManager", "InitializeLocation", null, "AdsForShip");
-        object combo = s.Get<object>("VungleCombo", "singleton");
-        int planes = (int)s.Call("PlayerPrefsWrapper", "GetIntSecure", null, "HangarNumPlanes", 0);
-        for (int i = 0; i < 5; i++)
-        {
-            Assert.True((bool)s.Call("IDAdsManager", "IsAdvertAvailable", null, "AdsForShip"));
-            start = s.Output.ToString().Length;
-            s.Call("VungleCombo", "showAd", combo);
-            s.Run("frames 3");
-            Assert.Contains("[ad] Vungle rewarded video ad plays", s.Output.ToString().Substring(start));
-        }
-        Assert.Equal(planes + 5, (int)s.Call("PlayerPrefsWrapper", "GetIntSecure", null, "HangarNumPlanes", 0));
-        Assert.False((bool)s.Call("IDAdsManager", "IsAdvertAvailable", null, "AdsForShip"));
 
         s.Call("GoogleIAB", "SetPurchaseAnswerForTest", null, true);
         s.Call("IDInAppManager", "PurchaseProduct", Singleton(s, "IDInAppManager"), "remove_ads");
