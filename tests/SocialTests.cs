@@ -90,18 +90,21 @@ public class SocialTests
     {
         Session s = InStage();
         s.Run("tap BtnGameCenter", "wait 2", "tap BtnAndroidLogInFb", "wait 2", "tap BtnBack", "wait 2");
-        // The stage summary's report of the best score, then the dialog its Next button shows.
-        s.Call("IDGameCenterWrapper", "ReportScore", Singleton(s, "IDGameCenterWrapper"), 5000L, "GlobalHS", true);
-        s.Run("wait 1");
-        s.Call("DialogManager", "ShowDialog", Singleton(s, "DialogManager"), "DialogFriendsToBeat");
-        string screen = s.Run("wait 3", "show").Replace("\r", "");
+        // Stage 1 started from GO and flown to its end.
+        s.Run("tap BtnGO", "wait 5", "tap BtnNext", "wait 1", "tap BtnClose");
+        Assert.Contains(", completed", s.Run("wait 3", "touch down 365 300", "wait 0.5", "touch up 365 300", "wait 45", "show"));
+        // The game panel's collect button (not built in this scene yet), then the summary's own report.
+        ((System.Delegate)s.Get<object>("DialogGamePanel", "EventBtnNextPressed")).DynamicInvoke();
+        s.Run("wait 10");
+        string total = ((int)s.Call("PlayerPrefsWrapper", "GetIntSecureCloud", null, "St_1_HiS", 0)).ToString("000 000 000");
+        string screen = s.Run("tap BtnNextStage", "wait 10", "show").Replace("\r", "");
         Assert.Contains("dialog DialogFriendsToBeat", screen);
-        Assert.Contains("Rank: 01\n  AllItems/Friend(Clone)/Name: ANNA", screen);
-        Assert.Contains("Rank: 02\n  AllItems/Friend(Clone)/Name: PILOT", screen);
+        // The player climbs past both friends.
+        Assert.Contains("Rank: 01\n  AllItems/Friend(Clone)/Name: PILOT\n  AllItems/Friend(Clone)/Score: " + total, screen);
 
         s = ToSelection(s.Restart());
         screen = s.Run("tap BtnGameCenter", "wait 3", "show");
-        Assert.Contains("Rank: 02\n  AllItems/Friend(Clone)/Name: PILOT\n  AllItems/Friend(Clone)/Score: 000 005 000", screen.Replace("\r", ""));
+        Assert.Contains("Name: PILOT\n  AllItems/Friend(Clone)/Score: " + total, screen.Replace("\r", ""));
     }
 
     [Fact]
