@@ -18,16 +18,7 @@ public static partial class Scenes
     /// </summary>
     static T SocialDialog<T>(DialogManager dm, Transform parent, string name, System.Action<T> build, params string[] buttons) where T : TDialog
     {
-        GameObject go = Kit.Node(name, parent, 0, 0, -1);
-        DialogFadeInOut fade = go.AddComponent<DialogFadeInOut>();
-        fade._FadeTime = 0.3f;
-        T dialog = go.AddComponent<T>();
-        dialog._DialogInOut = fade;
-        build(dialog);
-        Kit.Fill(dialog);
-        Kit.Layout(dialog, buttons);
-        dm._Dialogs = Append(dm._Dialogs, dialog);
-        return dialog;
+        return Dialog(dm, parent, name, build, buttons);
     }
 
     /// <summary> Leaderboards of the stage selection: the player and friends with their scores, the invite row. </summary>

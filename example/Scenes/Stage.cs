@@ -56,15 +56,23 @@ public static partial class Scenes
     /// <summary> A dialog of the interface: its fade, its fields filled, its buttons in _Components. </summary>
     static T Dialog<T>(DialogManager dm, Transform parent, string name, bool active, params string[] buttons) where T : TDialog
     {
+        T dialog = Dialog<T>(dm, parent, name, null, buttons);
+        dialog.gameObject.SetActive(active);
+        return dialog;
+    }
+
+    /// <summary> A dialog built active, the fields that build sets first, the rest filled, its buttons laid out. </summary>
+    static T Dialog<T>(DialogManager dm, Transform parent, string name, System.Action<T> build, params string[] buttons) where T : TDialog
+    {
         GameObject go = Kit.Node(name, parent, 0, 0, -1);
         DialogFadeInOut fade = go.AddComponent<DialogFadeInOut>();
         fade._FadeTime = 0.3f;
         T dialog = go.AddComponent<T>();
         dialog._DialogInOut = fade;
+        build?.Invoke(dialog);
         Kit.Fill(dialog);
         Kit.Layout(dialog, buttons);
         dm._Dialogs = Append(dm._Dialogs, dialog);
-        go.SetActive(active);
         return dialog;
     }
 

@@ -21,16 +21,8 @@ public static partial class Scenes
     /// </summary>
     static T ResultsDialog<T>(DialogManager dm, Transform parent, string name, System.Action<T> build, params string[] buttons) where T : TDialog
     {
-        GameObject go = Kit.Node(name, parent, 0, 0, -1);
-        DialogFadeInOut fade = go.AddComponent<DialogFadeInOut>();
-        fade._FadeTime = 0.3f;
-        T dialog = go.AddComponent<T>();
-        dialog._DialogInOut = fade;
-        build(dialog);
-        Kit.Fill(dialog);
-        Kit.Layout(dialog, buttons);
-        dm._Dialogs = Append(dm._Dialogs, dialog);
-        fade.Visible = false;
+        T dialog = Dialog(dm, parent, name, build, buttons);
+        dialog._DialogInOut.Visible = false;
         return dialog;
     }
 
