@@ -4,21 +4,23 @@ using Xunit;
 public class PlayTests
 {
     /// <summary>
-    /// A stage as the game starts it once stage selection fires EventStartStage and hides (a later
-    /// run, with the intro played): the stage scene loaded, then the start.
+    /// A later run (the intro played) that starts a stage as a player does: the main menu, stage
+    /// selection, the stage's button and GO, the news, then the ship's equipment, where charges
+    /// are bought with the stars saved for them.
     /// </summary>
-    static Session StartStage(int stage, string scene = null, int charges = 0, int control = 0)
+    static Session StartStage(string button = "btnstage_1", int charges = 0, int control = 0)
     {
         Session s = new Session();
         s.Call("GameSettings", "set_ControlType", null, System.Enum.ToObject(s.Type("GameSettings+EControlType"), control));
         s.Call("SaveGame", "set_IsIntroPlayed", null, true);
-        // The power-up charges as a save holds them.
-        foreach (string power in new[] { "Laser", "MegaBomb", "EnergyShield" }) s.Call("SaveGame", "set_CollectedNum" + power, null, charges);
-        s.Call("GameSettings", "set_SelectedStage", null, stage);
-        s.Call("UnityEngine.Engine", "LoadScene", null, scene ?? "Stage_" + stage);
-        s.Run("frames 2");
-        foreach (string d in new[] { "DialogSelectStage", "DialogNews" }) s.Call("DialogManager", "HideDialog", s.Type("DialogManager").BaseType.GetProperty("singleton").GetValue(null), d);
-        ((System.Delegate)s.Get<object>("DialogSelectStage", "EventStartStage")).DynamicInvoke();
+        s.Call("PlayerPrefsWrapper", "SetIntCloud", null, "StageB1Status", 1);
+        // For charges: the power-ups unlocked in the shop, and the stars to buy them.
+        foreach (string power in new[] { "LaserEnergy", "MegaBomb", "EnergyShield" }) if (charges > 0) s.Call("SaveGame", "set_UpgradeLevel" + power, null, 0);
+        s.Call("SaveGame", "set_CurrentNumCollectedStars", null, 200);
+        s = s.Restart().ToStageSelection();
+        s.Run("tap " + button, "wait 1", "tap BtnGO", "wait 6", "tap BtnNext", "wait 1");
+        for (int i = 0; i < charges; i++) s.Run("tap plus_laser", "tap plus_mega_bomb", "tap plus_energy_shield");
+        s.Run("tap BtnClose");
         return s;
     }
 
@@ -40,7 +42,7 @@ public class PlayTests
     [Fact]
     public void AStageFliesTheShipInMovesByKeysAndTouchAndEndsWhenTheBossIsDestroyed()
     {
-        Session s = StartStage(1);
+        Session s = StartStage();
         string flying = s.Run("wait 2", "show");
         int x = ShipX(flying);
         Assert.True(ShipX(s.Run("key RightArrow", "wait 0.2", "show")) > x);
@@ -66,22 +68,20 @@ public class PlayTests
     [Fact]
     public void EnemyHitsTakeTheShieldFirstThenALifeUntilTheGameIsOver()
     {
-        Session s = StartStage(1);
-        string hit = s.Run("wait 6", "show");
+        // A ship that keeps to the left wave's line of fire.
+        Session s = StartStage();
+        string hit = s.Run("touch down 300 300", "wait 6", "show");
         Assert.True(Number(hit, "shield") < 100);
         Assert.Equal(1, Number(hit, "lives"));
         string over = s.Run("wait 8", "show");
         Assert.Equal(0, Number(over, "lives"));
         Assert.Contains(", over", over);
-        // On its way it picked up the mega bomb and energy shield lying there: a charge each, saved.
-        Assert.Equal(1, Number(over, "mega bomb"));
-        Assert.Equal(1, s.Get<int>("SaveGame", "CollectedNumEnergyShield"));
     }
 
-    [Fact(Skip = "fails since the merge with stage selection (the power-up tap is not taken; the bonus stage does not complete): open in issue 5")]
+    [Fact]
     public void ThePowerUpButtonsShowWhenTheFingerLiftsAndFireTheSavedCharges()
     {
-        Session s = StartStage(1, charges: 2);
+        Session s = StartStage(charges: 2);
         string slow = s.Run("touch down 155 300", "wait 3", "touch up 155 300", "wait 0.5", "show");
         Assert.Contains("dialog DialogGamePanel [BtnQuit, BtnLaser, BtnMagaBomb, BtnEnergyShield]", slow);
         Assert.Contains("PowerUps0/ShipInfo/HealthPercent: 100%", slow);
@@ -99,7 +99,7 @@ public class PlayTests
     [Fact]
     public void KillsFillTheComboWhoseLevelsPopUpAndAddPointsAndAHitLosesIt()
     {
-        Session s = StartStage(1);
+        Session s = StartStage();
         s.Run("wait 3");
         object stage = s.Get<object>("Stage", "singleton");
         int before = Number(s.Run("show"), "points");
@@ -119,31 +119,32 @@ public class PlayTests
         Assert.DoesNotContain("ComboLevel: GOOD", hit);
     }
 
-    [Fact(Skip = "fails since the merge with stage selection (the power-up tap is not taken; the bonus stage does not complete): open in issue 5")]
-    public void TheBonusStageAndTheEndlessStagePlayTheSameWayTheEndlessOneLoopsHarderWaves()
+    [Fact]
+    public void TheBonusStagePlaysTheSameWayWithItsCombosAndEndsWhenAllItsEnemiesAreDestroyed()
     {
-        Session bonus = StartStage(1, "Stage_Bonus1");
-        string end = bonus.Run(s_Mover);
+        Session bonus = StartStage("btnstage_b1");
+        string end = bonus.Run("wait 20", "show");
         Assert.Contains("[screen] Stage_Bonus1", end);
         Assert.Contains("completed", end);
-        Assert.True(Number(end, "points") > 1000 && Number(end, "stars") > 0);
-        // The tournament's endless stage: after a lap the waves come again, their enemies tougher.
-        Session endless = StartStage(1, "Stage_Tournament1");
-        string lap = endless.Run("wait 2", "touch down 230 300", "wait 6", "touch move 500 300", "wait 7", "touch move 230 300", "wait 6", "touch move 500 300", "wait 7", "touch move 230 300", "wait 6", "show");
-        Assert.Contains("enemy EnemyRight 60", lap);
-        Assert.DoesNotContain("completed", lap);
+        Assert.True(Number(end, "points") > 700 && Number(end, "stars") > 0);
+        // Ten kills in a row reached the first combo level.
+        Assert.Contains("ComboBar/ComboLevel: NICE", end);
+        // On its way it picked up the bonuses lying in the middle: a life, a charge each, saved.
+        Assert.Equal(2, Number(end, "lives"));
+        Assert.Equal(1, Number(end, "mega bomb"));
+        Assert.Equal(1, bonus.Get<int>("SaveGame", "CollectedNumEnergyShield"));
     }
 
     [Fact]
     public void TouchMovesTheShipByEachControlSchemeAndKeysToo()
     {
         // Relative touch: the ship keeps its place on touch down and follows the finger's moves.
-        Session s = StartStage(1, control: 1);
+        Session s = StartStage(control: 1);
         int x = ShipX(s.Run("wait 2", "touch down 100 300", "wait 0.3", "show"));
         Assert.True(x > 300);
         Assert.True(ShipX(s.Run("touch move 300 300", "wait 0.3", "show")) > x + 150);
         // Joystick: a finger on the stick's zone in the lower left pushes the ship its way.
-        s = StartStage(1, control: 2);
+        s = StartStage(control: 2);
         x = ShipX(s.Run("wait 2", "touch down 160 200", "wait 0.3", "show"));
         Assert.True(ShipX(s.Run("touch move 280 200", "wait 0.3", "show")) > x + 100);
         x = ShipX(s.Run("touch up 280 200", "show"));

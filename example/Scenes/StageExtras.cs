@@ -45,8 +45,12 @@ public static partial class Scenes
         StarsGenerator stars = Kit.Add<StarsGenerator>("StarsGenerator", terrain, 1, 0, 30);
         stars.StarsToSpawn = 5;
         Transform waves = root.Find("Wave");
-        HostileWaves(waves);
-        Wave(waves, "MiniBossWave", 0, 45, MiniBossPrefab(), 1, "0 0 0\n0 0 -2\n2 0 -2\n-2 0 -2\n0 0 8\n");
+        // The bonus stage keeps to its own unarmed waves.
+        if (!root.GetComponentInChildren<global::Stage>()._BonusStage)
+        {
+            HostileWaves(waves);
+            Wave(waves, "MiniBossWave", 0, 45, MiniBossPrefab(), 1, "0 0 0\n0 0 -2\n2 0 -2\n-2 0 -2\n0 0 8\n");
+        }
 
         // The player's ships cast shadows.
         for (int n = 1; n <= 4; n++)

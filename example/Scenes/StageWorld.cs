@@ -103,8 +103,11 @@ public static partial class Scenes
         Transform waves = Kit.Node("Wave", root).transform;
         eBonusType[] drops = { eBonusType.WeaponSingleShoot, eBonusType.Shield };
         string path = "0 0 0\n0 0 -4\n0 0 -4.5\n0 0 -4\n0 0 14\n";
-        Wave(waves, "Wave1", -2.5f, 15, EnemyPrefab("EnemyLeft", 30, 100, 2, drops, -19), 3, path);
-        Wave(waves, "Wave2", 2.5f, 35, EnemyPrefab("EnemyRight", 30, 100, 2, drops, 19), 4, path);
+        // The bonus stage flies down a tunnel that turns when the ship leaves its middle: its
+        // unarmed waves come down the middle, and it ends when all of them are destroyed.
+        bool bonus = type == GameSettings.EStageType.BONUS;
+        Wave(waves, "Wave1", bonus ? 0 : -2.5f, 15, EnemyPrefab("EnemyLeft", 30, 100, 2, drops, bonus ? null : -19), 4, path);
+        Wave(waves, "Wave2", bonus ? 0 : 2.5f, 35, EnemyPrefab("EnemyRight", 30, 100, 2, drops, bonus ? null : 19), 6, path);
         // The endless stage (the tournament's) loops its map and waves, with the people to
         // rescue among the waves, and has no boss and no end.
         bool endless = type == GameSettings.EStageType.TOURNAMENT;
@@ -126,6 +129,7 @@ public static partial class Scenes
             Kit.Fill(looper);
             return;
         }
+        if (bonus) return;
         Wave boss = Wave(waves, "BossWave", 0, 60, BossPrefab(), 1, "0 0 0\n0 0 -2\n");
         stage.FinalBossLevelEnder = new[] { boss };
         stage.LevelEnder = Kit.Node("LevelEnder", root, 0, 0, 80);
@@ -237,7 +241,7 @@ public static partial class Scenes
         return gun;
     }
 
-    static GameObject EnemyPrefab(string name, float health, int points, int stars, eBonusType[] drops, float angle)
+    static GameObject EnemyPrefab(string name, float health, int points, int stars, eBonusType[] drops, float? angle)
     {
         GameObject go = Prefab(name, GameSettings.EnemyLayer);
         Sphere(go, 0.5f, false, true);
@@ -247,7 +251,7 @@ public static partial class Scenes
         e._BonusStars = stars;
         e._BonusDrops = drops;
         e._Speed = 2.5f;
-        e.weaponSlots = new[] { new Enemy.WeaponSlot { weapon = HostileGun(go.transform, angle), fireRate = 0.8f, delay = 0.3f, inheritScrollSpeed = true } };
+        e.weaponSlots = angle == null ? new Enemy.WeaponSlot[0] : new[] { new Enemy.WeaponSlot { weapon = HostileGun(go.transform, angle.Value), fireRate = 0.8f, delay = 0.3f, inheritScrollSpeed = true } };
         return go;
     }
 
