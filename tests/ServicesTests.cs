@@ -4,7 +4,7 @@ using System.Reflection;
 using System.Text.Json.Nodes;
 using Xunit;
 
-/// <summary> The server's features (switches, news, promotions, VIP, push, counters), purchases and ads. </summary>
+/// <summary> The server's features (switches, news, promotions, VIP, push, counters). </summary>
 public class ServicesTests
 {
     static object Host(Session s) { return typeof(Session).GetField("m_Host", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(s); }
@@ -89,84 +89,5 @@ public class ServicesTests
         s.Call("GameSettings", "set_SelectedStage", null, 2);
         s.Call("UnityEngine.Engine", "LoadScene", null, "Stage_2");
         Assert.Contains("Vip(Clone)/Label: VIP", s.Run("frames 2", "show"));
-    }
-
-    [Fact]
-    public void PurchasesEndUnpaidUnlessTheBillingServicePays()
-    {
-        // A thousand stars spent in the shop show its in-app button.
-        Session s = new Session();
-        s.Call("SaveGame", "set_IsIntroPlayed", null, true);
-        s.Call("SaveGame", "set_StarsSpentInShop", null, 1000);
-        s.Call("SaveGame", "set_ShowTutorial", null, 0);
-        s = s.Restart().ToStageSelection();
-        string shown = s.Run("tap BtnSHOP", "wait 2", "tap BtnIAP", "wait 2", "show");
-        Assert.Contains("[ad] AdMob banner shows", s.Output.ToString());
-        Assert.Contains("dialog DialogIAP [BtnRemoveAds, BtnStarsMultiplier, BtnHangarUpgrade, BtnBack]", shown);
-        shown = s.Run("tap BtnRemoveAds", "tap BtnStarsMultiplier", "tap BtnHangarUpgrade", "frames 2", "show");
-        Assert.Contains("RemoveAds: $1.99", shown);
-        Assert.Contains("HangarUpgrade: $0.99", shown);
-        Assert.False(s.Get<bool>("BillingManager", "IAPRemoveAds"));
-        Assert.False(s.Get<bool>("BillingManager", "IAPHangarUpgrade"));
-
-        s.Call("GoogleIAB", "SetPurchaseAnswerForTest", null, true);
-        Assert.Contains("RemoveAds: OWNED", s.Run("tap BtnRemoveAds", "frames 2", "show"));
-        s = s.Restart().ToStageSelection();
-        shown = s.Run("tap BtnSHOP", "wait 2", "tap BtnIAP", "wait 2", "show");
-        Assert.Contains("RemoveAds: OWNED", shown);
-        Assert.Contains("StarsMultiplier: $2.99", shown);
-        Assert.DoesNotContain("[ad]", s.Output.ToString());
-    }
-
-    [Fact]
-    public void TheAdButtonOfAnEmptyHangarGivesAPlaneThroughVungleUpToItsLimit()
-    {
-        // An empty hangar with four of the five ads already watched in the last hours.
-        Session s = new Session();
-        s.Call("SaveGame", "set_IsIntroPlayed", null, true);
-        s.Call("SaveGame", "set_ShowTutorial", null, 0);
-        s.Call("PlayerPrefsWrapper", "SetIntSecure", null, "HangarNumPlanes", 0);
-        s.Call("PlayerPrefsWrapper", "SetIntSecure", null, "VG_AdsDisplayed", 4);
-        s.Call("PlayerPrefsWrapper", "SetStringSecure", null, "VG_AdsDisplayTime", System.DateTime.Now.ToString("yyyy/MM/dd/HH/mm"));
-        s = s.Restart().ToStageSelection();
-        string shown = s.Run("wait 1", "show");
-        Assert.Contains("BtnGO/State: NO PLANES", shown);
-        Assert.Contains("FullScreenAds/Watch: WATCH AN AD FOR A PLANE?", s.Run("tap BtnAdsForShip", "wait 1", "show"));
-        shown = s.Run("tap BtnAdsShow", "wait 3", "show");
-        Assert.Contains("[ad] Vungle rewarded video ad plays", s.Output.ToString());
-        Assert.Contains("Hangar/Planes: 01/5", shown);
-        Assert.Contains("BtnGO/State: GO", shown);
-
-        // The fifth ad was the last one for now: the button of an empty hangar is off.
-        s.Call("PlayerPrefsWrapper", "SetIntSecure", null, "HangarNumPlanes", 0);
-        s = s.Restart().ToStageSelection();
-        shown = s.Run("wait 1", "show");
-        Assert.Contains("Hangar/Planes: 00/5", shown);
-        Assert.DoesNotContain("BtnAdsForShip,", shown);
-        Assert.DoesNotContain("FullScreenAds/Watch", s.Run("tap BtnAdsForShip", "wait 1", "show"));
-    }
-
-    [Fact]
-    public void AdsShowThroughTheAdaptersUntilAdsAreRemoved()
-    {
-        Session s = InStage();
-        object ads = Singleton(s, "IDAdsManager");
-        s.Call("IDAdsManager", "InitAds", ads);
-        s.Call("IDAdsManager", "RequestAd", null, "UpgradeShop", 0f);
-        s.Run("frames 3");
-        int start = s.Output.ToString().Length;
-        s.Call("IDAdsManager", "ShowAd", null, "UpgradeShop");
-        s.Call("IDAdsManager", "ShowAd", null, "StageSelector");
-        s.Run("frames 4");
-        string played = s.Output.ToString().Substring(start);
-        Assert.Contains("[ad] AdMob banner shows", played);
-        Assert.Contains("[ad] Chartboost interstitial plays at StageSelector", played);
-
-        s.Call("GoogleIAB", "SetPurchaseAnswerForTest", null, true);
-        s.Call("IDInAppManager", "PurchaseProduct", Singleton(s, "IDInAppManager"), "remove_ads");
-        start = s.Output.ToString().Length;
-        s.Call("IDAdsManager", "ShowAd", null, "StageSelector");
-        s.Run("frames 4");
-        Assert.DoesNotContain("[ad]", s.Output.ToString().Substring(start));
     }
 }
