@@ -85,7 +85,7 @@ public class SocialTests
         Assert.Contains("[e-mail] to (to be chosen): Fly with me!\nI am playing this shoot-'em-up. Get it and try to beat my score!", s.Run("tap 0", "wait 1").Replace("\r", ""));
     }
 
-    [Fact(Skip = "the stage now ends but the summary-to-leaderboard step after it fails since the merge with the game panel: open in issue 8")]
+    [Fact]
     public void AFinishedStagesScoreIsReportedThenListedAfterTheNextLoadAndAmongTheFriendsToBeat()
     {
         Session s = InStage();
@@ -93,14 +93,14 @@ public class SocialTests
         // Stage 1 started from GO and flown to its end.
         s.Run("tap BtnGO", "wait 5", "tap BtnNext", "wait 1", "tap BtnClose");
         Assert.Contains(", completed", s.Run("touch down 230 300", "wait 6", "touch move 500 300", "wait 7", "touch move 365 300", "wait 25", "touch up 365 300", "show"));
-        // The game panel's collect button (not built in this scene yet), then the summary's own report.
-        ((System.Delegate)s.Get<object>("DialogGamePanel", "EventBtnNextPressed")).DynamicInvoke();
-        s.Run("wait 10");
+        // The game panel's collect button, then the summary's own report.
+        Assert.Contains("dialog DialogSummaryStage [BtnNextStage]", s.Run("tap BtnCollect", "wait 10", "show"));
         string total = ((int)s.Call("PlayerPrefsWrapper", "GetIntSecureCloud", null, "St_1_HiS", 0)).ToString("000 000 000");
         string screen = s.Run("tap BtnNextStage", "wait 10", "show").Replace("\r", "");
         Assert.Contains("dialog DialogFriendsToBeat", screen);
-        // The player climbs past both friends.
-        Assert.Contains("Rank: 01\n  AllItems/Friend(Clone)/Name: PILOT\n  AllItems/Friend(Clone)/Score: " + total, screen);
+        // The player climbs past Bob, not past Anna.
+        Assert.Contains("Rank: 02\n  AllItems/Friend(Clone)/Name: PILOT\n  AllItems/Friend(Clone)/Score: " + total, screen);
+        Assert.Contains("Rank: 03\n  AllItems/Friend(Clone)/Name: BOB", screen);
 
         s = ToSelection(s.Restart());
         screen = s.Run("tap BtnGameCenter", "wait 3", "show");
