@@ -1,13 +1,13 @@
 using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
+using System.Text.RegularExpressions;
 using Xunit;
 
 public class SocialTests
 {
     const string Friends = "anna | Anna | 12500\nbob | Bob | 300\n";
 
-    /// <summary> A player past the intro with two friends, whose scores the game's server keeps, in stage 1. </summary>
     /// <summary>
     /// A player past the intro with two friends, whose scores the game's server keeps, at stage
     /// selection, reached as the main menu reaches it.
@@ -26,6 +26,25 @@ public class SocialTests
         Report(s, "GlobalHS", "anna", 12500);
         Report(s, "GlobalHS", "bob", 300);
         return ToSelection(s);
+    }
+
+    /// <summary>
+    /// A player with three stages done and five friends, of whom those given (and the player,
+    /// "local-player") have scores, signed in to Facebook from the leaderboards of stage selection,
+    /// where the tournament's tile then shows; tournament 1 ends hoursTo hours from now.
+    /// </summary>
+    static Session InTournament(double hoursTo, params string[] playing)
+    {
+        Session s = InStage("yes", "anna | Anna\nbob | Bob\ncid | Cid\ndan | Dan\neve | Eve\n", hoursTo, true);
+        foreach (string player in playing) Report(s, "GlobalHS", player, 100);
+        s.Run("tap BtnGameCenter", "wait 2", "tap BtnAndroidLogInFb", "wait 2", "tap BtnBack", "wait 2");
+        return s;
+    }
+
+    /// <summary> The tournament's tile, its GO, the news and the equipment dialog's start. </summary>
+    static string StartTournament(Session s)
+    {
+        return s.Run("tap btnstage_tournament", "wait 2", "tap BtnGO", "wait 6", "tap BtnNext", "wait 1", "tap BtnClose");
     }
 
     /// <summary> From the title to stage selection, as the main menu's start button goes there. </summary>
@@ -112,28 +131,31 @@ public class SocialTests
     {
         Session s = InStage("no");
         Assert.Contains("Status: No internet connection.", s.Run("tap BtnGameCenter", "wait 2", "show"));
-        s.Call("DialogManager", "ShowDialog", Singleton(s, "DialogManager"), "DialogFriendsToBeat");
-        Assert.Contains("Info: No internet connection.", s.Run("wait 1", "show"));
+        // Back to the main menu, whose leaderboards button opens the friends to beat.
+        s.Run("tap BtnBack", "wait 2", "tap BtnOptions", "wait 6");
+        Assert.Contains("Info: No internet connection.", s.Run("tap BtnGameCenter", "wait 3", "show"));
     }
 
     [Fact]
-    public void TournamentRankingsShowWorldRegionalAndFriendsFromTheScoresSent()
+    public void ATournamentStagesScoreIsReportedAtItsEndThenRankedWorldRegionalAndAmongFriends()
     {
-        Session s = InStage();
+        Session s = InTournament(2, "cid", "dan", "eve", "local-player");
         Report(s, "tournamentA:1:GLOB", "anna", 12000);
         Report(s, "tournamentA:1:PL", "anna", 12000);
         Report(s, "tournamentA:1:GLOB", "bob", 300);
         Report(s, "tournamentA:1:DE", "bob", 300);
-        s.Call("DialogManager", "ShowDialog", Singleton(s, "DialogManager"), "DialogTournamentGC");
-        Assert.Contains("RootSignInToFB/SignIn", s.Run("wait 1", "show"));
-        s.Run("tap BtnAndroidLogInFb", "wait 2");
-        // The game panel's report at the end of a tournament stage, then the rankings shown again.
-        s.Call("IDGameCenterWrapper", "ReportTournamentScore", Singleton(s, "IDGameCenterWrapper"), 7000);
-        s.Run("wait 1");
-        s.Call("DialogManager", "ShowDialog", Singleton(s, "DialogManager"), "DialogTournamentGC");
-        string world = s.Run("wait 2", "show").Replace("\r", "");
+        // The tournament stage flown until the still ship is shot down, its score collected.
+        StartTournament(s);
+        string over = s.Run("wait 35", "show");
+        Assert.Contains(", over", over);
+        string points = long.Parse(Regex.Match(over, @"stage: points (\d+)").Groups[1].Value).ToString("000 000 000");
+        string screen = s.Run("tap BtnCollect", "wait 10", "show").Replace("\r", "");
+        Assert.Contains("dialog DialogTurnamentFriendsToBeat", screen);
+        Assert.Contains("Rank: 02\n  AllItems/Friend(Clone)/Name: PILOT\n  AllItems/Friend(Clone)/Score: " + points, screen);
+        // Back at stage selection, the tournament's ranking button.
+        string world = s.Run("tap BtnNext", "wait 10", "tap BtnGCTournaments", "wait 3", "show").Replace("\r", "");
         Assert.Contains("Page1/AllItems/Ranked(Clone)/Rank: 01\n  Rankings/Page1/AllItems/Ranked(Clone)/Name: ANNA", world);
-        Assert.Contains("Name: PILOT\n  Rankings/Page1/AllItems/Ranked(Clone)/Score: 000 007 000", world);
+        Assert.Contains("Name: PILOT\n  Rankings/Page1/AllItems/Ranked(Clone)/Score: " + points, world);
         Assert.Contains("Page1/AllItems/Ranked(Clone)/Name: BOB", world);
         string regional = s.Run("tap Dot_2", "wait 1", "show");
         Assert.Contains("Page2/AllItems/Ranked(Clone)/Name: PILOT", regional);
@@ -143,18 +165,29 @@ public class SocialTests
     }
 
     [Fact]
+    public void TheTournamentStageLoopsItsWavesWithTougherEnemiesAndNeverEnds()
+    {
+        Session s = InTournament(2, "cid", "dan", "eve", "local-player");
+        StartTournament(s);
+        // A ship that follows the waves past the end of the first lap: the waves come again, their
+        // enemies twice as tough (30 in the scene), and the stage goes on.
+        string screen = s.Run("touch down 230 300", "wait 6", "touch move 500 300", "wait 7", "touch move 230 300", "wait 6",
+            "touch move 500 300", "wait 7", "touch move 230 300", "wait 6", "show");
+        Assert.Contains("[screen] Stage_Tournament1", screen);
+        Assert.Contains("enemy EnemyRight 60", screen);
+        Assert.DoesNotContain("completed", screen);
+    }
+
+    [Fact]
     public void TheTournamentStageOpensWithEnoughFriendsShowsItsTimeAndFriendsAndClosesWhenTimeRunsOut()
     {
-        const string five = "anna | Anna\nbob | Bob\ncid | Cid\ndan | Dan\neve | Eve\n";
         System.DateTime end = System.DateTime.Now.AddSeconds(40);
-        Session s = InStage("yes", five, 40.0 / 3600, true);
-        foreach (string player in new[] { "cid", "dan", "local-player" }) Report(s, "GlobalHS", player, 100);
+        Session s = InTournament(40.0 / 3600, "cid", "dan", "local-player");
+        // The tournament's scores on the server, the player's among them.
         Report(s, "tournamentA:1:GLOB", "anna", 9000);
         Report(s, "tournamentA:1:GLOB", "bob", 3000);
         Report(s, "tournamentA:1:GLOB", "cid", 1000);
-        s.Run("tap BtnGameCenter", "wait 2", "tap BtnAndroidLogInFb", "wait 2", "tap BtnBack", "wait 2");
-        // The player's score in the tournament, as the game panel reports it at the end of the stage.
-        s.Call("IDGameCenterWrapper", "ReportTournamentScore", Singleton(s, "IDGameCenterWrapper"), 5000);
+        Report(s, "tournamentA:1:GLOB", "local-player", 5000);
         // Four friends play the game: the tournament is shown but locked.
         string screen = s.Run("tap btnstage_tournament", "wait 2", "show");
         Assert.Contains("PopUpTournamentsDetails/Locked/Friends: 4 / 5", screen);
@@ -207,10 +240,4 @@ public class SocialTests
         Assert.InRange(((System.TimeSpan)s.Call("Tournament", "getTimeSpan", t)).TotalHours, 22.9, 23);
     }
 
-    static object Singleton(Session s, string type)
-    {
-        System.Type t = s.Type("TSingleton`1").MakeGenericType(s.Type(type));
-        return t.GetProperty("singleton", BindingFlags.Static | BindingFlags.Public)?.GetValue(null)
-            ?? t.GetField("singleton", BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic).GetValue(null);
-    }
 }
