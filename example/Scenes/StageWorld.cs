@@ -106,8 +106,8 @@ public static partial class Scenes
         // The bonus stage flies down a tunnel that turns when the ship leaves its middle: its
         // unarmed waves come down the middle, and it ends when all of them are destroyed.
         bool bonus = type == GameSettings.EStageType.BONUS;
-        Wave(waves, "Wave1", bonus ? 0 : -2.5f, 15, EnemyPrefab("EnemyLeft", 30, 100, 2, drops, bonus ? null : -19), 4, path);
-        Wave(waves, "Wave2", bonus ? 0 : 2.5f, 35, EnemyPrefab("EnemyRight", 30, 100, 2, drops, bonus ? null : 19), 6, path);
+        Wave(waves, "Wave1", bonus ? 0 : -2.5f, 15, EnemyPrefab("EnemyLeft", 30, 100, 2, drops, bonus ? null : -19), bonus ? 4 : 3, path);
+        Wave(waves, "Wave2", bonus ? 0 : 2.5f, 35, EnemyPrefab("EnemyRight", 30, 100, 2, drops, bonus ? null : 19), bonus ? 6 : 4, path);
         // The endless stage (the tournament's) loops its map and waves, with the people to
         // rescue among the waves, and has no boss and no end.
         bool endless = type == GameSettings.EStageType.TOURNAMENT;
