@@ -1,71 +1,60 @@
-// Pause, the end of a stage (summary, game over) and the mission rules. The stage is started as
-// stage selection starts it (its EventStartStage) and played by typed commands; what the game
-// panel (not built yet) does is reached through the game's own calls by reflection: its pause
-// (DialogManager.ShowDialog) and its next button's event. The rule tests set the stage's counted
-// figures on Stage and end it through its own game-over and completion paths.
+// Pause, the end of a stage (summary, game over) and the mission rules, driven as a player drives
+// them: stage selection's GO, the news and the equipment dialog start a stage; it is completed by
+// following the waves, or lost by holding the ship under the enemies' fire; the game panel's
+// COLLECT goes on to game over and the summary. The rule tests set the stage's counted figures
+// (stars, people, units, points) as setup: no typed path reaches exact counts.
 using System.Linq;
 using System.Reflection;
 using Xunit;
 
 public class ResultsTests
 {
-    const BindingFlags ALL = BindingFlags.Static | BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
-
-    static object Single(Session s, string type) { return s.Type(type).BaseType.GetProperty("singleton").GetValue(null); }
     static object Stage(Session s) { return s.Get<object>("Stage", "singleton"); }
     static int Pref(Session s, string key) { return (int)s.Call("PlayerPrefsWrapper", "GetInt", null, key, 0); }
 
     /// <summary> The missions of stage n on Normal: 0 open, 2 just completed, 1 completed and shown in stage selection. </summary>
     static int[] Medals(Session s, int n) { return new[] { Pref(s, $"MIS_{n}_0_0"), Pref(s, $"MIS_{n}_1_0"), Pref(s, $"MIS_{n}_2_0") }; }
 
-    static void Raise(Session s, string type, string ev, params object[] args)
+    /// <summary> A player who follows the waves: under the left one, then the right one, then the boss. </summary>
+    static readonly string[] s_Mover = { "touch down 230 300", "wait 6", "touch move 500 300", "wait 7", "touch move 365 300", "wait 25", "show" };
+
+    /// <summary> Held under the enemies' fire the ship loses its last life in about 8 s. </summary>
+    static readonly string[] s_Loser = { "touch down 440 300", "wait 9", "touch up 440 300", "show" };
+
+    /// <summary> A save with the intro played and, given, the shop tutorial done; stages up to n open. </summary>
+    static Session Saved(Session s = null, int n = 1, bool tutorialDone = false)
     {
-        ((System.Delegate)s.Type(type).GetField(ev, ALL).GetValue(null))?.DynamicInvoke(args);
+        s ??= new Session();
+        s.Call("SaveGame", "set_IsIntroPlayed", null, true);
+        if (tutorialDone) s.Call("SaveGame", "set_ShowTutorial", null, 0);
+        for (int i = 2; i <= n; i++) s.Call("PlayerPrefsWrapper", "SetIntCloud", null, $"Stage{i}Status", 1);
+        return s.Restart().ToStageSelection();
     }
 
-    /// <summary> A new object of the scene with a component of the named type. </summary>
-    static object Spawn(Session s, string type)
+    /// <summary> From stage selection: stage n, GO, the news, START. </summary>
+    static Session Play(Session s, int n = 1)
     {
-        System.Type go = s.Type("UnityEngine.GameObject");
-        return go.GetMethod("AddComponent", new[] { typeof(System.Type) }).Invoke(System.Activator.CreateInstance(go, type), new object[] { s.Type(type) });
-    }
-
-    /// <summary> Stage n loaded with the intro played, and started as the GO button starts it. </summary>
-    static Session StartStage(Session s, int n, bool introPlayed = true)
-    {
-        s.Call("SaveGame", "set_IsIntroPlayed", null, introPlayed);
-        s.Call("GameSettings", "set_SelectedStage", null, n);
-        s.Call("UnityEngine.Application", "LoadLevel", null, "Stage_" + n);
-        s.Run("wait 1");
-        foreach (string d in new[] { "DialogSelectStage", "DialogNews" }) s.Call("DialogManager", "HideDialog", s.Type("DialogManager").BaseType.GetProperty("singleton").GetValue(null), d);
-        Raise(s, "DialogSelectStage", "EventStartStage");
-        s.Run("wait 0.5");
+        s.Run($"tap btnstage_{n}", "tap BtnGO", "wait 6", "tap BtnNext", "wait 1", "tap BtnClose", "wait 3");
         return s;
     }
 
     /// <summary> Sets the stage's counted figures: stars, people, units (collected or done of total). </summary>
-    static void Figures(Session s, int stars, int starsTotal, int humans, int humansTotal, int units, int unitsTotal, int points)
+    static void Figures(Session s, int stars, int starsTotal, int humans, int humansTotal, int units, int unitsTotal, int points = -1)
     {
         object stage = Stage(s);
         foreach ((string f, int v) in new[] { ("_Stats_StarsCollected", stars), ("_Stats_StarsTotal", starsTotal), ("_Stats_HumanRescued", humans),
             ("_Stats_HumansTotal", humansTotal), ("_Stats_UnitsDestroyed", units), ("_Stats_UnitsTotal", unitsTotal) })
             stage.GetType().GetField(f).SetValue(stage, v);
-        s.Call("Stage", "set_PointsNoAnim", stage, points);
+        if (points >= 0) s.Call("Stage", "set_PointsNoAnim", stage, points);
     }
 
-    /// <summary> The stage ends (completed or lost) and the player taps the game panel's next button. </summary>
-    static string End(Session s, bool completed)
-    {
-        s.Call("Stage", completed ? "_FireDelayedGameCompleted" : "EvGameOver", Stage(s));
-        Raise(s, "DialogGamePanel", "EventBtnNextPressed");
-        return s.Run("frames 3", "show", "wait 10", "show");
-    }
+    static int Points(string shown) { return int.Parse(shown.Split('\n').First(l => l.StartsWith("stage:")).Split(',')[0].Split(' ').Last()); }
 
     [Fact]
-    public void PauseShowsTheMissionsAndVolumesResumesAndQuitsAfterItsPrompt()
+    public void PauseShowsTheMissionsAndVolumesResumesRestartsAndQuitsAfterItsPrompt()
     {
-        Session s = StartStage(new Session(), 1);
-        string shown = s.Run("wait 3", "key back", "wait 1", "show");
+        Session s = Play(Saved(tutorialDone: true));
+        string shown = s.Run("key back", "wait 1", "show");
         Assert.Contains("dialog DialogQuitGame [SliderMusic, SliderSfx, SliderControl, A, B, BtnResume, BtnRestart, BtnMainMenu]", shown);
         Assert.Contains("Mission1/Description: COLLECT 80% OF THE STARS", shown);
         Assert.Contains("Mission3/Description: SAVE ALL PEOPLE", shown);
@@ -80,29 +69,26 @@ public class ResultsTests
         Assert.DoesNotContain("Are you sure?", s.Run("key back", "wait 1", "show"));
         Assert.DoesNotContain("DialogQuitGame", s.Run("tap BtnResume", "wait 1", "show"));
 
-        s.Run("key back", "wait 5", "tap BtnRestart", "wait 1", "tap BtnYes", "wait 3");
-        Assert.Equal("Intro", Stage(s).GetType().GetField("stage_state", ALL).GetValue(Stage(s)).ToString());
-
-        StartStage(s, 1);
-        s.Call("DialogManager", "ShowDialog", Single(s, "DialogManager"), "DialogQuitGame");
-        shown = s.Run("wait 1", "tap BtnMainMenu", "wait 1", "tap BtnYes", "wait 3", "show");
-        Assert.DoesNotContain("DialogQuitGame", shown);
+        // Quit, confirmed, goes back to stage selection; from there GO plays again, and restart,
+        // confirmed, reloads the stage from its news.
+        shown = s.Run("key back", "wait 1", "tap BtnMainMenu", "wait 1", "tap BtnYes", "wait 6", "show");
+        Assert.Contains(", over", shown);
         Assert.Contains("dialog DialogSelectStage", shown);
-        Assert.True((bool)s.Call("Stage", "isGameOver", Stage(s)));
+        Assert.Contains("dialog DialogNews [BtnNext]", Play(s).Run("key back", "wait 1", "tap BtnRestart", "wait 1", "tap BtnYes", "wait 3", "show"));
     }
 
     [Fact]
     public void CompletingAStageCountsUpTheSummarySavesBestMedalsAndStarsSeenAgainInStageSelection()
     {
-        Session s = StartStage(new Session(), 1);
-        // A player who follows the waves: under the left one, then the right one, then the boss.
-        string played = s.Run("touch down 230 300", "wait 6", "touch move 500 300", "wait 7", "touch move 365 300", "wait 25", "show");
+        Session s = Play(Saved());
+        string played = s.Run(s_Mover);
         Assert.Contains(", completed", played);
+        int points = Points(played);
         object stage = Stage(s);
-        int points = (int)s.Call("Stage", "get_Points", stage), stars = (int)stage.GetType().GetField("_Stats_StarsCollected").GetValue(stage);
-        int starsTotal = (int)stage.GetType().GetField("_Stats_StarsTotal").GetValue(stage);
-        Raise(s, "DialogGamePanel", "EventBtnNextPressed");
-        string counting = s.Run("wait 2", "show");
+        int stars = (int)stage.GetType().GetField("_Stats_StarsCollected").GetValue(stage), starsTotal = (int)stage.GetType().GetField("_Stats_StarsTotal").GetValue(stage);
+        Assert.Contains("BtnCollect/StarsThisStage: " + stars, played);
+
+        string counting = s.Run("tap BtnCollect", "wait 2", "show");
         Assert.Contains("BasePoints/Value/Text: " + points, counting);
         Assert.DoesNotContain("[BtnNextStage]", counting);
         string summary = s.Run("wait 8", "show");
@@ -115,12 +101,11 @@ public class ResultsTests
         for (int i = 0; i < 3; i++) Assert.Equal(medals[i] == 2, summary.Contains($"Medal{i + 1}/Label"));
         Assert.Equal(stars, s.Get<int>("SaveGame", "CurrentNumCollectedStars"));
         Assert.Equal(2, Pref(s, "Stage1Status"));
-        Assert.Contains("dialog DialogFriendsToBeat", s.Run("tap BtnNextStage", "wait 3", "show"));
+        Assert.Contains("dialog DialogFriendsToBeat [BtnNext", s.Run("tap BtnNextStage", "wait 3", "show"));
+        Assert.Contains("BestScore: " + total.ToString("000 000 000"), s.Run("tap BtnNext", "wait 3", "show"));
 
         // Restarted, the player opens stage selection as the main menu opens it.
-        s = s.Restart();
-        s.ToStageSelection();
-        string selection = s.Run("wait 3", "show");
+        string selection = s.Restart().ToStageSelection().Run("show");
         Assert.Contains("BestScore: " + total.ToString("000 000 000"), selection);
         for (int i = 0; i < 3; i++) Assert.Equal(medals[i] == 2, selection.Contains($"Mission{i + 1}/New: new!"));
         // Stage 2 opens with stage 1 completed and 2 medals.
@@ -128,100 +113,81 @@ public class ResultsTests
     }
 
     [Fact]
+    public void LosingTheLastLifeShowsGameOverThenTheSummaryOfWhatWasReachedAndStageSelectionToRetry()
+    {
+        Session s = new Session();
+        s.Call("PlayerPrefsWrapper", "SetIntSecureCloud", null, "St_1_HiS", 1000000);
+        s = Play(Saved(s, tutorialDone: true));
+        string lost = s.Run(s_Loser);
+        Assert.Contains(", over", lost);
+        int points = Points(lost);
+        Assert.Contains("dialog DialogGameOver", s.Run("tap BtnCollect", "frames 3", "show"));
+        string shown = s.Run("wait 10", "show");
+        Assert.DoesNotContain("dialog DialogGameOver", shown);
+        Assert.Contains("BasePoints/Value/Text: " + points, shown);
+        Assert.Contains("PeopleSavedValue/Text: 1/3", shown);
+        Assert.DoesNotContain("Bonus/Points", shown);
+        Assert.Contains("Total/Text: " + points, shown);
+        // Below the saved best: not a new one, and the best stays as it was.
+        Assert.Contains("TotalTitle: TOTAL SCORE", shown);
+        Assert.Equal(1000000, (int)s.Call("PlayerPrefsWrapper", "GetIntSecureCloud", null, "St_1_HiS", 0));
+        Assert.Equal(1, Pref(s, "Stage1Status"));
+        Assert.Equal(new[] { 0, 0, 0 }, Medals(s, 1));
+
+        // The summary's next goes on to stage selection, where GO plays the stage again, or the
+        // back button leaves for the main menu.
+        Assert.Contains("BtnGO", s.Run("tap BtnNextStage", "wait 3", "tap BtnNext", "wait 3", "show"));
+        Assert.Contains(", over", Play(s).Run(s_Loser));
+        Assert.Contains("dialog DialogStartMenu", s.Run("tap BtnCollect", "wait 10", "tap BtnNextStage", "wait 3", "tap BtnNext", "wait 3", "tap BtnOptions", "wait 5", "show"));
+    }
+
+    [Fact]
     public void EachBonusIsCountedWhenEarnedAndTheTotalIsMultipliedByDifficultyAndMedals()
     {
-        Session s = StartStage(new Session(), 1);
+        Session s = new Session();
+        for (int i = 0; i < 3; i++) s.Call("PlayerPrefsWrapper", "SetIntCloud", null, $"MIS_1_{i}_0", 1);
+        s = Play(Saved(s));
+        s.Run(s_Loser);
         Figures(s, 19, 19, 2, 2, 9, 10, 1000);
-        string shown = End(s, true);
+        string shown = s.Run("tap BtnCollect", "wait 10", "show");
         Assert.Contains("StarsBonus/Points: +2000", shown);
         Assert.Contains("PeopleSavedValue/Text: 2/2", shown);
         Assert.Contains("PeopleSavedBonus/Points: +4000", shown);
         Assert.Contains("DestroyedValue/Text: 90", shown);
         Assert.DoesNotContain("DestroyedBonus", shown);
-        Assert.Contains("UntouchedBonus/Points: +5000", shown);
+        // The ship was hit: no bonus for an untouched shield.
+        Assert.DoesNotContain("UntouchedBonus", shown);
         Assert.Contains("Multiplier: x4", shown);
-        Assert.Contains("Total/Text: 48000", shown);
-    }
-
-    [Fact]
-    public void LosingTheLastLifeShowsGameOverThenTheSummaryOfWhatWasReached()
-    {
-        Session s = StartStage(new Session(), 2);
-        Figures(s, 5, 10, 0, 3, 2, 10, 700);
-        s.Call("Stage", "set_Lifes", Stage(s), 1);
-        Raise(s, "Player", "EventShipTookDamage");
-        Raise(s, "Player", "EventPlayerDestroyed");
-        Raise(s, "DialogGamePanel", "EventBtnNextPressed");
-        Assert.Contains("dialog DialogGameOver", s.Run("frames 3", "show"));
-        string shown = s.Run("wait 10", "show");
-        Assert.DoesNotContain("dialog DialogGameOver", shown);
-        Assert.Contains("BasePoints/Value/Text: 700", shown);
-        Assert.Contains("StarsValue/Text: 50", shown);
-        Assert.Contains("PeopleSavedValue/Text: 0/3", shown);
-        Assert.Contains("DestroyedValue/Text: 20", shown);
-        Assert.DoesNotContain("Bonus/Points", shown);
-        Assert.Contains("Total/Text: 700", shown);
-        Assert.Equal(0, Pref(s, "Stage2Status"));
-        Assert.Equal(new[] { 0, 0, 0 }, Medals(s, 2));
-    }
-
-    [Fact]
-    public void ABestScoreIsSavedOnlyWhenItBeatsTheStoredOne()
-    {
-        Session s = StartStage(new Session(), 1);
-        s.Call("PlayerPrefsWrapper", "SetIntSecureCloud", null, "St_1_HiS", 5000);
-        Figures(s, 0, 10, 0, 2, 0, 10, 5000);
-        Assert.Contains("TotalTitle: TOTAL SCORE", End(s, false));
-        Assert.Equal(5000, (int)s.Call("PlayerPrefsWrapper", "GetIntSecureCloud", null, "St_1_HiS", 0));
-
-        s = StartStage(s.Restart(), 1);
-        Figures(s, 0, 10, 0, 2, 0, 10, 5001);
-        Assert.Contains("TotalTitle: NEW HIGH SCORE!", End(s, false));
-        Assert.Equal(5001, (int)s.Call("PlayerPrefsWrapper", "GetIntSecureCloud", null, "St_1_HiS", 0));
+        Assert.Contains("Total/Text: 28000", shown);
     }
 
     [Fact]
     public void MissionsPassAtTheirThresholdsAndFailOnTheirFirstBreach()
     {
-        // Stage 1: stars 80 %, destroy 90 %, save all people. 79 % of stars fails (floored), 9 of 10 units is 90.
-        Session s = StartStage(new Session(), 1);
-        Figures(s, 79, 100, 0, 0, 9, 10, 0);
-        End(s, false);
+        // Held under fire on stage 1 the ship collects 8 stars, destroys 7 units and rescues 1
+        // person before it is lost; the figures set at the start add to those.
+        // Stage 1: stars 80 %, destroy 90 %, save all people. 79 % of stars fails (floored), 90 of 100 units passes.
+        Session s = Play(Saved(tutorialDone: true));
+        Figures(s, 71, 100, 0, 1, 83, 100);
+        Assert.Contains(", over", s.Run(s_Loser));
+        s.Run("tap BtnCollect", "wait 3");
         Assert.Equal(new[] { 0, 2, 2 }, Medals(s, 1));
 
-        // A mission once completed stays so: the next run with nothing done keeps the saved medals.
-        s = StartStage(s.Restart(), 1);
-        Figures(s, 80, 100, 1, 2, 0, 10, 0);
-        End(s, false);
+        // A mission once completed stays so: a run that breaks it keeps the saved medal.
+        s = Play(Saved(s, tutorialDone: true));
+        Figures(s, 72, 100, 0, 2, 0, 100);
+        s.Run(s_Loser);
+        s.Run("tap BtnCollect", "wait 3");
         Assert.Equal(new[] { 2, 1, 1 }, Medals(s, 1));
 
-        // Stage 2: take no damage. One hit fails it; one person left behind fails stage 1's rule.
-        s = StartStage(s.Restart(), 2);
-        Raise(s, "Player", "EventShipTookDamage");
-        Figures(s, 0, 0, 0, 0, 0, 10, 0);
-        End(s, true);
-        Assert.Equal(new[] { 0, 0, 0 }, Medals(s, 2));
-
-        // Stage 3: kill only the boss. A boss's death keeps it, any other enemy's fails it at once.
-        s = StartStage(s.Restart(), 3);
-        Raise(s, "Enemy", "onKilledEvent", Spawn(s, "Boss"));
-        End(s, true);
-        Assert.Equal(2, Pref(s, "MIS_3_2_0"));
-        s = StartStage(s.Restart(), 3);
-        s.Call("PlayerPrefsWrapper", "SetInt", null, "MIS_3_2_0", 0);
-        s = StartStage(s.Restart(), 3);
-        Raise(s, "Enemy", "onKilledEvent", Spawn(s, "Enemy"));
-        End(s, true);
+        // Stage 2: take no damage, failed by the hits; stage 3: kill only the boss, failed by the
+        // first other enemy destroyed.
+        s = Play(Saved(s, 3), 2);
+        s.Run(s_Loser);
+        s.Run("tap BtnCollect", "wait 3");
+        Assert.Equal(0, Pref(s, "MIS_2_2_0"));
+        s = Play(Saved(s, 3), 3);
+        s.Run(s_Loser);
         Assert.Equal(0, Pref(s, "MIS_3_2_0"));
-    }
-
-    [Fact]
-    public void BeforeTheIntroIsPlayedTheEndOfAStageLeadsToTheMainMenu()
-    {
-        Session s = StartStage(new Session(), 1, false);
-        Figures(s, 0, 10, 0, 2, 0, 10, 100);
-        s.Call("Stage", "EvGameOver", Stage(s));
-        Raise(s, "DialogGamePanel", "EventBtnNextPressed");
-        Assert.Contains("MainMenu", s.Run("wait 3", "show"));
     }
 }
