@@ -56,6 +56,32 @@ public class ServicesTests
     }
 
     [Fact]
+    public void BeatingAStageFailedBeforeSendsNewsToFriendsAndAFriendsNewsShowsAfterGo()
+    {
+        // A friend who plays (her score on the server) with her news waiting there, and three failed
+        // tries of stage 1 in the save (GameNews's own count; a typed fail needs the game panel's quit).
+        string folder = Path.Combine(Path.GetTempPath(), "game-test-" + System.Guid.NewGuid().ToString("N"));
+        Directory.CreateDirectory(folder);
+        File.WriteAllText(Path.Combine(folder, "friends.txt"), "anna | Anna | 12500\n");
+        File.WriteAllText(Path.Combine(folder, "server.json"), "{\"Config\": [\"news\"], \"News\": {\"local-player\": {\"anna\": \"{\\\"uid\\\":\\\"anna\\\",\\\"typ\\\":0,\\\"s\\\":2,\\\"d\\\":1,\\\"n\\\":4}\"}}}");
+        Session s = new Session(folder);
+        s.Call("SaveGame", "set_IsIntroPlayed", null, true);
+        s.Call("SaveGame", "set_ShowTutorial", null, 0);
+        s.Call("PlayerPrefsWrapper", "SetString", null, "News", "{\"S1D1D\":3}");
+        s.Call("PlayerPrefsWrapper", "SetInt", null, "NewsFirstTime", 1);
+        s = s.Restart();
+        Server(s).ReportScore("GlobalHS", "anna", 12500L);
+        // Signed in through the leaderboards; GO shows her news, then stage 1 is flown to its end.
+        s.ToStageSelection().Run("wait 3", "tap BtnGameCenter", "wait 2", "tap BtnAndroidLogInFb", "wait 2", "tap BtnBack", "wait 2");
+        string news = s.Run("tap BtnGO", "wait 5", "show");
+        Assert.Contains("News: Anna beat stage 2 on NORMAL after 4 tries!", news);
+        s.Run("tap BtnNext", "wait 1", "tap BtnClose", "wait 3", "touch down 365 300", "wait 0.5", "touch up 365 300", "wait 45");
+        JsonNode sent = JsonNode.Parse((string)Stored(s)["News"]["anna"]["local-player"]);
+        Assert.Equal(1, (int)sent["s"]);
+        Assert.Equal(3, (int)sent["n"]);
+    }
+
+    [Fact]
     public void PushRegistrationPostsTheHashedToken()
     {
         Session s = InStage();

@@ -13,6 +13,8 @@ public static partial class Scenes
         {
             d._TextNews = Kit.Text("News", d.transform, 0, 0.5f, "");
             d._NoNewsTextID = "No news from your friends";
+            d._NewsTextIDs = new[] { "{0} beat stage {1} on {2} after {3} tries!" };
+            d._DifficultyTextIDs = new[] { "NORMAL", "HARD", "INSANE" };
             d._BtnNext = Kit.Button<TButton>("BtnNext", d.transform, 0, -2.4f, 1.2f, 0.4f, "NEXT").gameObject;
         });
         Panel<DialogEquipShip>(dm, gui, "DialogEquipShip", false, EquipShip);
