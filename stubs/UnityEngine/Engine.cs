@@ -20,6 +20,7 @@ namespace UnityEngine
         static Dictionary<string, MethodInfo> s_Methods = new Dictionary<string, MethodInfo>();
         static string s_sPendingLevel;
         static int s_nSuspend;
+        static bool s_bLaunched;
 
         /// <summary> Where Debug.Log and the host's reports go. </summary>
         public static TextWriter Out = System.Console.Out;
@@ -48,7 +49,7 @@ namespace UnityEngine
         {
             foreach (GameObject go in s_Objects.ToArray()) if (go.transform.parent == null) DestroyNow(go);
             s_Objects.Clear(); s_DestroyQueue.Clear(); s_DelayedDestroy.Clear();
-            s_sPendingLevel = null; s_nSuspend = 0; QuitRequested = false; Errors.Clear(); s_Reported.Clear();
+            s_sPendingLevel = null; s_nSuspend = 0; s_bLaunched = false; QuitRequested = false; Errors.Clear(); s_Reported.Clear();
             Time.Reset(); Input.Reset(); Application.Reset(); Resources.Reset(); Physics.Reset();
         }
 
@@ -256,6 +257,8 @@ namespace UnityEngine
             MonoBehaviour[] running = Running().ToArray();
             foreach (MonoBehaviour mb in running)
                 if (Live(mb) && !mb.m_bStarted) { mb.m_bStarted = true; Message(mb, "Start"); }
+            // As on a device, the app's launch counts as a resume: the first scene's objects get OnApplicationPause(false).
+            if (!s_bLaunched) { s_bLaunched = true; foreach (MonoBehaviour mb in running) if (Live(mb)) Message(mb, "OnApplicationPause", false); }
             foreach (MonoBehaviour mb in running)
                 if (Live(mb) && mb.m_bStarted) Message(mb, "Update");
             foreach (MonoBehaviour mb in running) RunInvokes(mb);
