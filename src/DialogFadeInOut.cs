@@ -158,6 +158,8 @@ public class DialogFadeInOut : DialogInOut
                     m_fTimer = 0;
                     m_eState = EState.HIDDEN;
                     ApplyAlpha();
+                    // Hidden at the end, as the plain DialogInOut hides at once.
+                    gameObject.SetActive(false);
                     if (_EvEndHiding != null)
                     {
                         _EvEndHiding();

@@ -12,9 +12,10 @@ public class DialogManager : TSingleton<DialogManager>
 
     private List<TDialog> m_vShown = new List<TDialog>();
 
+    /// <summary> The shown dialogs still open: visible, or closing until their fade-out ends. </summary>
     public int NumOpenedDialogs
     {
-        get { return VisibleDialogs().Count; }
+        get { return System.Array.FindAll(_Dialogs, d => d && d.gameObject.activeInHierarchy).Length; }
     }
 
     public TDialog GetDialog(string strName)

@@ -69,12 +69,14 @@ public class ResultsTests
         Assert.DoesNotContain("Are you sure?", s.Run("key back", "wait 1", "show"));
         Assert.DoesNotContain("DialogQuitGame", s.Run("tap BtnResume", "wait 1", "show"));
 
-        // Quit, confirmed, goes back to stage selection; from there GO plays again, and restart,
-        // confirmed, reloads the stage from its news.
+        // Quit, confirmed, goes back to stage selection (its interstitial ad pauses nothing); from
+        // there GO plays again, and restart, confirmed, reloads the stage from its news and plays.
         shown = s.Run("key back", "wait 1", "tap BtnMainMenu", "wait 1", "tap BtnYes", "wait 6", "show");
         Assert.Contains(", over", shown);
         Assert.Contains("dialog DialogSelectStage", shown);
+        Assert.DoesNotContain("DialogQuitGame", shown);
         Assert.Contains("dialog DialogNews [BtnNext]", Play(s).Run("key back", "wait 1", "tap BtnRestart", "wait 1", "tap BtnYes", "wait 3", "show"));
+        Assert.True(Points(s.Run("tap BtnNext", "wait 1", "tap BtnClose", "touch down 230 300", "wait 6", "show")) > 0);
     }
 
     [Fact]

@@ -8,6 +8,9 @@ public static partial class Scenes
         Engine.RegisterScene("Title", Title);
         Engine.RegisterScene("MainMenu", MainMenu);
         RegisterStages();
+        // The project's script execution order: the fades' end events (the fade screen's set the
+        // game time that the next stage runs on) come after the dialogs' own updates.
+        Engine.ExecutionOrder["DialogFadeInOut"] = 100;
         // The texts of each language, as Unity's Resources/Localization folder holds them.
         foreach (LocalizationManager.ELanguageID language in System.Enum.GetValues(typeof(LocalizationManager.ELanguageID)))
             Resources.Register("Localization/" + language, new TextAsset(System.IO.File.ReadAllText(

@@ -38,6 +38,9 @@ namespace UnityEngine
             return Settings.TryGetValue(key, out string v) && !string.IsNullOrEmpty(v) ? v : defaultValue;
         }
 
+        /// <summary> The project's script execution order: scripts named here run before (below 0) or after (above 0) the rest. </summary>
+        public static Dictionary<string, int> ExecutionOrder = new Dictionary<string, int>();
+
         public static void RegisterScene(string name, System.Action build) { s_Scenes[name] = build; }
         public static bool HasScene(string name) { return s_Scenes.ContainsKey(name); }
 
@@ -244,7 +247,7 @@ namespace UnityEngine
             foreach (GameObject go in s_Objects.ToArray())
                 if (!go.m_bDestroyed && go.activeInHierarchy)
                     foreach (Component c in go.m_Components) if (c is MonoBehaviour mb && !mb.m_bDestroyed) list.Add(mb);
-            return list;
+            return list.OrderBy(mb => ExecutionOrder.GetValueOrDefault(mb.GetType().Name));
         }
 
         static bool Live(MonoBehaviour mb) { return mb && mb.enabled && mb.gameObject.activeInHierarchy; }
