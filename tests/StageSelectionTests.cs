@@ -111,7 +111,8 @@ public class StageSelectionTests
             p.Call("Util", "SaveTime", null, "HangarExitTime", System.DateTime.Now.AddSeconds(-100));
         });
         Assert.Contains("Hangar/Planes: 04/5", s.Run("show"));
-        Assert.Contains("Hangar/NextPlane: 00:00:", s.Run("show"));
+        // The next one in 68 s, less the seconds since the stage with its hangar loaded.
+        Assert.Contains("Hangar/NextPlane: 00:01:0", s.Run("show"));
     }
 
     [Fact]
@@ -122,12 +123,9 @@ public class StageSelectionTests
         s.Call("SaveGame", "set_CurrentNumCollectedStars", null, 200);
         s.Call("SaveGame", "set_UpgradeLevelLaserEnergy", null, 0);
         s.Call("SaveGame", "set_UpgradeLevelMegaBomb", null, 0);
-        s = s.Restart();
-        s.Run("wait 5");
-        // The stage's scene loaded again (as after a restart of the stage): its news, then equipping.
-        s.Call("PlayerPrefsWrapper", "SetInt", null, "ShowStageSelector", 0);
-        s.Call("UnityEngine.Application", "LoadLevel", null, "Stage_1");
-        string shown = s.Run("wait 1", "tap BtnNext", "wait 1", "show");
+        s = s.Restart().ToStageSelection();
+        // GO, the news, then equipping.
+        string shown = s.Run("tap BtnGO", "wait 6", "tap BtnNext", "wait 1", "show");
         Assert.Contains("StarsLeft/Stars: ±200", shown);
         Assert.Contains("EnergyShield/Locked: locked", shown);
         Assert.Contains("MegaBomb/Price/Value: 20±", shown);

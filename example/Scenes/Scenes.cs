@@ -51,7 +51,6 @@ public static partial class Scenes
         Kit.Add<AudioSource>("Slot2", music.transform);
         music._Songs = new[] { new AudioClip { name = "MenuSong1", length = 40 }, new AudioClip { name = "MenuSong2", length = 40 } };
         Kit.Fill(music);
-        PersistentHangar();
         Kit.Fill(Kit.Add<IDSocial>("IDSocial"));
         ServiceObjects();
     }

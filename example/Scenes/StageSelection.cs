@@ -8,6 +8,7 @@ public static partial class Scenes
 
     static void StageSelection(Transform gui, DialogManager dm)
     {
+        PersistentHangar();
         Panel<DialogSelectStage>(dm, gui, "DialogSelectStage", true, SelectStage);
         Panel<DialogNews>(dm, gui, "DialogNews", false, d =>
         {
@@ -21,8 +22,9 @@ public static partial class Scenes
     }
 
     /// <summary>
-    /// The hangar, kept across loads: 5 planes at most, a new one every 60 s and 12 s more for
-    /// each upgrade level owned (84 s for a new pilot), a speed-up for 10 stars a minute left.
+    /// The hangar, made with the first stage scene (beside its GlobalGameData) and kept across
+    /// loads: 5 planes at most, a new one every 60 s and 12 s more for each upgrade level owned
+    /// (84 s for a new pilot), a speed-up for 10 stars a minute left.
     /// </summary>
     static void PersistentHangar()
     {

@@ -300,13 +300,21 @@ namespace UnityEngine
         {
             foreach (KeyValuePair<Object, float> d in s_DelayedDestroy.ToArray())
                 if (Time.time >= d.Value) { s_DelayedDestroy.Remove(d); QueueDestroy(d.Key); }
+            DestroyQueued();
+            if (s_sPendingLevel == null) return;
+            LoadScene(s_sPendingLevel);
+            // What the new scene's Awake destroyed (a singleton's duplicate) goes before its first frame.
+            DestroyQueued();
+        }
+
+        static void DestroyQueued()
+        {
             while (s_DestroyQueue.Count > 0)
             {
                 Object[] queue = s_DestroyQueue.ToArray();
                 s_DestroyQueue.Clear();
                 foreach (Object o in queue) DestroyNow(o);
             }
-            if (s_sPendingLevel != null) LoadScene(s_sPendingLevel);
         }
     }
 }
