@@ -80,14 +80,18 @@ public class ServicesTests
         Session s = Saved(0, new Session(folder));
         Server(s).ReportScore("GlobalHS", "anna", 12500L);
         s.Call("PlayerPrefsWrapper", "SetInt", null, "NewsFirstTime", 1);
-        s.Call("PlayerPrefsWrapper", "SetString", null, "News", "{\"S1D1D\":2}");
         // Signed in through the friends dialog; GO shows her news.
         s = s.Restart().ToStageSelection();
         s.Run("wait 1", "tap BtnGameCenter", "wait 2", "tap BtnAndroidLogInFb", "wait 2", "tap BtnBack", "wait 2");
         Assert.Contains("News: Anna beat stage 2 on NORMAL after 4 tries!", s.Run("tap BtnGO", "wait 6", "show"));
 
-        // Stage 1 beaten after two lost tries (GameNews's count in the save: the typed losses
-        // are not repeatable yet, the enemies' fire differs from run to run).
+        // Stage 1 lost twice (held under the enemies' fire; then the summary and the friends to
+        // beat lead back to stage selection), then beaten.
+        for (int i = 0; i < 2; i++)
+        {
+            Assert.Contains(", over", s.Run("tap BtnNext", "wait 1", "tap BtnClose", "wait 1", "touch down 440 300", "wait 12", "touch up 440 300", "show"));
+            s.Run("tap BtnCollect", "wait 10", "tap BtnNextStage", "wait 10", "tap BtnNext", "wait 5", "tap BtnGO", "wait 6");
+        }
         s.Run("tap BtnNext", "wait 1", "tap BtnClose", "wait 1");
         Assert.Null(Stored(s)["News"]["anna"]);
         Assert.Contains(", completed", s.Run("touch down 230 300", "wait 6", "touch move 500 300", "wait 7", "touch move 365 300", "wait 25", "show"));
