@@ -12,7 +12,7 @@ public class DialogManager : TSingleton<DialogManager>
 
     private List<TDialog> m_vShown = new List<TDialog>();
 
-    /// <summary> The shown dialogs still open: visible, or closing until their fade-out ends. </summary>
+    /// <summary> The scene's dialogs still open: visible, or closing until their fade-out ends. </summary>
     public int NumOpenedDialogs
     {
         get { return System.Array.FindAll(_Dialogs, d => d && d.gameObject.activeInHierarchy).Length; }
