@@ -3,8 +3,13 @@ using UnityEngine;
 
 public class PlayerIntro : Player
 {
+	// The save's upgrade levels before the intro's show ship wrote its own, given back at its end.
+	private int[] m_nSavedUpgradeLevels;
+
 	protected override void Awake()
 	{
+		m_nSavedUpgradeLevels = new int[] { SaveGame.UpgradeLevelLaserEnergy, SaveGame.UpgradeLevelEnergyShield, SaveGame.UpgradeLevelMagnet,
+			SaveGame.UpgradeLevelMegaBomb, SaveGame.UpgradeLevelSingleShotFrequency, SaveGame.UpgradeLevelDoubleShotFrequency, SaveGame.UpgradeLevelMissileShotFrequency };
 		base.Awake();
 		
 		Intro.EventIntroFlyInto += EvIntroFlyInto;
@@ -63,6 +68,13 @@ public class PlayerIntro : Player
 		GameSettings.SelectedShip = 0;
 		GameSettings.SelectedStage = 1;
 		Player.CleanupCollectedUpgrades();
+		SaveGame.UpgradeLevelLaserEnergy = m_nSavedUpgradeLevels[0];
+		SaveGame.UpgradeLevelEnergyShield = m_nSavedUpgradeLevels[1];
+		SaveGame.UpgradeLevelMagnet = m_nSavedUpgradeLevels[2];
+		SaveGame.UpgradeLevelMegaBomb = m_nSavedUpgradeLevels[3];
+		SaveGame.UpgradeLevelSingleShotFrequency = m_nSavedUpgradeLevels[4];
+		SaveGame.UpgradeLevelDoubleShotFrequency = m_nSavedUpgradeLevels[5];
+		SaveGame.UpgradeLevelMissileShotFrequency = m_nSavedUpgradeLevels[6];
 		base.EvGameOver();
 	}
 }

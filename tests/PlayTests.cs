@@ -63,6 +63,14 @@ public class PlayTests
         Assert.Contains("ship at", s.Run("wait 6", "show"));
         Assert.Contains("dialog DialogStartMenu", s.Run("wait 30", "show"));
         Assert.True(s.Get<bool>("SaveGame", "IsIntroPlayed"));
+        // The intro's show ship leaves the save's own upgrade levels: a new save's, in the shop's tutorial after stage 1.
+        s.Call("SaveGame", "set_ShowTutorial", null, 1);
+        string shop = s.Restart().ToStageSelection().Run("tap BtnSHOP", "wait 3", "tap BtnResume", "wait 1", "show");
+        Assert.Contains("dialog DialogUpgradeShop [Scroll, plus_shield]", shop);
+        Assert.Contains("SingleShot/Quads: ..........", shop);
+        Assert.Contains("DoubleShot/Quads: ----------", shop);
+        Assert.Contains("Laser/Quads: ----------", shop);
+        Assert.Contains("Magnet/Quads: ----------", shop);
     }
 
     [Fact]
