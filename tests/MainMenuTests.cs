@@ -30,6 +30,10 @@ public class MainMenuTests
         Assert.Contains("BtnStartGame/Label: START GAME", menu);
         Assert.Contains("[open url] www.gamestudio.example", s.Run("tap BtnMoreGames"));
         Assert.Contains("dialog DialogFriendsToBeat", s.Run("tap BtnGameCenter", "wait 1", "show"));
+        Assert.Contains("dialog DialogSelectStage [", s.Run("wait 2", "tap BtnNext", "wait 5", "show"));
+        // The stage selector's ad was a video, which the hangar takes as a plane: its OK, then GO starts the stage.
+        Assert.Contains("dialog DialogNews", s.Run("tap BtnAdsThanks", "wait 1", "tap BtnGO", "wait 6", "show"));
+        Assert.Contains("enemy", s.Run("tap BtnNext", "wait 1", "tap BtnClose", "wait 3", "show"));
 
         s = Menu(s);
         Assert.Contains("[screen] Stage_1", s.Run("tap BtnStartGame", "wait 2", "show"));

@@ -1,6 +1,6 @@
 // The main menu scene ("MainMenu", DialogStartMenu): start game, leaderboards (the friends to
-// beat), options, statistics, more games, exit; the options dialog with its volume sliders,
-// control scheme, language and cloud switches, help and credits.
+// beat, then stage selection), options, statistics, more games, exit; the options dialog with its
+// volume sliders, control scheme, language and cloud switches, help and credits.
 using UnityEngine;
 
 public static partial class Scenes
@@ -37,6 +37,8 @@ public static partial class Scenes
         Kit.Label(statistics.GetDialogComponent("BtnNext").transform, "ID_NEXT");
 
         SocialDialogs(gui.transform, dialogs);
+        // Stage selection is held by the stage scene, where START GAME reaches it; the friends to beat go there the same way.
+        Dialog<MenuStageSelection>(dialogs, gui.transform, "DialogSelectStage", false);
         MenuExtras(guiCamera._GUICamera);
         // Awake in the scene, as Unity's scene holds it: its Start hides it until it is shown.
         dialogs.GetDialog("DialogFriendsToBeat").gameObject.SetActive(true);
@@ -71,5 +73,20 @@ public static partial class Scenes
         Kit.Layout(options);
         dm._Dialogs = Append(dm._Dialogs, options);
         go.SetActive(false);
+    }
+}
+
+/// <summary> The main menu's DialogSelectStage: shown, it loads the selected stage's scene with stage selection first, as START GAME does. </summary>
+public class MenuStageSelection : TDialog
+{
+    public override bool Visible
+    {
+        get { return false; }
+        set
+        {
+            if (!value) return;
+            PlayerPrefsWrapper.SetInt("ShowStageSelector", 1);
+            TSingleton<LevelLoadingScreen>.singleton.Visible = true;
+        }
     }
 }
