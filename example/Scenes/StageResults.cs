@@ -38,9 +38,9 @@ public static partial class Scenes
             d._SliderControl = Slider("SliderControl", t, "Touch / Relative");
             d._ControlTypeCheckBox = new TCheckBox[] { Kit.Button<TCheckBox>("A", t, 0, 0, 0.6f, 0.25f, "Touch"), Kit.Button<TCheckBox>("B", t, 0, 0, 0.6f, 0.25f, "Relative") };
             d._TextNumShips = Kit.Text("NumShips", t, 1.2f, 1.6f, "");
-            d._StageLocalizationID = "STAGE";
-            d._BonusStageLocalizationID = "BONUS STAGE";
-            d._TournamentLocalizationID = "TOURNAMENT";
+            d._StageLocalizationID = "ID_STAGE";
+            d._BonusStageLocalizationID = "ID_BONUS_STAGE";
+            d._TournamentLocalizationID = "ID_TOURNAMENT";
             d._ColorMissionCompleted = Color.green;
             d._ColorMissionNotCompleted = Color.white;
             d._DetailsStageName = Kit.Text("StageName", t, 0, 1.2f, "");
@@ -85,7 +85,7 @@ public static partial class Scenes
         {
             Transform t = d.transform;
             d._TextCurrentStage = Kit.Text("Stage", t, 0, 2.5f, "");
-            d._TextIDStage = "STAGE";
+            d._TextIDStage = "ID_STAGE";
             d._ColorPerfect = Color.yellow;
             d._TextBaseScore = Kit.Text("Points", t, -1.2f, 2.0f, "Points");
             d._TextBasePointsScaleAnim = Kit.Add<DialogBounceScaleInOut>("BasePoints", t, 0.8f, 2.0f);
@@ -172,15 +172,15 @@ public static partial class Scenes
         {
             TMission third = ((i + 1) % 3) switch
             {
-                1 => Mission<MissionSaveAllHumans>("SAVE ALL PEOPLE"),
-                2 => Mission<MissionTakeNoDamage>("TAKE NO DAMAGE"),
-                _ => Mission<MissionKillOnlyBoss>("KILL ONLY THE BOSS"),
+                1 => Mission<MissionSaveAllHumans>("ID_MISSION_SAVE_ALL"),
+                2 => Mission<MissionTakeNoDamage>("ID_MISSION_NO_DAMAGE"),
+                _ => Mission<MissionKillOnlyBoss>("ID_MISSION_ONLY_BOSS"),
             };
             manager._GameMissions[i] = new MissionsManager.LevelMissionsContainer { _Missions = new TMission[] { StarsMission(80), DestroyMission(90), third } };
         }
         manager._BonusMissions = new MissionsManager.LevelMissionsContainer[2];
         for (int i = 0; i < manager._BonusMissions.Length; i++)
-            manager._BonusMissions[i] = new MissionsManager.LevelMissionsContainer { _Missions = new TMission[] { StarsMission(90), DestroyMission(100), Mission<MissionTakeNoDamage>("TAKE NO DAMAGE") } };
+            manager._BonusMissions[i] = new MissionsManager.LevelMissionsContainer { _Missions = new TMission[] { StarsMission(90), DestroyMission(100), Mission<MissionTakeNoDamage>("ID_MISSION_NO_DAMAGE") } };
         // As FindAllMissions leaves it in the editor: the count of missions a stage has.
         manager._Missions = manager._GameMissions[0]._Missions;
         Kit.Fill(manager);
@@ -188,14 +188,14 @@ public static partial class Scenes
 
     static TMission StarsMission(int percent)
     {
-        MissionCollectStarsPercent m = Mission<MissionCollectStarsPercent>("COLLECT {0}% OF THE STARS");
+        MissionCollectStarsPercent m = Mission<MissionCollectStarsPercent>("ID_MISSION_STARS");
         m._PercentStarsToComplete = percent;
         return m;
     }
 
     static TMission DestroyMission(int percent)
     {
-        MissionDestroyObjectsPercent m = Mission<MissionDestroyObjectsPercent>("DESTROY {0}% OF THE ENEMIES");
+        MissionDestroyObjectsPercent m = Mission<MissionDestroyObjectsPercent>("ID_MISSION_DESTROY");
         m._PercentToComplete = percent;
         return m;
     }

@@ -13,9 +13,9 @@ public static partial class Scenes
         Panel<DialogNews>(dm, gui, "DialogNews", false, d =>
         {
             d._TextNews = Kit.Text("News", d.transform, 0, 0.5f, "");
-            d._NoNewsTextID = "No news from your friends";
-            d._NewsTextIDs = new[] { "{0} beat stage {1} on {2} after {3} tries!" };
-            d._DifficultyTextIDs = new[] { "NORMAL", "HARD", "INSANE" };
+            d._NoNewsTextID = "ID_NEWS_NONE";
+            d._NewsTextIDs = new[] { "ID_NEWS_BEATEN" };
+            d._DifficultyTextIDs = new[] { "ID_DIFFICULTY_NORMAL", "ID_DIFFICULTY_HARD", "ID_DIFFICULTY_INSANE" };
             d._BtnNext = Kit.Button<TButton>("BtnNext", d.transform, 0, -2.4f, 1.2f, 0.4f, "NEXT").gameObject;
         });
         Panel<DialogEquipShip>(dm, gui, "DialogEquipShip", false, EquipShip);
@@ -60,9 +60,9 @@ public static partial class Scenes
     static void SelectStage(DialogSelectStage d)
     {
         Transform t = d.transform;
-        d._StageLocalizationID = "STAGE";
-        d._BonusStageLocalizationID = "BONUS STAGE";
-        d._MaxNumPlanesID = "HANGAR FULL";
+        d._StageLocalizationID = "ID_STAGE";
+        d._BonusStageLocalizationID = "ID_BONUS_STAGE";
+        d._MaxNumPlanesID = "ID_HANGAR_FULL";
         d._ColorStageLocked = Color.gray;
         d._ColorStageUnlocked = Color.white;
         d._MaterialMedalsOn = new Material[4];
@@ -277,10 +277,10 @@ public static partial class Scenes
         Kit.Text("Text", pop._FadeCommingSoon.transform, 0, 0.6f, "COMING SOON");
         pop._FadePoll = Kit.Add<DialogFadeInOut>("Poll", pop.transform);
         d.m_PollBar = Kit.Quad("Bar", pop._FadePoll.transform, 0, 0.3f, 2, 0.2f, Color.white).gameObject;
-        d.m_PollSectorText = PollText(pop._FadePoll.transform, "Sector", 1.1f, "SECTOR {0}: VOTE TO OPEN IT");
+        d.m_PollSectorText = PollText(pop._FadePoll.transform, "Sector", 1.1f, "ID_POLL_SECTOR");
         d.m_PollResultText = Kit.Text("Result", pop._FadePoll.transform, 0, 0.3f, "");
-        d.m_PollPilotsText = PollText(pop._FadePoll.transform, "Pilots", 0.8f, "{0} PILOTS VOTED");
-        d.m_PollToGoText = PollText(pop._FadePoll.transform, "ToGo", 0.55f, "{0} TO GO");
+        d.m_PollPilotsText = PollText(pop._FadePoll.transform, "Pilots", 0.8f, "ID_POLL_PILOTS");
+        d.m_PollToGoText = PollText(pop._FadePoll.transform, "ToGo", 0.55f, "ID_POLL_TO_GO");
         Kit.Button<TButton>("BtnPollVoteYES", pop._FadePoll.transform, 0, -0.1f, 0.6f, 0.3f, "VOTE");
         foreach (DialogFadeInOut f in new[] { pop._FadeFinishPrevStage, pop._FadeCommingSoon, pop._FadePoll }) f._FadeTime = 0.3f;
         Kit.Fill(pop);

@@ -26,9 +26,9 @@ public static partial class Scenes
             shop._Scroll = Kit.Fill(Kit.Add<DialogCOScrollerOpt>("Scroll", t));
             shop._BtnNext = Kit.Button<TButton>("BtnClose", t, 0, 0, label: "Back");
             shop._BtnInApp = Kit.Button<TButton>("BtnIAP", t, 0, 0, label: "Get stars");
-            shop._UpgradeTextID = "Upgrade";
-            shop._EquipTextID = "Equip";
-            shop._FullTextID = "Full";
+            shop._UpgradeTextID = "ID_SHOP_UPGRADE";
+            shop._EquipTextID = "ID_SHOP_EQUIP";
+            shop._FullTextID = "ID_SHOP_FULL";
             shop._ColorNameEquip = shop._ColorBtnPlusTextEquip = shop._ColorBtnPlusTextUpgradeEquip = shop._ColorIconEquip = Color.yellow;
             shop._ColorNameCanUpgrade = shop._ColorBtnPlusTextCanUpgrade = shop._ColorBtnPlusTextUpgradeCanUpgrade = Color.white;
             shop._ColorNameCanNotUpgrade = shop._ColorBtnPlusTextCanNotUpgrade = Color.gray;
