@@ -61,6 +61,7 @@ public class MainMenuTests
             Assert.Contains("Language: BAHASA: INDONESIA", shown);
             Assert.Contains("SliderMusic/Label: MUSIK", shown);
         }
+        Assert.Contains("Hangar/NextPlane: HANGGAR PENUH", s.Run("key back", "wait 2", "show"));
         Assert.Empty(s.Get<System.Collections.IList>("UnityEngine.Engine", "Errors"));
     }
 

@@ -196,7 +196,7 @@ public class SocialTests
         Report(s, "GlobalHS", "eve", 100);
         s.Run("tap btnstage_1", "wait 1", "tap BtnGameCenter", "wait 3", "tap BtnBack", "wait 2");
         screen = s.Run("tap btnstage_tournament", "wait 2", "show");
-        Assert.Contains("Unlocked/TimeDescription: ID_M_TOURNAMENT_ENDS", screen);
+        Assert.Contains("Unlocked/TimeDescription: TOURNAMENT ENDS IN", screen);
         Assert.Matches("Unlocked/Timer: 0:00:[0-4][0-9]", screen);
         Assert.Contains("Friend1/Alias: ANNA", screen);
         Assert.Contains("Friend3/Alias: BOB", screen);
@@ -206,7 +206,7 @@ public class SocialTests
         // Its time runs out: the stage closes and the ring counts to the next one.
         System.Threading.Thread.Sleep(end - System.DateTime.Now + System.TimeSpan.FromSeconds(1));
         screen = s.Run("wait 2", "show");
-        Assert.Contains("Unlocked/TimeDescription: ID_M_TOURNAMENT_STARTS", screen);
+        Assert.Contains("Unlocked/TimeDescription: NEXT TOURNAMENT STARTS IN", screen);
         Assert.Contains("BtnGO/State: NOT ACTIVE", screen);
     }
 
