@@ -270,9 +270,8 @@ public class DialogOptions : TDialog
         {
             case "BtnResume": 
             {
-                // The fade stays shown under the loading screen; only help and credits fade it
-                // back out.
                 TSingleton<LevelLoadingScreen>.singleton.Visible = true;
+                TSingleton<FadeScreen>.singleton.Visible = false;
                 break; 
             }
            

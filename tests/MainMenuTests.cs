@@ -65,7 +65,9 @@ public class MainMenuTests
             Assert.Contains("Language: BAHASA: INDONESIA", shown);
             Assert.Contains("SliderMusic/Label: MUSIK", shown);
         }
-        Assert.Contains("Hangar/NextPlane: HANGGAR PENUH", s.Run("key back", "wait 2", "show"));
+        string selection = s.Run("key back", "wait 2", "show");
+        Assert.Contains("Hangar/NextPlane: HANGGAR PENUH", selection);
+        Assert.Contains("Details/StageName: TAHAP 01", selection);
         Assert.Empty(s.Get<System.Collections.IList>("UnityEngine.Engine", "Errors"));
     }
 
