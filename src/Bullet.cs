@@ -120,8 +120,9 @@ public class Bullet : MonoBehaviour
             {
                 child.gameObject.SetActive(true);
             }
-			collider.enabled = true;
 		}
+		// Player shots leaving the view had their collider turned off before they were pooled.
+		collider.enabled = true;
 	}
 	
 	protected virtual void Update () 

@@ -39,9 +39,9 @@ public class BulletLaser : Bullet {
 		base.Update();  
         
         m_sfxBeam.SetVolume(this.volume);
-        // Damage is per second; it is scaled by frame time because OnTriggerStay applies it on
-        // each contact tick.
-        this.laserDamage = this.Damage * Time.deltaTime;
+        // Damage is per second; it is scaled by the physics step because OnTriggerStay applies it
+        // on each physics tick.
+        this.laserDamage = this.Damage * Time.fixedDeltaTime;
 	}
 	
 	void OnTriggerStay(Collider other)

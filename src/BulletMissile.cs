@@ -148,8 +148,9 @@ public class BulletMissile : Bullet
 			}
 		}
 		 
-		// The clamp keeps speed between start and end even if the acceleration overshoots.
-		speed = Mathf.Clamp(speed, startSpeed * speedMultiplier, endSpeed * speedMultiplier);
+		// The clamp keeps speed between start and end even if the acceleration overshoots, for
+		// missiles that slow down as well as those that speed up.
+		speed = Mathf.Clamp(speed, Mathf.Min(startSpeed, endSpeed) * speedMultiplier, Mathf.Max(startSpeed, endSpeed) * speedMultiplier);
 		m_vSpeed = dir * speed;
 	}
 	

@@ -130,14 +130,14 @@ public class BulletMissileEMP : Bullet
             // snap rotation
             dir.y = 0;
             dir.Normalize();
-            // LookAt takes a world point, so this aims at the direction vector treated as a
-            // position.
-            m_COTransform.LookAt(dir);
+            // LookAt takes a world point, so it aims at the point one step along the direction.
+            m_COTransform.LookAt(m_COTransform.position + dir);
         }
 
-        // Needs a target here; launching is only meant for enemy missiles, whose target is set in
-        // Init.
-        dir = (target.position - m_COTransform.position).normalized;
+        // Enemy missiles turn toward the target set in Init; a player missile has none yet and
+        // keeps its heading.
+        if (target != null)
+            dir = (target.position - m_COTransform.position).normalized;
         dir = Vector3.Lerp(m_COTransform.forward, dir, 0.3f);
         // change speed
         if (accel > 1f) // speed up
@@ -258,7 +258,7 @@ public class BulletMissileEMP : Bullet
 			}
 		}
 		 
-		speed = Mathf.Clamp(speed, startSpeed * speedMultiplier, endSpeed * speedMultiplier);
+		speed = Mathf.Clamp(speed, Mathf.Min(startSpeed, endSpeed) * speedMultiplier, Mathf.Max(startSpeed, endSpeed) * speedMultiplier);
 		m_vSpeed = dir * speed;
 	}
 	

@@ -181,6 +181,7 @@ public class EnemyPanel : MonoBehaviour
         }
         else
         {
+            m_fHealthPercent = 0;
             EvEndHiding();
         }
 

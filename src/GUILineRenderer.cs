@@ -127,6 +127,8 @@ public class GUILineRenderer : MonoBehaviour
         {
             m_Mesh = new Mesh();
         }
+        // A reused mesh drops its old triangles first, which may index past a smaller vertex array.
+        m_Mesh.Clear();
         m_Mesh.vertices = vertices;
         m_Mesh.uv = uvs;
         m_Mesh.triangles = triangles;

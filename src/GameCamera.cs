@@ -466,8 +466,8 @@ public class GameCamera : MonoBehaviour
     public void AddScrollSpeed(float add)
     {
         m_fTargetSpeed += add;
-        // Target speed stays within 0 to 2.
-        m_fTargetSpeed = Mathf.Clamp(m_fTargetSpeed, 0.0f, 2.0f);
+        // Target speed stays within 0 to twice the stage's speed.
+        m_fTargetSpeed = Mathf.Clamp(m_fTargetSpeed, 0.0f, Speed * 2.0f);
     }
 
     public void EnableCameras(bool bEnable = true)

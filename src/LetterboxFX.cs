@@ -60,8 +60,8 @@ public class LetterboxFX : MonoBehaviour
     {
         Camera.main.clearFlags = CameraClearFlags.Nothing;
         m_ClearCamera.enabled = true;
-        // The negative speed makes Update run the timer down and then turn the margins off at 0.
-        m_fFadeSpeed = -_MarginFadeSpeed;
+        // The positive speed makes Update run the timer up, fading the margins in, and stop at 1.
+        m_fFadeSpeed = _MarginFadeSpeed;
         UpdateSize();
         enabled = true;
     }

@@ -155,9 +155,8 @@ public class LetterboxGuiFX : TSingleton<LetterboxGuiFX>
         // Zero speed means no fade has been requested yet, so the timer is left untouched.
         if( Mathf.Abs( m_fFadeSpeed ) > float.Epsilon )
         {
-            // Dividing by timeScale keeps the fade at real-time speed while the game is slowed; a
-            // timeScale of 0 makes this step divide by zero.
-            m_fTimer += m_fFadeSpeed * Time.deltaTime / Time.timeScale;
+            // Unscaled time keeps the fade at real-time speed while the game is slowed or paused.
+            m_fTimer += m_fFadeSpeed * Time.unscaledDeltaTime;
             if( m_fFadeSpeed> 0.0f )
             {
                 if( m_fTimer >= 1.0f )

@@ -25,7 +25,7 @@ public class MiniBossWreckAutoPath : MonoBehaviour {
 		
 		// Velocity is fixed once in world space here, so later rotation of the wreck does not
 		// steer its path.
-		m_vGlobalVelocity = m_CoTransform.TransformDirection( m_CoTransform.forward * _StartVelocity );
+		m_vGlobalVelocity = m_CoTransform.forward * _StartVelocity;
 		m_StartRotation = m_CoTransform.rotation;
 	} // End of Start()
 	

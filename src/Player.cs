@@ -1339,6 +1339,9 @@ public class Player : MonoBehaviour
             if (singleton.weapons_dictionary.ContainsKey(eWeaponType.SingleShot))
                 singleton.weapons_dictionary[eWeaponType.SingleShot].FireRateUpgradeLevel = -1;
 
+            if (singleton.weapons_dictionary.ContainsKey(eWeaponType.DoubleShot))
+                singleton.weapons_dictionary[eWeaponType.DoubleShot].FireRateUpgradeLevel = -1;
+
             if (singleton.weapons_dictionary.ContainsKey(eWeaponType.Missile))
                 singleton.weapons_dictionary[eWeaponType.Missile].FireRateUpgradeLevel = -1;
         }

@@ -80,8 +80,8 @@ public class ShipEquipment_Magnet : MonoBehaviour
 			CheckBonusInRange();
 			UpdateBonusInRange();
 			
-			// Nothing in Update lowers m_fLifeTime, so this branch only runs after something else
-			// has set it to zero or below.
+			// The magnet runs for its upgrade's lifetime, then switches off.
+			m_fLifeTime -= Time.deltaTime;
 			if ( m_fLifeTime <= 0.0f )
 			{
 				EvDeactivated();

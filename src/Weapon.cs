@@ -109,8 +109,9 @@ public class Weapon : MonoBehaviour
 
 		direction *= magnitude;
 		
-		// Spawns at the raw position; firePosition is only used for the muzzle effect.
-		Bullet bullet = PoolManager.Create(m_coBulletPrefab, position, rotation);
+		// Spawns where the muzzle effect plays: on the main plane unless the weapon inherits the
+		// scroll speed.
+		Bullet bullet = PoolManager.Create(m_coBulletPrefab, firePosition, rotation);
 		
 		if ( bullet ) 
 		{

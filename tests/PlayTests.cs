@@ -6,11 +6,12 @@ public class PlayTests
     /// <summary>
     /// A later run (the intro played) that starts a stage as a player does: the main menu, stage
     /// selection, the stage's button and GO, the news, then the ship's equipment, where charges
-    /// are bought with the stars saved for them.
+    /// are bought with the stars saved for them; the magnet at the shop level given (-1: not bought).
     /// </summary>
-    static Session StartStage(string button = "btnstage_1", int charges = 0, int control = 0)
+    static Session StartStage(string button = "btnstage_1", int charges = 0, int control = 0, int magnet = -1)
     {
         Session s = new Session();
+        s.Call("SaveGame", "set_UpgradeLevelMagnet", null, magnet);
         s.Call("GameSettings", "set_ControlType", null, System.Enum.ToObject(s.Type("GameSettings+EControlType"), control));
         s.Call("SaveGame", "set_IsIntroPlayed", null, true);
         s.Call("PlayerPrefsWrapper", "SetIntCloud", null, "StageB1Status", 1);
@@ -56,6 +57,28 @@ public class PlayTests
     }
 
     [Fact]
+    public void AnEquippedMagnetRunsOutAndABossDownedByOneHitTakesItsHealthPanelAlong()
+    {
+        // The magnet bought in the shop is on as the stage starts, for its level's 10 s.
+        Session s = StartStage(magnet: 0);
+        object player = s.Get<object>("Player", "singleton");
+        dynamic magnet = player.GetType().GetField("m_COMagnet", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(player);
+        s.Run("wait 2");
+        Assert.True(magnet.IsActive);
+        s.Run(s_Mover.Take(5).Append("wait 4").ToArray());
+        Assert.False(magnet.IsActive);
+        // The boss's hull is just open: the ship hits it, steps aside, and its health panel fades
+        // out, when one hit takes it down.
+        s.Run("touch move 100 300", "wait 3");
+        dynamic boss = s.Type("UnityEngine.Object").GetMethod("FindObjectOfType", new[] { typeof(System.Type) }).Invoke(null, new object[] { s.Type("Boss") });
+        Assert.InRange((int)boss.Health, 76, 149);
+        boss.TakeDamage(1000f);
+        Assert.Contains("completed", s.Run("wait 3", "show"));
+        var live = (System.Collections.IEnumerable)s.Type("UnityEngine.Engine").GetMethod("LiveObjects", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).Invoke(null, null);
+        Assert.DoesNotContain(live.Cast<dynamic>(), go => go.name == "EnemyPanel");
+    }
+
+    [Fact]
     public void TheFirstRunPlaysTheIntroStageThenGoesOnToTheMainMenu()
     {
         Session s = new Session();
@@ -76,14 +99,17 @@ public class PlayTests
     [Fact]
     public void EnemyHitsTakeTheShieldFirstThenALifeUntilTheGameIsOver()
     {
-        // A ship that keeps to the left wave's line of fire.
+        // A ship that picks up the fire-rate bonus in the middle, then keeps to the left wave's line of fire.
         Session s = StartStage();
-        string hit = s.Run("touch down 300 300", "wait 6", "show");
+        string hit = s.Run("touch down 366 300", "wait 5.5", "touch move 300 300", "wait 1", "show");
         Assert.True(Number(hit, "shield") < 100);
         Assert.Equal(1, Number(hit, "lives"));
+        Assert.Contains("SingleShot rate 1", hit);
         string over = s.Run("wait 8", "show");
         Assert.Equal(0, Number(over, "lives"));
         Assert.Contains(", over", over);
+        // The lost ship dropped its fire-rate pickups and keeps no level of them.
+        Assert.Equal(0, (int)((dynamic)s.Get<object>("Player", "singleton")).GetSingleShotFireRate());
     }
 
     [Fact]

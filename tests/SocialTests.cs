@@ -172,10 +172,13 @@ public class SocialTests
         // A ship that follows the waves past the end of the first lap: the waves come again, their
         // enemies twice as tough (30 in the scene), and the stage goes on.
         string screen = s.Run("touch down 230 300", "wait 6", "touch move 500 300", "wait 7", "touch move 230 300", "wait 6",
-            "touch move 500 300", "wait 7", "touch move 230 300", "wait 6", "show");
+            "touch move 500 300", "wait 7", "show");
         Assert.Contains("[screen] Stage_Tournament1", screen);
         Assert.Contains("enemy EnemyRight 60", screen);
         Assert.DoesNotContain("completed", screen);
+        // Each lap scrolls a little faster.
+        dynamic camera = s.Get<object>("GameCamera", "singleton");
+        Assert.True(camera.m_fTargetSpeed > camera.Speed);
     }
 
     [Fact]

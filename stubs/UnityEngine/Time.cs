@@ -19,6 +19,8 @@ namespace UnityEngine
         {
             unscaledDeltaTime = dt;
             deltaTime = dt * timeScale;
+            // Physics steps once a frame here (Engine.Frame), so its step is the frame's.
+            fixedDeltaTime = deltaTime;
             time += deltaTime;
             unscaledTime += dt;
             realtimeSinceStartup += dt;
