@@ -110,6 +110,12 @@ public class Bullet : MonoBehaviour
         m_fTtl = ttl;
         // Player shots are removed 0.15 s after leaving the view; others get a full second.
         m_fOffscreenTtl = projectedByPlayer ? 0.15f : 1.0f;
+        // A pooled bullet stopped listening when its time ran out; reused, it listens again.
+        if (ttl > 0)
+        {
+            Stage.EventGameOver -= EvGameOver;
+            Stage.EventGameOver += EvGameOver;
+        }
         
         // restore trail and bullet objects from poool
 		if(m_Trail)

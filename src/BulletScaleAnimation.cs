@@ -26,7 +26,7 @@ public class BulletScaleAnimation : MonoBehaviour
 		m_fScale = _BaseScale;
 		// Applies the curve's starting size at once so the first frame isn't drawn at prefab
 		// scale.
-		SetScale(_Animation.Evaluate(0f));
+		SetScale(_Animation.Evaluate(0f) * m_fScale);
 	}
 	
 	// Update is called once per frame

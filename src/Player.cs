@@ -272,6 +272,7 @@ public class Player : MonoBehaviour
         ShipEquipment_EnergyShield.EventDeactivated += new Action(EvEnergyShieldDeactivated);
         Bonus.EventCollected += new Action<Bonus>(EvCollectedBonus);
         BonusShield.EventShieldCollected += new Action<BonusShield>(EvCollectedShield);
+        BonusEnergyShield.EventEnergyShieldCollected += new Action<BonusEnergyShield>(EvCollectedEnergyShield);
         BonusStar.EventStarCollected += new Action<BonusStar>(EvCollectedStar);
         BonusSingleShot.EventSingleShotCollected += new Action<BonusSingleShot>(EvSingleShotCollected);
         BonusMissile.EventMissileCollected += new Action<BonusMissile>(EvMissileCollected);
@@ -331,7 +332,6 @@ public class Player : MonoBehaviour
         BonusMissile.EventMissileCollected -= new Action<BonusMissile>(EvMissileCollected);
         Bonus.EventCollected -= new Action<Bonus>(EvCollectedBonus);
         BonusShield.EventShieldCollected -= new Action<BonusShield>(EvCollectedShield);
-        // This event has no matching subscription in Awake, so the removal is a no-op.
         BonusEnergyShield.EventEnergyShieldCollected -= new Action<BonusEnergyShield>(EvCollectedEnergyShield);
         DialogGamePanel.EventBtnEnergyShieldPressed -= new Action<int>(EvBtnEnergyShieldPressed);
         DialogGamePanel.EventBtnLaserPressed -= new Action<int>(EvBtnlaserPressed);
@@ -606,7 +606,7 @@ public class Player : MonoBehaviour
             }
             SaveGame.UpgradeLevelEnergyShield = TSingleton<UpgradeManager>.singleton._MaxUpgradeLvl;
             SaveGame.CollectedNumEnergyShield = TSingleton<GlobalGameData>.singleton._MaxNumCollectedEnergyShield;
-            m_COEnergyShield.SetUpgradeLvl(SaveGame.CollectedNumEnergyShield, SaveGame.CollectedNumEnergyShield);
+            m_COEnergyShield.SetUpgradeLvl(SaveGame.UpgradeLevelEnergyShield, SaveGame.CollectedNumEnergyShield);
             m_COEnergyShield.Activate();
         }
     }
