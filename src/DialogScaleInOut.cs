@@ -66,6 +66,8 @@ public class DialogScaleInOut : DialogInOut
         m_COTransform = transform;
         // Must be set before base.Awake in case that calls SetScale or SetVisible.
         m_vInitScale = m_COTransform.localScale;
+        // The dialog starts ACTIVE, so its timer starts fully scaled in.
+        m_fTimer = _FadeInOutTime;
 
         base.Awake();
     }

@@ -937,7 +937,11 @@ public class DialogSelectStage : TDialog
     {
         if (!bPerformAction)
         {
-            TSingleton<Hangar>.singleton.NumPlanesInHangar++;
+            // Given back only when EvBtnStartGameDown took it.
+            if (!m_bStartMission)
+            {
+                TSingleton<Hangar>.singleton.NumPlanesInHangar++;
+            }
             _DialogSelectStageAnimation._BtnCaptureInputFromStages.Visible = false;
         }
         GetStage(m_nSelectedStageIndex, GameSettings.SelectedStageType)._Button._GameObjectOnTouchDown.SetActive(false);
@@ -1340,8 +1344,7 @@ public class DialogSelectStage : TDialog
             PlayerPrefsWrapper.SetString("poll_level" + m_nPollSelectedStage, result.ToString());
         } 
 
-        // m_nPollSelectedStage is 1-based, so the stage index is one less. InitPollBar calls back
-        // into this method, but the voted flag set above ends that second call at once.
+        // m_nPollSelectedStage is 1-based, so the stage index is one less.
         InitPollBar(m_nPollSelectedStage - 1, GetStage(m_nPollSelectedStage - 1, GameSettings.SelectedStageType).NumVotesToUnlock);
         GetStage(m_nPollSelectedStage - 1, GameSettings.SelectedStageType).SetMarkerUnlockedVisible(false, _FxStageUnlocked);
 
@@ -1657,10 +1660,6 @@ public class DialogSelectStage : TDialog
         int nCurrentVotes = 0;
         m_nPollSelectedStage = (nStageIndex + 1);
         int.TryParse(PlayerPrefsWrapper.GetString("poll_level" + m_nPollSelectedStage, "1"), out nCurrentVotes);
-        // Calling this casts this player's vote as soon as the poll is shown. The voted flag stops
-        // a second count, so the vote counter and the stored vote string go up at most once per
-        // stage.
-        EvBtnPollVoteYESPressed();
 
         // Bar height is the vote share, capped at 1 and never below 0.15. Example: 2 of 20 votes
         // gives 0.1, which is raised to 0.15.

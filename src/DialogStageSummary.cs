@@ -317,7 +317,7 @@ public class DialogStageSummary : TDialog
         m_nBasePoints = Stage.singleton.Points;
 
         // Special bonus for collecting all the stars
-        if (Stage.singleton._Stats_StarsTotal <= Stage.singleton._Stats_StarsCollected)
+        if (Stage.singleton._Stats_StarsTotal > 0 && Stage.singleton._Stats_StarsTotal <= Stage.singleton._Stats_StarsCollected)
         {
             m_nPerfectStarPoints = TSingleton<GlobalGameData>.singleton._BonusPointsForAllStars;
         }

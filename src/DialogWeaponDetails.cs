@@ -111,10 +111,11 @@ public class DialogWeaponDetails : TDialog
 	
 	public override void EvKeyESCPressed()
 	{
-		// Escape declines when a purchase is being asked, otherwise acts as Resume.
+		// Escape declines when a purchase is being asked, otherwise acts as Resume while Resume is
+		// shown.
 		if(_BtnNo.Visible)
 			EvBtnNoPressed();
-		else
+		else if(_BtnResume.Visible)
 			EvBtnResumePressed();
 	}
 

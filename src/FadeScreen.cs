@@ -79,11 +79,14 @@ public class FadeScreen : TSingleton<FadeScreen>
         // Only the surviving singleton wires the dialog callbacks and persists across scene loads.
         if (singleton == this)
         {
-            _DialogInOut.gameObject.SetActive(true);
-            _DialogInOut._EvEndHiding = EvEndHiding;
-            _DialogInOut._EvEndShowing = EvEndShowing;
-            // The dialog's configured fade time becomes the default reported by DefaultFadeTime.
-            m_fDefaultFadeTime = _DialogInOut.FadeTime;
+            if (_DialogInOut)
+            {
+                _DialogInOut.gameObject.SetActive(true);
+                _DialogInOut._EvEndHiding = EvEndHiding;
+                _DialogInOut._EvEndShowing = EvEndShowing;
+                // The dialog's configured fade time becomes the default reported by DefaultFadeTime.
+                m_fDefaultFadeTime = _DialogInOut.FadeTime;
+            }
             DontDestroyOnLoad(gameObject);
         }
     }
@@ -109,8 +112,8 @@ public class FadeScreen : TSingleton<FadeScreen>
     public void SetVisble(bool bVisible)
     {
         _DialogInOut.SetVisible(bVisible);
-        // Unlike Visible, this sets input active to the same value as visibility.
-        GameInput.IsActive = bVisible;
+        // Unlike Visible, this sets input at once: off while shown, on when hidden.
+        GameInput.IsActive = !bVisible;
     }
 
     public void SetFadeTime(float fFadeTime)

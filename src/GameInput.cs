@@ -245,8 +245,14 @@ public class GameInput : MonoBehaviour
 
     public static bool Moved(int nID)
     {
-        // The id is passed to an index-based lookup, so it checks the touch at that index.
-        return GetTouchPhaseByIndex(nID, TouchPhase.Moved);
+        for (int i = 0; i < Input.touchCount; i++)
+        {
+            if (GetTouchID(i) == nID)
+            {
+                return GetTouchPhaseByIndex(i, TouchPhase.Moved);
+            }
+        }
+        return false;
     }
 
     void SetTouchPressedTime(int nTouchID, float fTime)

@@ -431,10 +431,10 @@ public class GameSettings
 
             Screen.SetResolution(m_nWidth, m_nHeight, bFullscreen);
             
-            // DPI scales with the square of the width ratio only. Example: 320 dpi native at half
-            // width gives 80.
+            // DPI scales with the width ratio only. Example: 320 dpi native at half width gives
+            // 160.
             float fScale = (float)nWidth / (float)m_nScreenWidth;
-            m_fDPI = m_fScreenDPI * fScale * fScale;
+            m_fDPI = m_fScreenDPI * fScale;
 
             if (EventResolutionChanged != null)
             {

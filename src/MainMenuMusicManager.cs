@@ -478,6 +478,12 @@ public class MainMenuMusicManager : TSingleton<MainMenuMusicManager>
             {
                 m_COAudioSource.clip = coClip;
                 FadeIn();
+                // Changing the clip stops the source, which the fade-out branch of FadeIn does not
+                // restart.
+                if (!m_COAudioSource.isPlaying)
+                {
+                    m_COAudioSource.Play();
+                }
             }
         }
 

@@ -51,8 +51,8 @@ public class TutorialTouchScreen : MonoBehaviour
     public void StopAnim(bool bHide)
     {
         enabled = false;
-        // Object stays active only when bHide is true.
-        gameObject.SetActive(bHide);
+        // Object stays active only when bHide is false.
+        gameObject.SetActive(!bHide);
     }
 
     public void StopAnimAndDestroy()

@@ -124,6 +124,9 @@ public class ResultsTests
         Assert.Contains(", over", lost);
         int points = Points(lost);
         Assert.Contains("dialog DialogGameOver", s.Run("tap BtnCollect", "frames 3", "show"));
+        // The summary's fade blocks input until it has faded out.
+        Assert.Contains("dialog DialogSummaryStage", s.Run("frames 7", "show"));
+        Assert.False(s.Get<bool>("GameInput", "IsActive"));
         string shown = s.Run("wait 10", "show");
         Assert.DoesNotContain("dialog DialogGameOver", shown);
         Assert.Contains("BasePoints/Value/Text: " + points, shown);
@@ -148,7 +151,7 @@ public class ResultsTests
     {
         Session s = new Session();
         for (int i = 0; i < 3; i++) s.Call("PlayerPrefsWrapper", "SetIntCloud", null, $"MIS_1_{i}_0", 1);
-        s = Play(Saved(s));
+        s = Play(Saved(s, tutorialDone: true));
         s.Run(s_Loser);
         Figures(s, 19, 19, 2, 2, 9, 10, 1000);
         string shown = s.Run("tap BtnCollect", "wait 10", "show");
@@ -161,6 +164,14 @@ public class ResultsTests
         Assert.DoesNotContain("UntouchedBonus", shown);
         Assert.Contains("Multiplier: x4", shown);
         Assert.Contains("Total/Text: 28000", shown);
+
+        // A stage with no stars to collect earns no all-stars bonus.
+        s.Run("tap BtnNextStage", "wait 3", "tap BtnNext", "wait 3");
+        Play(s).Run(s_Loser);
+        Figures(s, 0, 0, 0, 0, 9, 10, 1000);
+        shown = s.Run("tap BtnCollect", "wait 10", "show");
+        Assert.DoesNotContain("StarsBonus", shown);
+        Assert.Contains("Total/Text: 4000", shown);
     }
 
     [Fact]

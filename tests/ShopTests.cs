@@ -139,6 +139,8 @@ public class ShopTests
         Assert.Contains("dialog DialogUpgradeShop [Scroll, plus_shield]", shop);
         Assert.Contains("Shield/plus_shield/Price: 15", shop);
         Assert.Contains("TutorialTimer(Clone)/Text", s.Run("tap plus_shield", "wait 1", "show"));
+        // Back does not close the timer while its Resume is hidden.
+        Assert.Contains("TutorialTimer(Clone)/Text", s.Run("key back", "wait 1", "show"));
         s.Run("wait 10", "tap BtnResume", "wait 1");
         Assert.Equal(1, Level(s, "Shield"));
         Assert.Equal(0, s.Get<int>("SaveGame", "ShowTutorial"));

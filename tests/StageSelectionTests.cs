@@ -81,6 +81,22 @@ public class StageSelectionTests
     }
 
     [Fact]
+    public void APollStageShowsItsPollAndCountsAVoteOnlyWhenVoteIsPressed()
+    {
+        // Stages 1 to 6 done and 30 medals: stage 7 waits for the players' votes.
+        Session s = OpenStageSelection(p =>
+        {
+            for (int i = 1; i <= 6; i++) SaveInt(p, "Stage" + i + "Status", 2);
+            for (int i = 1; i <= 5; i++) for (int j = 0; j < 3; j++) { SaveInt(p, $"MIS_{i}_{j}_0", 1); SaveInt(p, $"MIS_{i}_{j}_1", 1); }
+        });
+        Assert.Contains("Poll/Pilots:", s.Run("tap btnstage_7", "wait 1.5", "show"));
+        Assert.Equal(0, (int)s.Call("PlayerPrefsWrapper", "GetInt", null, "poll_level7_voted", 0));
+        Assert.Equal("1", s.Call("PlayerPrefsWrapper", "GetString", null, "poll_level7", "1"));
+        s.Run("tap BtnPollVoteYES", "wait 0.5");
+        Assert.Equal("2", s.Call("PlayerPrefsWrapper", "GetString", null, "poll_level7", "1"));
+    }
+
+    [Fact]
     public void ACancelledTapGivesThePlaneBackAndWithNoPlaneLeftTheStageDoesNotStart()
     {
         Session s = OpenStageSelection();
