@@ -66,6 +66,7 @@ public class DialogUpgradeShopTutorial : MonoBehaviour
 	void EvBtnCloseDialogPressed()
 	{
 		m_bTutorialEnabled = false;
+		UnregisterEvents();
 		// Restores the price lowered in Init, so the discount lasts only for this tutorial visit.
 		_DialogUpgradeShop._ShopSlots[0]._EquipmentPrice[0] = m_nShielLvl0UpgradePrice;
 		DisableFx(m_goTutorialFxPressBtnBack);
@@ -161,9 +162,9 @@ public class DialogUpgradeShopTutorial : MonoBehaviour
 			_DialogUpgradeShop._BtnNext.Visible = true;
 			if(m_goTutorialFxPressBtnBack)
 				m_goTutorialFxPressBtnBack.SetActive(true);
+			DisableFx(m_goTutorialFxPressCloseDialog);
 			if(!_DialogUpgradeShop.CanBuyUpgrade(SaveGame.CurrentNumCollectedStars))
 			{
-				DisableFx(m_goTutorialFxPressCloseDialog);
 				if(_TutorialFxPressBtn && !m_goTutorialFxPressBtnBack)
 					m_goTutorialFxPressBtnBack = GameObject.Instantiate(_TutorialFxPressBtn, _DialogUpgradeShop._BtnNext.transform.position, _TutorialFxPressBtn.transform.rotation) as GameObject; 				
 			}

@@ -415,7 +415,7 @@ public class GameStatistics : TSingleton<GameStatistics> {
 			PlayerPrefsWrapper.SetIntSecure("Stats_" + stageName, value); 
 			
 			// For first level - special log
-			if (GameSettings.SelectedStage > 0 ) {
+			if (GameSettings.SelectedStage == 1 ) {
 				Stage1Finished();
 			}
 			

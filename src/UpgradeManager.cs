@@ -197,8 +197,8 @@ public class UpgradeManager : TSingleton<UpgradeManager>
 			int nTimeSeconds 							= Mathf.CeilToInt(fSeconds);
 			
 			TimeSpan currentTime 						= new TimeSpan(0, 0, nTimeSeconds);
-			// Hours are folded into minutes. For example, 3725 s is 1h 2m 5s and shows as "62:05".
-			return (currentTime.Minutes + 60 * currentTime.Hours).ToString("D2") + ":" + currentTime.Seconds.ToString("D2");
+			// Days and hours are folded into minutes. For example, 3725 s is 1h 2m 5s and shows as "62:05".
+			return ((int)currentTime.TotalMinutes).ToString("D2") + ":" + currentTime.Seconds.ToString("D2");
 		}
 	}
 
