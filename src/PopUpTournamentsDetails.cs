@@ -168,6 +168,7 @@ public class PopUpTournamentsDetails : MonoBehaviour {
 			_FriendsList[f].Visible = false;
 		}
 
+		_DialogStatus.gameObject.SetActive(true);
 		_DialogStatus.text = TSingleton<LocalizationManager>.singleton.GetText( "ID_M_082" );
 
 		List<IDGameCenterWrapper.GCFriend> appFriends = TSingleton<FriendsManager>.singleton.GetAllAppFriends ();
@@ -187,6 +188,7 @@ public class PopUpTournamentsDetails : MonoBehaviour {
 	/// Login and connectivity problems take priority over the message passed in.
 	/// </summary>
 	void ShowError(string strError){
+		_DialogStatus.gameObject.SetActive(true);
 		if( !IDFacebookWrapper.IsLoggedIn ){
 			_DialogStatus.text = TSingleton<LocalizationManager>.singleton.GetText( "ID_M_081_A" );
 		}else if (SystemManager.IsInternetConnection == false) {

@@ -168,6 +168,8 @@ public class SocialTests
     public void TheTournamentStageLoopsItsWavesWithTougherEnemiesAndNeverEnds()
     {
         Session s = InTournament(2, "cid", "dan", "eve", "local-player");
+        // No tournament score yet, the player's neither: the details say so.
+        Assert.Contains("PopUpTournamentsDetails/Status: None of your friends plays yet. Invite them!", s.Run("tap btnstage_tournament", "wait 2", "show"));
         StartTournament(s);
         // A ship that follows the waves past the end of the first lap: the waves come again, their
         // enemies twice as tough (30 in the scene), and the stage goes on.
