@@ -163,6 +163,7 @@ public class DialogTournamentGC : TDialog
             return;
         }
 
+        _DialogStatus.gameObject.SetActive(true);
         if(SystemManager.IsInternetConnection == false)
         {
             _DialogStatus.text = TSingleton<LocalizationManager>.singleton.GetText("ID_M_083");
