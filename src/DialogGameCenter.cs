@@ -458,35 +458,37 @@ public class DialogGameCenter : TDialog
 			
 			for(int i = 0; i < vAllAppFriends.Count; i++)
 			{
-				// Duplicate ids in the input are skipped, so each friend id maps to one slot.
+				// Duplicate ids in the input are skipped, so each friend id maps to one slot; the
+				// friend's slot follows those already placed.
 				if(m_vFriendsSlotDictionary.ContainsKey(vAllAppFriends[i]._Id) == false)
 				{
-					if(i < m_vFriendsSlot.Count)
+					int nSlot = m_vFriendsSlotDictionary.Count;
+					if(nSlot < m_vFriendsSlot.Count)
 					{
-						m_vFriendsSlot[i].gameObject.SetActive(true);
-						m_vFriendsSlotDictionary.Add(vAllAppFriends[i]._Id, m_vFriendsSlot[m_vFriendsSlot.Count-1]);
-						// (i + 1) % 2 alternates between 1 and 0 down the list.
-						m_vFriendsSlot[i].InitForGC(vAllAppFriends[i]._Rank, vAllAppFriends[i]._Alias, (int)vAllAppFriends[i]._Value, (i + 1)%2, true);
+						m_vFriendsSlot[nSlot].gameObject.SetActive(true);
+						m_vFriendsSlotDictionary.Add(vAllAppFriends[i]._Id, m_vFriendsSlot[nSlot]);
+						// (nSlot + 1) % 2 alternates between 1 and 0 down the list.
+						m_vFriendsSlot[nSlot].InitForGC(vAllAppFriends[i]._Rank, vAllAppFriends[i]._Alias, (int)vAllAppFriends[i]._Value, (nSlot + 1)%2, true);
 						
 						if(vAllAppFriends[i]._Avatar)
-							m_vFriendsSlot[i]._AvatarRenderer.material.mainTexture = vAllAppFriends[i]._Avatar;
+							m_vFriendsSlot[nSlot]._AvatarRenderer.material.mainTexture = vAllAppFriends[i]._Avatar;
 						else
-							m_vFriendsSlot[i]._AvatarRenderer.material.mainTexture = _DefaultAvatar;
+							m_vFriendsSlot[nSlot]._AvatarRenderer.material.mainTexture = _DefaultAvatar;
 						
 						if(TSingleton<FriendsManager>.singleton.IsPlayerID(vAllAppFriends[i]._Id))
 						{
-							m_vFriendsSlot[i]._AvatarBgr.SetActive(true);
-							m_vFriendsSlot[i]._FriendName.color = _PlayerNameColor;
-							m_vFriendsSlot[i]._FriendScore.color = _PlayerNameColor;
+							m_vFriendsSlot[nSlot]._AvatarBgr.SetActive(true);
+							m_vFriendsSlot[nSlot]._FriendName.color = _PlayerNameColor;
+							m_vFriendsSlot[nSlot]._FriendScore.color = _PlayerNameColor;
 							// m_nPlayerIndex is the player's row, used afterwards to focus the
 							// scroller.
-							m_nPlayerIndex = i;
+							m_nPlayerIndex = nSlot;
 						}
 						else
 						{
-							m_vFriendsSlot[i]._AvatarBgr.SetActive(false);
-							m_vFriendsSlot[i]._FriendName.color = m_DefaultPlayerNameColor;
-							m_vFriendsSlot[i]._FriendScore.color = m_DefaultPlayerNameColor;
+							m_vFriendsSlot[nSlot]._AvatarBgr.SetActive(false);
+							m_vFriendsSlot[nSlot]._FriendName.color = m_DefaultPlayerNameColor;
+							m_vFriendsSlot[nSlot]._FriendScore.color = m_DefaultPlayerNameColor;
 						}
 					}
 					else
@@ -499,23 +501,23 @@ public class DialogGameCenter : TDialog
 						coTransformFriend.localPosition = vecPosition;
 						vecPosition -= Vector3.up * _Scroll._ItemExt.y;
 						
-						m_vFriendsSlotDictionary.Add(vAllAppFriends[i]._Id, m_vFriendsSlot[i]);
-						m_vFriendsSlot[i].InitForGC(vAllAppFriends[i]._Rank, vAllAppFriends[i]._Alias, (int)vAllAppFriends[i]._Value, (i + 1)%2, true);
+						m_vFriendsSlotDictionary.Add(vAllAppFriends[i]._Id, m_vFriendsSlot[nSlot]);
+						m_vFriendsSlot[nSlot].InitForGC(vAllAppFriends[i]._Rank, vAllAppFriends[i]._Alias, (int)vAllAppFriends[i]._Value, (nSlot + 1)%2, true);
 						
 						
 						if(vAllAppFriends[i]._Avatar)
-							m_vFriendsSlot[i]._AvatarRenderer.material.mainTexture = vAllAppFriends[i]._Avatar;
+							m_vFriendsSlot[nSlot]._AvatarRenderer.material.mainTexture = vAllAppFriends[i]._Avatar;
 						
 						if(TSingleton<FriendsManager>.singleton.IsPlayerID(vAllAppFriends[i]._Id))
 						{
-							m_vFriendsSlot[i]._AvatarBgr.SetActive(true);
-							m_vFriendsSlot[i]._FriendName.color = _PlayerNameColor;
-							m_vFriendsSlot[i]._FriendScore.color = _PlayerNameColor;
-							m_nPlayerIndex = i;
+							m_vFriendsSlot[nSlot]._AvatarBgr.SetActive(true);
+							m_vFriendsSlot[nSlot]._FriendName.color = _PlayerNameColor;
+							m_vFriendsSlot[nSlot]._FriendScore.color = _PlayerNameColor;
+							m_nPlayerIndex = nSlot;
 						}
 						else
 						{
-							m_vFriendsSlot[i]._AvatarBgr.SetActive(false);
+							m_vFriendsSlot[nSlot]._AvatarBgr.SetActive(false);
 						}
 					}
 				}
@@ -545,9 +547,11 @@ public class DialogGameCenter : TDialog
 				_Components = tmp.ToArray();
 			}
 			
-			// Remove Extra slots
-			for(int i = m_vFriendsSlot.Count-1; i >= vAllAppFriends.Count + (_Components.Length - m_vDefaultButtons.Count); --i)
+			// Remove Extra slots: those left from a longer list, between the friends and the invite
+			// row, which moves up to the first of them
+			for(int i = m_vFriendsSlot.Count-2; i >= m_vFriendsSlotDictionary.Count; --i)
 			{
+				m_vFriendsSlot[m_vFriendsSlot.Count-1].transform.localPosition = m_vFriendsSlot[i].transform.localPosition;
 				RemoveBtn(m_vFriendsSlot[i]._InviteButton);
 				
 				Destroy(m_vFriendsSlot[i].gameObject);

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using System.Text.RegularExpressions;
 using Xunit;
@@ -124,6 +125,36 @@ public class SocialTests
         s = ToSelection(s.Restart());
         screen = s.Run("tap BtnGameCenter", "wait 3", "show");
         Assert.Contains("Name: PILOT\n  AllItems/Friend(Clone)/Score: " + total, screen.Replace("\r", ""));
+    }
+
+    [Fact]
+    public void SignedInToPlayGamesTooTheLeaderboardsListEachFriendOnce()
+    {
+        // Facebook first, then Play Games through the tournament ranking's button: both list the same friends.
+        Session s = InStage("yes", "anna | Anna | 900\nbob | Bob | 800\ncid | Cid | 700\ndan | Dan | 600\neve | Eve | 500\n", 2, true);
+        foreach (string player in new[] { "cid", "dan", "eve", "local-player" }) Report(s, "GlobalHS", player, 100);
+        s.Run("tap BtnGameCenter", "wait 2", "tap BtnAndroidLogInFb", "wait 2", "tap BtnBack", "wait 2", "tap btnstage_tournament", "wait 2");
+        Assert.Contains("[play games] leaderboard", s.Run("tap BtnGCTournaments", "wait 3", "tap BtnGameCenter", "wait 3"));
+        string screen = s.Run("tap BtnBack", "wait 3", "tap btnstage_1", "wait 1", "tap BtnGameCenter", "wait 3", "show");
+        Assert.Single(Regex.Matches(screen, "Name: ANNA"));
+        Assert.Single(Regex.Matches(screen, "Name: BOB"));
+        Assert.Contains("InviteFriend(Clone)/0/Label: INVITE FRIENDS", screen);
+        Assert.Empty(s.Get<System.Collections.IList>("UnityEngine.Engine", "Errors"));
+    }
+
+    [Fact]
+    public void ALongListShortenedToTheRowsAroundThePlayerKeepsItsInviteRow()
+    {
+        // Eleven friends, all listed; then the player's first score, eleventh of twelve: ten rows around it.
+        string friends = string.Concat(Enumerable.Range(1, 11).Select(n => "f" + n + " | F" + n + "\n"));
+        Session s = InStage("yes", friends);
+        for (int n = 1; n <= 11; n++) Report(s, "GlobalHS", "f" + n, 1200 - n * 100);
+        Assert.Contains("Name: F10", s.Run("tap BtnGameCenter", "wait 2", "tap BtnAndroidLogInFb", "wait 3", "show"));
+        Report(s, "GlobalHS", "local-player", 150);
+        string screen = s.Run("tap BtnBack", "wait 2", "tap BtnGameCenter", "wait 3", "show");
+        Assert.Contains("Name: PILOT", screen);
+        // The invite row's button, "0", is still among the dialog's.
+        Assert.Contains("BtnNotificationNo, 0, BtnBack]", screen);
     }
 
     [Fact]
