@@ -167,7 +167,7 @@ public class FriendsManager : TSingleton<FriendsManager>
 		{
 			IDGameCenterWrapper.EventProfilePhotoLoaded += EvGCAvatarLoaded;
 			IDGameCenterWrapper.EventPlayerAuthenticated += EvPlayerAuthenticated;
-			IDGameCenterWrapper.EventPlayerAuthenticatedFailed += EvFailedRetrieveAppGCFriends;
+			IDGameCenterWrapper.EventPlayerAuthenticatedFailed += EvPlayerAuthenticatedFailed;
 			IDGameCenterWrapper.EventNoAppFriendsRetrieved += EvNoAppFriendsRetrievedFromGC;
 			IDGameCenterWrapper.EventFinishedRetrieveAppFriends += EvFinishedRetrieveAppGCFriends;
 			IDGameCenterWrapper.EventFailedRetrieveAppFriends += EvFailedRetrieveAppGCFriends;
@@ -189,7 +189,7 @@ public class FriendsManager : TSingleton<FriendsManager>
 		{
 			IDGameCenterWrapper.EventProfilePhotoLoaded -= EvGCAvatarLoaded;
 			IDGameCenterWrapper.EventPlayerAuthenticated -= EvPlayerAuthenticated;
-			IDGameCenterWrapper.EventPlayerAuthenticatedFailed -= EvFailedRetrieveAppGCFriends;
+			IDGameCenterWrapper.EventPlayerAuthenticatedFailed -= EvPlayerAuthenticatedFailed;
 			IDGameCenterWrapper.EventNoAppFriendsRetrieved -= EvNoAppFriendsRetrievedFromGC;
 			IDGameCenterWrapper.EventFinishedRetrieveAppFriends -= EvFinishedRetrieveAppGCFriends;
 			IDGameCenterWrapper.EventFailedRetrieveAppFriends -= EvFailedRetrieveAppGCFriends;
@@ -578,6 +578,7 @@ public class FriendsManager : TSingleton<FriendsManager>
 
 			if (IdsArray.Count > 0)
 			{
+				m_bRetrievingID = true;
 				NetTransporter.SendData("get_gc2fb", Json.encode(IdsArray.ToArray()), EvRetrieveFBidFromGCFriendsCompleted);
 			}
 			else
