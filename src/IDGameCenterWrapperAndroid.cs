@@ -128,8 +128,8 @@ public class IDGameCenterWrapperAndroid : IDGameCenterWrapper {
     }
 
     public override void LoadProfilePhotoForLocalPlayer() {
-        if (IsPlayerAuthenticated()) {
-            GetPlayerPhoto(GetPlayerIdentifier());
+        if (IsPlayerAuthenticated() && GetFriend(GetPlayerIdentifier()) != null) {
+            PlayGameServices.loadProfileImageForUri(GetFriend(GetPlayerIdentifier())._AvatarPath);
         }
     }
 
@@ -222,7 +222,9 @@ public class IDGameCenterWrapperAndroid : IDGameCenterWrapper {
 
     public override void ReportAchievement(string strAchievementID, float fPercent) {
         if (!m_vCompletedAchievements.ContainsKey(strAchievementID)) {
-            m_vCompletedAchievements.Add(strAchievementID, fPercent);
+            if (fPercent >= 100.0f) {
+                m_vCompletedAchievements.Add(strAchievementID, fPercent);
+            }
             CacheAchievements(strAchievementID, fPercent);
 
             if (IsPlayerAuthenticated()) {
