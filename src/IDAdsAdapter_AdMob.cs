@@ -78,6 +78,7 @@ public class IDAdsAdapter_AdMob : IDAdsAdapter
 	
 	public override void Init(string location, bool bBanner) {
 		if(!m_bInitialized) {
+			m_bInitialized = true;
 			AdMobAndroid.init(location);
 			AdMobAndroid.destroyBanner();
 		}
@@ -218,8 +219,9 @@ public class IDAdsAdapter_AdMob : IDAdsAdapter
 	}
 
 	private void AnimSlideIn() {
-		// A running slide-out is not interrupted, and a running slide-in is not restarted.
-		if(m_BannerSlideAnim != IDAdsManager.singleton._BannerSlideAnimIn && m_BannerSlideAnim != IDAdsManager.singleton._BannerSlideAnimOut) {
+		// A running slide-out is replaced, so it cannot hide the banner shown again, and a running
+		// slide-in is not restarted.
+		if(m_BannerSlideAnim != IDAdsManager.singleton._BannerSlideAnimIn) {
 			m_fBannerAnimTimer = 0;
 			m_BannerSlideAnim = IDAdsManager.singleton._BannerSlideAnimIn;
 		}
