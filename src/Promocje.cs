@@ -304,7 +304,7 @@ public class Promocje : MonoBehaviour
 			if ( PlayerPrefsWrapper.GetIntCloud("Stage7Status", 0) != 0) 	{liczba_odblokowanych_poziomow++;}
 			if ( PlayerPrefsWrapper.GetIntCloud("Stage8Status", 0) != 0) 	{liczba_odblokowanych_poziomow++;}				
 
-			promocja.stage = UnityEngine.Random.Range(1,liczba_odblokowanych_poziomow-1); // -1 bo akore ostatniego usunelo by vipa na pierwszy kursor w game over
+			promocja.stage = UnityEngine.Random.Range(1,liczba_odblokowanych_poziomow); // max is exclusive: never the last unlocked stage, which would move the VIP to the first cursor at game over
 		}
 		
         DateTime start_date = DateTime.Now.AddMinutes(start_in_minutes);
