@@ -52,7 +52,7 @@ public class Tournament : MonoBehaviour
 
     void OnApplicationPause(bool bPause)
     {
-        if (bPause && Tournament.singleton != null)
+        if (!bPause && Tournament.singleton != null)
         {
             RefreshServerData();
         }
@@ -120,15 +120,15 @@ public class Tournament : MonoBehaviour
         DateTime deltatime = now.Add(local_to_now);
 
         TimeSpan elapse_to_spawn = new TimeSpan();
-        // During a tournament the span is end - start; otherwise it is the gap since the previous
-        // one ended.
+        // During a tournament the span is end - start; before it, the gap since the previous one
+        // ended; after it, the gap until the next one starts.
         elapse_to_spawn = startnext - end;
 
         if (deltatime > start && deltatime < end)
         {
             elapse_to_spawn = end - start;
         }
-        else
+        else if (deltatime <= start)
         {
             elapse_to_spawn = start - endprev;
         }

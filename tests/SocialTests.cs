@@ -58,16 +58,16 @@ public class SocialTests
 
     /// <summary>
     /// A saved game's folder with the friends file, and the server's data: the tournaments switch
-    /// on, tournament 1 running from hoursFrom to hoursTo hours from now.
+    /// on, tournament 1 running from hoursFrom to hoursTo hours from now, the next hoursToNext after it.
     /// </summary>
-    static string Folder(double hoursFrom, double hoursTo, string friends = Friends)
+    static string Folder(double hoursFrom, double hoursTo, string friends = Friends, double hoursToNext = 24)
     {
         string folder = Path.Combine(Path.GetTempPath(), "game-test-" + System.Guid.NewGuid().ToString("N"));
         Directory.CreateDirectory(folder);
         File.WriteAllText(Path.Combine(folder, "friends.txt"), friends);
         System.Func<double, string> at = h => System.DateTime.Now.AddHours(h).ToString("s");
         File.WriteAllText(Path.Combine(folder, "server.json"), "{\"Config\": [\"tournaments\"], \"Tournament\": {\"Start\": \"" + at(-hoursFrom)
-            + "\", \"End\": \"" + at(hoursTo) + "\", \"EndPrev\": \"" + at(-hoursFrom - 24) + "\", \"StartNext\": \"" + at(hoursTo + 24) + "\", \"Config\": \"1\"}}");
+            + "\", \"End\": \"" + at(hoursTo) + "\", \"EndPrev\": \"" + at(-hoursFrom - 24) + "\", \"StartNext\": \"" + at(hoursTo + hoursToNext) + "\", \"Config\": \"1\"}}");
         return folder;
     }
 
@@ -265,12 +265,13 @@ public class SocialTests
         // The board of the last one that ended, the first board when there is none before it.
         Assert.Equal(1, (int)s.Call("Tournament", "LeaderboardID", t));
 
-        // Ended an hour ago: not active, counting to the next start.
-        s = new Session(Folder(3, -1));
+        // Ended an hour ago, the next one twelve hours after it: not active, counting to the next start over that gap.
+        s = new Session(Folder(3, -1, Friends, 12));
         s.Run("wait 1");
         t = s.Get<object>("Tournament", "singleton");
         Assert.False((bool)s.Call("Tournament", "getTournamentisActive", t));
-        Assert.InRange(((System.TimeSpan)s.Call("Tournament", "getTimeSpan", t)).TotalHours, 22.9, 23);
+        Assert.InRange(((System.TimeSpan)s.Call("Tournament", "getTimeSpan", t)).TotalHours, 10.9, 11);
+        Assert.Equal(12, ((System.TimeSpan)s.Call("Tournament", "getTotalTimeSpan", t)).TotalHours, 2);
     }
 
 }
