@@ -608,7 +608,7 @@ public class DialogGameCenter : TDialog
 	void EvLoggedToFbSuccess()
 	{
 		StopCoroutine("DelayedInit");
-		StartCoroutine(DelayedInit());
+		StartCoroutine("DelayedInit");
 	}
 	
 	void EvLoggedtoFacebookFirstTime()

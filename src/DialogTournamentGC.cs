@@ -77,6 +77,9 @@ public class DialogTournamentGC : TDialog
         IDGameCenterWrapper.EventRetrievePlayersDataFailed -= EvRetrievePlayersDataFailed;
         IDFacebookWrapper.EventRetrievePlayersDataSuccess -= EvRetrievePlayersDataCompleted;
         IDFacebookWrapper.EventRetrievePlayersDataFailed -= EvRetrievePlayersDataFailed; 
+        FriendsManager.EventLoginSuccess -= EvLoggedToFbSuccess;
+        IDFacebookWrapper.EventLoginFailed -= EvLoggedToFbFailed;
+        FadeScreen.EventEndShowing -= EvFadeScreenEndShowingBtnBack;
     }
 
 	void InitDialog()
@@ -630,16 +633,16 @@ public class DialogTournamentGC : TDialog
     /// </summary>
     void EvLoggedToFbSuccess()
     {
-        // Stopping by name affects only coroutines started by name. DelayedInit is started by
-        // IEnumerator, so this call does not stop it.
+        // Stopping by name affects only coroutines started by name, so DelayedInit is started by
+        // name.
         StopCoroutine("DelayedInit");
-        StartCoroutine(DelayedInit());
+        StartCoroutine("DelayedInit");
     }
 
     void EvLoggedToFbFailed(string strError)
     {
         StopCoroutine("DelayedInit");
-        StartCoroutine(DelayedInit());
+        StartCoroutine("DelayedInit");
     }
 
     IEnumerator DelayedInit()
