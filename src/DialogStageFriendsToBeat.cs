@@ -495,7 +495,7 @@ public class DialogStageFriendsToBeat : TDialog
 								// The tutorial flag is cleared after the first harvest and stays
 								// cleared.
 								PlayerPrefsWrapper.SetInt("ShowHarestStarTutorial", 0);
-								if(nNumber == m_nTutorialHarvestIndex && m_GOTutorialHarvestStars)
+								if(i == m_nTutorialHarvestIndex && m_GOTutorialHarvestStars)
 								{
 									Destroy(m_GOTutorialHarvestStars);
 									m_nTutorialHarvestIndex = -1;
