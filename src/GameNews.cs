@@ -79,10 +79,12 @@ public class GameNews : MonoBehaviour
             {
             }
 
-            // A decode that throws keeps the previous list. A null result drops the stored key.
+            // A decode that throws keeps the previous list. A null result drops the stored key and
+            // starts an empty queue.
             if ( news_queue == null )
             {
                 PlayerPrefsWrapper.DeleteKey("NewsQueue");
+                news_queue = new List<string>();
             }
         }
     }
@@ -271,8 +273,8 @@ public class GameNews : MonoBehaviour
 
     /// <summary>
     /// Returns a random queued item of type 0 or 1 and removes it from the queue. Items of other
-    /// types are never picked and stay queued. An entry that fails to decode returns null and
-    /// leaves the queue untouched.
+    /// types are never picked and stay queued. An entry that fails to decode is skipped, and the
+    /// others can still be picked.
     /// </summary>
     public cNewsData getNextNews()
     {
@@ -290,7 +292,7 @@ public class GameNews : MonoBehaviour
                 }
                 catch (System.Exception)
                 {
-                    return null;
+                    continue;
                 }
 
                 if (news != null)
