@@ -409,6 +409,7 @@ public class IDFacebookWrapper : TSingleton<IDFacebookWrapper>
 
 		if(EventAvatarLoaded != null)
 			EventAvatarLoaded(strPlayerID, www.texture);
+		www.Dispose();
 	}
 	#endregion
 	#region GET APP FRIENDS

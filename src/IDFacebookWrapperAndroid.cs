@@ -31,7 +31,7 @@ public class IDFacebookWrapperAndroid : IDFacebookWrapper
 		{
 			FacebookManager.sessionOpenedEvent			-= LoginSuccess;
 			FacebookManager.reauthorizationSucceededEvent-= ReauthSuccess;
-			FacebookManager.loginFailedEvent 			-= EvLogInFailed;
+			FacebookManager.loginFailedEvent 			-= LoginFailed;
 			FacebookManager.reauthorizationFailedEvent 	-= ReauthFailed;
 		}
 
