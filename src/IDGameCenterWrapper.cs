@@ -810,9 +810,10 @@ public class IDGameCenterWrapper : TSingleton<IDGameCenterWrapper>
 			WasCancelPressed = true;
 		}
 
-		// Only the parameterless callback is dropped. The string callback and its value stay set
-		// until a later successful sign-in runs them.
+		// Both callbacks are dropped, so a later sign-in does not open what this one was for.
 		m_LoginCallback = null;
+		m_LoginCallback_string = null;
+		m_strLoginCallback_val = string.Empty;
 		if (EventPlayerAuthenticatedFailed != null) 
 		{
 			EventPlayerAuthenticatedFailed ();
