@@ -31,6 +31,8 @@ public class TournamentStageData : StageData
         {
             if (Unlocked)
             {
+                // A locked-selected icon from before the unlock goes with it.
+                _LockedSelected.SetActive(false);
                 _Marker.SetActive(value);
                 FxSelectedEnabled = value;
             }
