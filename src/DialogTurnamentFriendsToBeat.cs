@@ -163,8 +163,7 @@ public class DialogTurnamentFriendsToBeat : DialogStageFriendsToBeat
             m_vCurrentLeaderboard[i]._Rank = i + 1;
         }
 
-        // This is the FriendsManager list itself, so the Adds below fill the shared cache in
-        // place.
+        // FriendsManager hands out a copy of its list, so the Adds below fill this copy only.
         m_vCachedLeaderboard = TSingleton<FriendsManager>.singleton.CachedSortedTurnamentFriends;
         // With no earlier ranking cached, the cache is seeded with copies of the current ranking,
         // so the comparison below sees no change on a first run.
@@ -199,8 +198,8 @@ public class DialogTurnamentFriendsToBeat : DialogStageFriendsToBeat
         // next comparison starts from.
         if (m_vCurrentLeaderboard.Count > 0)
         {
-            // The live list is stored by reference, so the next Clear on m_vCurrentLeaderboard
-            // also empties the cache unless that list is swapped first.
+            // FriendsManager stores a copy of the list, so the next Clear on m_vCurrentLeaderboard
+            // leaves the cache as it is.
             TSingleton<FriendsManager>.singleton.CachedSortedTurnamentFriends = m_vCurrentLeaderboard;
         }
     }
