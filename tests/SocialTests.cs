@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using System.Text.RegularExpressions;
 using Xunit;
@@ -57,16 +58,16 @@ public class SocialTests
 
     /// <summary>
     /// A saved game's folder with the friends file, and the server's data: the tournaments switch
-    /// on, tournament 1 running from hoursFrom to hoursTo hours from now.
+    /// on, tournament 1 running from hoursFrom to hoursTo hours from now, the next hoursToNext after it.
     /// </summary>
-    static string Folder(double hoursFrom, double hoursTo, string friends = Friends)
+    static string Folder(double hoursFrom, double hoursTo, string friends = Friends, double hoursToNext = 24)
     {
         string folder = Path.Combine(Path.GetTempPath(), "game-test-" + System.Guid.NewGuid().ToString("N"));
         Directory.CreateDirectory(folder);
         File.WriteAllText(Path.Combine(folder, "friends.txt"), friends);
         System.Func<double, string> at = h => System.DateTime.Now.AddHours(h).ToString("s");
         File.WriteAllText(Path.Combine(folder, "server.json"), "{\"Config\": [\"tournaments\"], \"Tournament\": {\"Start\": \"" + at(-hoursFrom)
-            + "\", \"End\": \"" + at(hoursTo) + "\", \"EndPrev\": \"" + at(-hoursFrom - 24) + "\", \"StartNext\": \"" + at(hoursTo + 24) + "\", \"Config\": \"1\"}}");
+            + "\", \"End\": \"" + at(hoursTo) + "\", \"EndPrev\": \"" + at(-hoursFrom - 24) + "\", \"StartNext\": \"" + at(hoursTo + hoursToNext) + "\", \"Config\": \"1\"}}");
         return folder;
     }
 
@@ -127,6 +128,36 @@ public class SocialTests
     }
 
     [Fact]
+    public void SignedInToPlayGamesTooTheLeaderboardsListEachFriendOnce()
+    {
+        // Facebook first, then Play Games through the tournament ranking's button: both list the same friends.
+        Session s = InStage("yes", "anna | Anna | 900\nbob | Bob | 800\ncid | Cid | 700\ndan | Dan | 600\neve | Eve | 500\n", 2, true);
+        foreach (string player in new[] { "cid", "dan", "eve", "local-player" }) Report(s, "GlobalHS", player, 100);
+        s.Run("tap BtnGameCenter", "wait 2", "tap BtnAndroidLogInFb", "wait 2", "tap BtnBack", "wait 2", "tap btnstage_tournament", "wait 2");
+        Assert.Contains("[play games] leaderboard", s.Run("tap BtnGCTournaments", "wait 3", "tap BtnGameCenter", "wait 3"));
+        string screen = s.Run("tap BtnBack", "wait 3", "tap btnstage_1", "wait 1", "tap BtnGameCenter", "wait 3", "show");
+        Assert.Single(Regex.Matches(screen, "Name: ANNA"));
+        Assert.Single(Regex.Matches(screen, "Name: BOB"));
+        Assert.Contains("InviteFriend(Clone)/0/Label: INVITE FRIENDS", screen);
+        Assert.Empty(s.Get<System.Collections.IList>("UnityEngine.Engine", "Errors"));
+    }
+
+    [Fact]
+    public void ALongListShortenedToTheRowsAroundThePlayerKeepsItsInviteRow()
+    {
+        // Eleven friends, all listed; then the player's first score, eleventh of twelve: ten rows around it.
+        string friends = string.Concat(Enumerable.Range(1, 11).Select(n => "f" + n + " | F" + n + "\n"));
+        Session s = InStage("yes", friends);
+        for (int n = 1; n <= 11; n++) Report(s, "GlobalHS", "f" + n, 1200 - n * 100);
+        Assert.Contains("Name: F10", s.Run("tap BtnGameCenter", "wait 2", "tap BtnAndroidLogInFb", "wait 3", "show"));
+        Report(s, "GlobalHS", "local-player", 150);
+        string screen = s.Run("tap BtnBack", "wait 2", "tap BtnGameCenter", "wait 3", "show");
+        Assert.Contains("Name: PILOT", screen);
+        // The invite row's button, "0", is still among the dialog's.
+        Assert.Contains("BtnNotificationNo, 0, BtnBack]", screen);
+    }
+
+    [Fact]
     public void WithoutAConnectionTheDialogsSaySo()
     {
         Session s = InStage("no");
@@ -168,6 +199,8 @@ public class SocialTests
     public void TheTournamentStageLoopsItsWavesWithTougherEnemiesAndNeverEnds()
     {
         Session s = InTournament(2, "cid", "dan", "eve", "local-player");
+        // No tournament score yet, the player's neither: the details say so.
+        Assert.Contains("PopUpTournamentsDetails/Status: None of your friends plays yet. Invite them!", s.Run("tap btnstage_tournament", "wait 2", "show"));
         StartTournament(s);
         // A ship that follows the waves past the end of the first lap: the waves come again, their
         // enemies twice as tough (30 in the scene), and the stage goes on.
@@ -235,12 +268,13 @@ public class SocialTests
         // The board of the last one that ended, the first board when there is none before it.
         Assert.Equal(1, (int)s.Call("Tournament", "LeaderboardID", t));
 
-        // Ended an hour ago: not active, counting to the next start.
-        s = new Session(Folder(3, -1));
+        // Ended an hour ago, the next one twelve hours after it: not active, counting to the next start over that gap.
+        s = new Session(Folder(3, -1, Friends, 12));
         s.Run("wait 1");
         t = s.Get<object>("Tournament", "singleton");
         Assert.False((bool)s.Call("Tournament", "getTournamentisActive", t));
-        Assert.InRange(((System.TimeSpan)s.Call("Tournament", "getTimeSpan", t)).TotalHours, 22.9, 23);
+        Assert.InRange(((System.TimeSpan)s.Call("Tournament", "getTimeSpan", t)).TotalHours, 10.9, 11);
+        Assert.Equal(12, ((System.TimeSpan)s.Call("Tournament", "getTotalTimeSpan", t)).TotalHours, 2);
     }
 
 }
