@@ -245,14 +245,9 @@ public class GameInput : MonoBehaviour
 
     public static bool Moved(int nID)
     {
-        for (int i = 0; i < Input.touchCount; i++)
-        {
-            if (GetTouchID(i) == nID)
-            {
-                return GetTouchPhaseByIndex(i, TouchPhase.Moved);
-            }
-        }
-        return false;
+        int index = GetTouchIndex(nID);
+
+        return index != -1 && GetTouchPhaseByIndex(index, TouchPhase.Moved);
     }
 
     void SetTouchPressedTime(int nTouchID, float fTime)
