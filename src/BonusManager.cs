@@ -88,16 +88,16 @@ public class BonusManager : MonoBehaviour
     ShowPoints(emitPosition, human.Points);
   }
 
-  private void OnEnemyKilled(Enemy enemies)
+  private void OnEnemyKilled(Enemy enemy)
   {
-    Vector3 emitPosition = GameCamera.singleton.ClampScreenPosition(enemies.getRealPos());
-    ShowPoints(emitPosition, enemies.points);
+    Vector3 emitPosition = GameCamera.singleton.ClampScreenPosition(enemy.getRealPos());
+    ShowPoints(emitPosition, enemy.points);
 
     //spawn stars
-    if (enemies.GetStartNo() > 10)
-      EmitStarsBold(emitPosition, enemies.GetStartNo(), enemies.bonusStarsSpread);
+    if (enemy.GetStartNo() > 10)
+      EmitStarsBold(emitPosition, enemy.GetStartNo(), enemy.bonusStarsSpread);
     else
-      EmitStars(emitPosition, enemies.GetStartNo(), enemies.bonusStarsSpread);
+      EmitStars(emitPosition, enemy.GetStartNo(), enemy.bonusStarsSpread);
   }
 
   public void EmitStarsBold(Vector3 position, int no, float spread)

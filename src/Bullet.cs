@@ -93,8 +93,8 @@ public class Bullet : MonoBehaviour
 		Position = m_COTransform.position;
 		if(trailFx)
 		{
-			GameObject obj = (GameObject)GameObject.Instantiate( trailFx, m_COTransform.position, m_COTransform.rotation );
-			m_Trail = obj.transform;
+			GameObject goTrail = (GameObject)GameObject.Instantiate( trailFx, m_COTransform.position, m_COTransform.rotation );
+			m_Trail = goTrail.transform;
 			m_Trail.parent = transform;
 		}
 	}

@@ -777,7 +777,7 @@ public class DialogGamePanel : TDialog
         _PowerUpBtnsSet[nSetIndex]._RendererBtnEnergyShieldCircle.material.color = vColorCircle;
     }
     
-    private void EvEnergyShieldNumSlotsChanged (int nUpgradeLevel)
+    private void EvEnergyShieldNumSlotsChanged (int nNumEnergyShield)
     {
         if(SaveGame.CollectedNumEnergyShield == 0)
         {

@@ -101,9 +101,9 @@ public class EnemyPanel : MonoBehaviour
             {
                 // Offset is taken relative to the line object and flattened to y = 0 so the line
                 // stays in the horizontal plane.
-                Vector3 vHarvesterPos = _EnemyTransform.position - m_COTransformLineToShip.position;
-                vHarvesterPos.y = 0;
-                m_LinePoints[1].pos = vHarvesterPos;
+                Vector3 vToEnemy = _EnemyTransform.position - m_COTransformLineToShip.position;
+                vToEnemy.y = 0;
+                m_LinePoints[1].pos = vToEnemy;
                 _LineToShip.SetPoints(m_LinePoints);
             }
         }
