@@ -64,11 +64,11 @@ public class Boss : Enemy
 
     CreateTowers(currentStage);
 
-    // The body is not hit while towers stand; EventEnemyKilled turns this back on.
+    // The body is not hit while towers stand; EvEnemyKilled turns this back on.
     rigidbody.detectCollisions = false;
     m_Colliders = gameObject.GetComponentsInChildren<Collider>(true);
 
-    Enemy.onKilledEvent += EventEnemyKilled;
+    Enemy.onKilledEvent += EvEnemyKilled;
     BulletWave.EventBulletWaveCreated += EvBulletWaveCreated;
     BulletWave.EventBulletWaveDestroyed += EvBulletWaveDestroyed;
 
@@ -78,7 +78,7 @@ public class Boss : Enemy
 
   void OnDestroy()
   {
-    Enemy.onKilledEvent -= EventEnemyKilled;
+    Enemy.onKilledEvent -= EvEnemyKilled;
     BulletWave.EventBulletWaveCreated -= EvBulletWaveCreated;
     BulletWave.EventBulletWaveDestroyed -= EvBulletWaveDestroyed;
   }
@@ -176,7 +176,7 @@ public class Boss : Enemy
     }
   }
 
-  private void EventEnemyKilled(Enemy enemy)
+  private void EvEnemyKilled(Enemy enemy)
   {
     // Every enemy kill in the game reaches this handler; Remove ignores enemies that are not
     // towers.
