@@ -232,7 +232,7 @@ public class BonusManager : MonoBehaviour
           }
         }
         else
-          Debug.LogWarning("Powerup prefab not found: " + ((eBonusType)bonus));
+          Debug.LogWarning("Powerup prefab not found: " + bonus);
       }
       return;
     }
@@ -241,7 +241,7 @@ public class BonusManager : MonoBehaviour
 
     if (weapon == null)
     {
-      Debug.LogWarning("Weapon upgrade not found: " + ((eBonusType)bonus));
+      Debug.LogWarning("Weapon upgrade not found: " + bonus);
       return;
     }
 
@@ -267,9 +267,9 @@ public class BonusManager : MonoBehaviour
           }
         }
         else
-          Debug.LogWarning("Powerup prefab not found: " + ((eBonusType)bonus));
+          Debug.LogWarning("Powerup prefab not found: " + bonus);
       } else
-          Debug.LogWarning("Unknown weapon bonus: " + ((eBonusType)bonus));
+          Debug.LogWarning("Unknown weapon bonus: " + bonus);
     }
     else
     {
