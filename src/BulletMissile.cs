@@ -194,9 +194,8 @@ public class BulletMissile : Bullet
 		if(projectedByPlayer)
 		{
 			// find enemy with weapons
-            System.Collections.Generic.List<Enemy> tempEnemyList = Stage.singleton.GetEnemyUnitsList();
 			float bestDura = 0.0f;
-            foreach (Enemy enemy in tempEnemyList)
+            foreach (Enemy enemy in Stage.singleton.GetEnemyUnitsList())
 			{
 				if(enemy != null)
 				{

@@ -305,8 +305,7 @@ public class GameCamera : MonoBehaviour
                 float val = sign * rotHor * deltaTime;
                 val *= _BonusRotationSpeed;
 
-                Quaternion rot = Quaternion.Euler(0.0f, val, 0.0f);
-                m_COTransform.rotation *= rot;
+                m_COTransform.rotation *= Quaternion.Euler(0.0f, val, 0.0f);
             }
         }
         else
