@@ -18,7 +18,7 @@ public class MipMapBiasControl : MonoBehaviour
         float fMipmapBiasCoeff = 0;
         if( QualityManager._Selected != null)
         {
-            fMipmapBiasCoeff = (float) QualityManager._Selected._GlobalMipmapBias;
+            fMipmapBiasCoeff = QualityManager._Selected._GlobalMipmapBias;
         }
 
         // Null entries are skipped because assigned textures can be deleted after the list was

@@ -215,11 +215,11 @@ public class Player : MonoBehaviour
         }
 
         float fHypotenuse = Mathf.Sqrt(fWidth * fWidth + fHeight * fHeight);
-        float fDiagonalSizeCM = (float)fHypotenuse / fDPI;
+        float fDiagonalSizeCM = fHypotenuse / fDPI;
         // Scales by how a 9.7 cm diagonal compares with this screen's diagonal, then divides out
         // the aspect factor. Smaller or narrower screens give a larger fRatio, a smaller hide
         // margin and a larger touch offset.
-        fRatio = 9.7f / (float)(fDiagonalSizeCM) / fRatio;
+        fRatio = 9.7f / fDiagonalSizeCM / fRatio;
 
         // The margin never exceeds a quarter of the screen height, and it shrinks as fRatio grows.
         m_fHideShipMargin = Mathf.Min(0.25f, 0.25f / fRatio);

@@ -18,6 +18,6 @@ public class RenderQueue : MonoBehaviour
     {
         // Final queue is the base value plus the offset, e.g. Transparent with offset 5 gives
         // 3005.
-        renderer.material.renderQueue = (int)((RenderQueueType)_Type + _Offset);
+        renderer.material.renderQueue = (int)(_Type + _Offset);
     }
 }

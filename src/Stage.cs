@@ -459,7 +459,7 @@ public class Stage : MonoBehaviour
 		// Points are paid out in chunks, not every frame: only once at least 100 have accrued, or
 		// once the full bonus is reached. For example, with a bonus total of 1000 already paid,
 		// 1099 owed adds nothing, but 1100 owed adds 100.
-		int nPointsToAdd = ( int )Mathf.FloorToInt( nBonusScore - m_nCurrentDistanceBonusScore );
+		int nPointsToAdd = Mathf.FloorToInt( nBonusScore - m_nCurrentDistanceBonusScore );
 		if ( nPointsToAdd >= 100 || nBonusScore >= _DistanceBonusScore )
 		{
 			nBonusScore =  Mathf.Max( nBonusScore, _DistanceBonusScore );

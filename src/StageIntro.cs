@@ -67,7 +67,7 @@ public class StageIntro : Stage
 
     void EvIntroStarted()
     {
-        (Player.singleton as Player).gameObject.SetActive(false);
+        Player.singleton.gameObject.SetActive(false);
         GameStatistics.IntroLaunched();
     }
 
@@ -78,7 +78,7 @@ public class StageIntro : Stage
 
     void EvIntroFlyInto()
     {
-        (Player.singleton as Player).gameObject.SetActive(true);
+        Player.singleton.gameObject.SetActive(true);
         // The game starts five seconds after the player reappears.
         Invoke("DelayedStartGame", 5.0f);
     }
