@@ -17,8 +17,8 @@ public class WeaponPlayer : Weapon
     protected int               m_nNextWeaponLevelIdx;
     protected int               m_nBaseWeaponLevelIdx;
     protected int               m_nCurrentWeaponUpgradeIdx;
-    protected float             m_nCurrentWeaponUpgradeT;
-    protected float             m_nCurrentWeaponUpgradeMinMaxT;
+    protected float             m_fCurrentWeaponUpgradeT;
+    protected float             m_fCurrentWeaponUpgradeMinMaxT;
     protected float             m_fUpgradeProb = 0.5f;
     protected int               m_nSpawnedPowerups;
     float                       m_fUpgradeProbIncrement;
@@ -96,11 +96,11 @@ public class WeaponPlayer : Weapon
             m_nNextWeaponLevelIdx = Mathf.Clamp(m_nCurrentWeaponLevelIdx+1, 0, nMaxLevel);
 
             m_nCurrentWeaponUpgradeIdx = level % nMaxUpgradeVal;
-            m_nCurrentWeaponUpgradeT = (float)m_nCurrentWeaponUpgradeIdx / (float)nMaxUpgradeVal;
+            m_fCurrentWeaponUpgradeT = (float)m_nCurrentWeaponUpgradeIdx / (float)nMaxUpgradeVal;
 
             if (level < TSingleton<GlobalGameData>.singleton._MaxUpgradeVal)
             {
-                m_nCurrentWeaponUpgradeMinMaxT = (float)level / (float)TSingleton<GlobalGameData>.singleton._MaxUpgradeVal;
+                m_fCurrentWeaponUpgradeMinMaxT = (float)level / (float)TSingleton<GlobalGameData>.singleton._MaxUpgradeVal;
             }
             else
             {
@@ -113,7 +113,7 @@ public class WeaponPlayer : Weapon
                     nLowLevel = TSingleton<GlobalGameData>.singleton._MaxUpgradeVal - 1;
                 }
 
-                m_nCurrentWeaponUpgradeMinMaxT = (float)nLowLevel / (float)(TSingleton<GlobalGameData>.singleton._MaxUpgradeVal - 1);
+                m_fCurrentWeaponUpgradeMinMaxT = (float)nLowLevel / (float)(TSingleton<GlobalGameData>.singleton._MaxUpgradeVal - 1);
             }
 
             m_nBaseWeaponLevelIdx = m_nCurrentWeaponLevelIdx;

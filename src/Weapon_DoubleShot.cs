@@ -73,7 +73,7 @@ public class Weapon_DoubleShot : WeaponPlayer
         {
             base.SetLevel(level);
 
-            float fUpgradeT = m_nCurrentWeaponUpgradeT;
+            float fUpgradeT = m_fCurrentWeaponUpgradeT;
 
             // Prefab and scale come from the base tier, which can lag the current tier on a
             // boundary.
@@ -81,7 +81,7 @@ public class Weapon_DoubleShot : WeaponPlayer
             
             SetBulletPrefab(coWeaponT1._Prefab, coWeaponT1._PrefabLowQuality);
 
-            m_fScale = Mathf.Lerp(coWeaponT1._MinMaxScale.x, coWeaponT1._MinMaxScale.y, m_nCurrentWeaponUpgradeMinMaxT); 
+            m_fScale = Mathf.Lerp(coWeaponT1._MinMaxScale.x, coWeaponT1._MinMaxScale.y, m_fCurrentWeaponUpgradeMinMaxT); 
 
             coWeaponT1 = _WeaponLevels[m_nCurrentWeaponLevelIdx];
             WeaponLevel_DobleShot coWeaponT2 = _WeaponLevels[m_nNextWeaponLevelIdx];

@@ -89,7 +89,7 @@ public class Weapon_Laser : WeaponPlayer
         {
             base.SetLevel(level);
 
-            float fUpgradeT = m_nCurrentWeaponUpgradeT;
+            float fUpgradeT = m_fCurrentWeaponUpgradeT;
 
             WeaponLevel_Laser coWeaponT1 = _WeaponLevels[m_nBaseWeaponLevelIdx];
             SetBulletPrefab(coWeaponT1._Prefab, coWeaponT1._PrefabLowQuality);

@@ -51,7 +51,7 @@ public class Weapon_MegaBomb : WeaponPlayer
         {
             base.SetLevel(level);
 
-            float fUpgradeT = m_nCurrentWeaponUpgradeT;
+            float fUpgradeT = m_fCurrentWeaponUpgradeT;
 
             WeaponLevel_MegaBomb coWeaponT1 = _WeaponLevels[m_nBaseWeaponLevelIdx];
             SetBulletPrefab(coWeaponT1._Prefab, coWeaponT1._PrefabLowQuality);
