@@ -30,7 +30,7 @@ public class ShipEquipment_EnergyShield : MonoBehaviour
 	private float m_fCurrentActiveTime;
 
 	private EnergyMesh m_ShieldEnabled;
-	private int m_nNumActvieSlots;
+	private int m_nNumActiveSlots;
 
 	private ParticleSystem m_FxActive;
 	private Renderer m_EnergyLeftRenderer;
@@ -43,7 +43,7 @@ public class ShipEquipment_EnergyShield : MonoBehaviour
 	/// <summary>
 	/// Writing through this property also saves the count; plain field writes do not.
 	/// </summary>
-	private int NumActiveSlots { get {return m_nNumActvieSlots;} set { m_nNumActvieSlots = value;  SaveGame.CollectedNumEnergyShield = m_nNumActvieSlots;}}
+	private int NumActiveSlots { get {return m_nNumActiveSlots;} set { m_nNumActiveSlots = value;  SaveGame.CollectedNumEnergyShield = m_nNumActiveSlots;}}
 
 	void Awake()
 	{
@@ -119,7 +119,7 @@ public class ShipEquipment_EnergyShield : MonoBehaviour
 		m_CurrentShieldLevel._SphereRadius = Mathf.Lerp(_ShieldLevels[index0]._SphereRadius, _ShieldLevels[index1]._SphereRadius, t);
 		// Set directly on the field so loading the level does not write the count back to the
 		// save.
-		m_nNumActvieSlots = nCollectedNum;
+		m_nNumActiveSlots = nCollectedNum;
 
 		if ( m_ShieldEnabled )
 		{
@@ -134,12 +134,12 @@ public class ShipEquipment_EnergyShield : MonoBehaviour
 			mesh--;
 		}
 
-		GameObject ver = _ShieldLevels[mesh]._ShieldPrefab.gameObject;
+		GameObject goShieldPrefab = _ShieldLevels[mesh]._ShieldPrefab.gameObject;
 		m_ShieldEnabled = (EnergyMesh)Instantiate(_ShieldLevels[mesh]._ShieldPrefab);
 		// Parent is set after Instantiate, so the prefab's local pose is copied over.
 		m_ShieldEnabled.transform.parent = transform;
-		m_ShieldEnabled.transform.localPosition = ver.transform.localPosition;
-		m_ShieldEnabled.transform.localRotation = ver.transform.localRotation;
+		m_ShieldEnabled.transform.localPosition = goShieldPrefab.transform.localPosition;
+		m_ShieldEnabled.transform.localRotation = goShieldPrefab.transform.localRotation;
  
 		m_FxActive = m_ShieldEnabled._FxActive;
 		m_EnergyLeftRenderer = m_ShieldEnabled._EnergyLeftRenderer;
@@ -235,6 +235,6 @@ public class ShipEquipment_EnergyShield : MonoBehaviour
 	void EvCollectedEnergyShield( BonusEnergyShield coEnergyShield )
 	{		
 		// Refreshes from the save, which the bonus is expected to have updated already.
-		m_nNumActvieSlots = SaveGame.CollectedNumEnergyShield;
+		m_nNumActiveSlots = SaveGame.CollectedNumEnergyShield;
 	}
 }
