@@ -846,7 +846,7 @@ public class Stage : MonoBehaviour
 		Wave [] waves = ( Wave [] )FindObjectsOfType( typeof( Wave ) );
 		// The Enemy objects placed in the scene at start. Units spawned by waves are counted
 		// through their wave instead.
-		Enemy [] eenemies = ( Enemy [] )FindObjectsOfType( typeof( Enemy ) );
+		Enemy [] placedEnemies = ( Enemy [] )FindObjectsOfType( typeof( Enemy ) );
 		Human [] humans = ( Human [] )FindObjectsOfType( typeof( Human ) );
 		StarsGenerator [] stars = ( StarsGenerator [] )FindObjectsOfType( typeof( StarsGenerator ) );
 
@@ -894,9 +894,9 @@ public class Stage : MonoBehaviour
 			}
 		}
 		
-		for ( int i = 0; i != eenemies.Length; ++i )
+		for ( int i = 0; i != placedEnemies.Length; ++i )
 		{
-			Enemy enemy = eenemies[i].GetComponent<Enemy>();
+			Enemy enemy = placedEnemies[i].GetComponent<Enemy>();
 
 			// Boxes pick their bonus here, at game start, before their stars are added to the
 			// total.
@@ -1014,7 +1014,7 @@ public class Stage : MonoBehaviour
 	private void DebugDifficultyMode( EGameDifficulty mode )
 	{
 		Wave [] waves = ( Wave [] )FindObjectsOfType( typeof( Wave ) );
-		Enemy [] eenemies = ( Enemy [] )FindObjectsOfType( typeof( Enemy ) );
+		Enemy [] placedEnemies = ( Enemy [] )FindObjectsOfType( typeof( Enemy ) );
 		Human [] humans = ( Human [] )FindObjectsOfType( typeof( Human ) );
 		StarsGenerator [] stars = ( StarsGenerator [] )FindObjectsOfType( typeof( StarsGenerator ) );
 		GlobalGameData ggd = ( GlobalGameData ) FindObjectOfType( typeof( GlobalGameData ) );
@@ -1074,9 +1074,9 @@ public class Stage : MonoBehaviour
 			}
 		}
 		
-		for ( int i = 0; i != eenemies.Length; ++i )
+		for ( int i = 0; i != placedEnemies.Length; ++i )
 		{
-			Enemy enemy = eenemies[i].GetComponent<Enemy>();
+			Enemy enemy = placedEnemies[i].GetComponent<Enemy>();
 			
 			if ( enemy.ignoreStats == false )
 			{

@@ -31,49 +31,49 @@ public class WaveLooper : MonoBehaviour
 
 		level_length = _Map.GetEndlessStageLength();
 
-		Wave[] us = GetComponentsInChildren<Wave> (false);
-		for (int i = 0; i != us.Length; i++) {
-			waves.Add(us[i].transform);
+		Wave[] sceneWaves = GetComponentsInChildren<Wave> (false);
+		for (int i = 0; i != sceneWaves.Length; i++) {
+			waves.Add(sceneWaves[i].transform);
 		 
 		}
 
 		List<GameObject> enemies = new List<GameObject>();
 
 
-		Human[] ens = GetComponentsInChildren<Human> (false);
-		for (int i = 0; i != ens.Length; i++) {
+		Human[] sceneHumans = GetComponentsInChildren<Human> (false);
+		for (int i = 0; i != sceneHumans.Length; i++) {
 			// Templates are cloned and kept inactive, so later laps spawn from untouched copies
 			// even after the scene originals are destroyed.
-			GameObject temp = (GameObject)Instantiate(ens[i].gameObject);
-			temp.name = ens[i].gameObject.name + "_source";
-			temp.SetActive(false);
-			enemies.Add(temp);
+			GameObject source = (GameObject)Instantiate(sceneHumans[i].gameObject);
+			source.name = sceneHumans[i].gameObject.name + "_source";
+			source.SetActive(false);
+			enemies.Add(source);
 			// The scene originals go to garbage and are destroyed once the camera passes them,
 			// like every later spawn.
-			garbage.Add(ens[i].gameObject);
+			garbage.Add(sceneHumans[i].gameObject);
 		}
 		humans = enemies.ToArray();
 		enemies.Clear();
-		EnemyBox[] ens1 = GetComponentsInChildren<EnemyBox> (false);
-		for (int i = 0; i != ens1.Length; i++) {
+		EnemyBox[] sceneBoxes = GetComponentsInChildren<EnemyBox> (false);
+		for (int i = 0; i != sceneBoxes.Length; i++) {
 
-			GameObject temp = (GameObject)Instantiate(ens1[i].gameObject);
-			temp.name = ens1[i].gameObject.name + "_source";
-			temp.SetActive(false);
-			enemies.Add(temp);
-			garbage.Add(ens1[i].gameObject);
+			GameObject source = (GameObject)Instantiate(sceneBoxes[i].gameObject);
+			source.name = sceneBoxes[i].gameObject.name + "_source";
+			source.SetActive(false);
+			enemies.Add(source);
+			garbage.Add(sceneBoxes[i].gameObject);
 		}
 		boxy = enemies.ToArray();
 		enemies.Clear();
 
-		EnemyCannon[] ens2 = GetComponentsInChildren<EnemyCannon> (false);
-		for (int i = 0; i != ens2.Length; i++) {
+		EnemyCannon[] sceneCannons = GetComponentsInChildren<EnemyCannon> (false);
+		for (int i = 0; i != sceneCannons.Length; i++) {
 			
-			GameObject temp = (GameObject)Instantiate(ens2[i].gameObject);
-			temp.name = ens2[i].gameObject.name + "_source";
-			temp.SetActive(false);
-			enemies.Add(temp);
-			garbage.Add(ens2[i].gameObject);
+			GameObject source = (GameObject)Instantiate(sceneCannons[i].gameObject);
+			source.name = sceneCannons[i].gameObject.name + "_source";
+			source.SetActive(false);
+			enemies.Add(source);
+			garbage.Add(sceneCannons[i].gameObject);
 		}
 
 		towers = enemies.ToArray();
@@ -149,9 +149,9 @@ public class WaveLooper : MonoBehaviour
 			pos.z+= level_length;
 			humans[i].transform.position = pos;
 
-			GameObject temp =(GameObject)Instantiate(humans[i],pos,Quaternion.identity);
-			temp.SetActive(true);
-			garbage.Add(temp); 
+			GameObject spawned =(GameObject)Instantiate(humans[i],pos,Quaternion.identity);
+			spawned.SetActive(true);
+			garbage.Add(spawned); 
 		}
 		for (int i = 0; i != boxy.Length; i++) {
 
@@ -159,9 +159,9 @@ public class WaveLooper : MonoBehaviour
 			pos.z+= level_length;
 			boxy[i].transform.position = pos;
 
-			GameObject temp =	(GameObject)Instantiate(boxy[i],pos,Quaternion.identity);
-			temp.SetActive(true);
-			garbage.Add(temp);
+			GameObject spawned =	(GameObject)Instantiate(boxy[i],pos,Quaternion.identity);
+			spawned.SetActive(true);
+			garbage.Add(spawned);
 		}
 		for (int i = 0; i != towers.Length; i++) {
 			
@@ -169,9 +169,9 @@ public class WaveLooper : MonoBehaviour
 			pos.z+= level_length;
 			towers[i].transform.position = pos;
 
-			GameObject temp =	(GameObject)Instantiate(towers[i],pos,Quaternion.identity);
-			temp.SetActive(true);
-			garbage.Add(temp);
+			GameObject spawned =	(GameObject)Instantiate(towers[i],pos,Quaternion.identity);
+			spawned.SetActive(true);
+			garbage.Add(spawned);
 		}
 	}
 }
