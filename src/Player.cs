@@ -479,8 +479,7 @@ public class Player : MonoBehaviour
         Quaternion rot = Quaternion.AngleAxis(Mathf.Clamp(-przechyl, -50, 50), Vector3.forward);
         // Forward/back velocity maps onto engine particle speed: moving forward (negative z
         // velocity) at 1 gives -0.5, backward at 1 gives -1.5.
-        float time = Mathf.InverseLerp(-1.0f, 1.0f, -current_velocity.z);
-        EngineFx.startSpeed = Mathf.Lerp(-1.5f, -0.5f, time);
+        EngineFx.startSpeed = Mathf.Lerp(-1.5f, -0.5f, Mathf.InverseLerp(-1.0f, 1.0f, -current_velocity.z));
         ShipModel.localRotation = rot;
     }
 
@@ -516,8 +515,7 @@ public class Player : MonoBehaviour
         Vector3 pos = Vector3.SmoothDamp(m_COTransform.localPosition, m_vMoveTarget + m_vMoveTargetOffset, ref current_velocity, AccelerationTime, m_fCurrentSpeed * 60.0f * Time.deltaTime);
         Quaternion rot = Quaternion.AngleAxis(Mathf.Clamp(-przechyl, -50, 50), Vector3.forward);
 
-        time = Mathf.InverseLerp(-1.0f, 1.0f, -current_velocity.z);
-        EngineFx.startSpeed = Mathf.Lerp(-1.5f, -0.5f, time);
+        EngineFx.startSpeed = Mathf.Lerp(-1.5f, -0.5f, Mathf.InverseLerp(-1.0f, 1.0f, -current_velocity.z));
         m_COTransform.localPosition = pos;
         ShipModel.localRotation = rot;
     }

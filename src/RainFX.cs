@@ -41,8 +41,7 @@ public class RainFX : MonoBehaviour
         particleSystem.emissionRate = (float)Mathf.RoundToInt(m_fRate);
         // Volume scales with rate as a fraction of _MaxEmissionRate, e.g. rate 75 of 150 with
         // music at 0.4 gives 0.5 × 0.6 = 0.3.
-        float aamount = Mathf.Clamp01(m_fRate / _MaxEmissionRate) * (1f - TSingleton<MusicManager>.singleton.Volume);
-        m_CoSfxStage.SetVolume(aamount);
+        m_CoSfxStage.SetVolume(Mathf.Clamp01(m_fRate / _MaxEmissionRate) * (1f - TSingleton<MusicManager>.singleton.Volume));
     }
 
     /// <summary>
@@ -56,8 +55,7 @@ public class RainFX : MonoBehaviour
             m_fSmoothTime = param[1];
             if (!audio.isPlaying)
             {
-                float aamount = Mathf.Clamp01(m_fRate / _MaxEmissionRate);
-                m_CoSfxStage.SetVolume(aamount);
+                m_CoSfxStage.SetVolume(Mathf.Clamp01(m_fRate / _MaxEmissionRate));
                 audio.Play();
             }
         }

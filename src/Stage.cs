@@ -252,8 +252,7 @@ public class Stage : MonoBehaviour
 		GameObject goWave = GameObject.Find( "Wave" );
 		if ( goWave )
 		{
-			Enemy [] objectList = goWave.GetComponentsInChildren< Enemy >();
-			_hostile_list = new List< Enemy >( objectList );
+			_hostile_list = new List< Enemy >( goWave.GetComponentsInChildren< Enemy >() );
 		}
 		else
 		{
