@@ -252,8 +252,7 @@ public class Stage : MonoBehaviour
 		GameObject goWave = GameObject.Find( "Wave" );
 		if ( goWave )
 		{
-			Enemy [] objectList = goWave.GetComponentsInChildren< Enemy >();
-			_hostile_list = new List< Enemy >( objectList );
+			_hostile_list = new List< Enemy >( goWave.GetComponentsInChildren< Enemy >() );
 		}
 		else
 		{
@@ -459,7 +458,7 @@ public class Stage : MonoBehaviour
 		// Points are paid out in chunks, not every frame: only once at least 100 have accrued, or
 		// once the full bonus is reached. For example, with a bonus total of 1000 already paid,
 		// 1099 owed adds nothing, but 1100 owed adds 100.
-		int nPointsToAdd = ( int )Mathf.FloorToInt( nBonusScore - m_nCurrentDistanceBonusScore );
+		int nPointsToAdd = Mathf.FloorToInt( nBonusScore - m_nCurrentDistanceBonusScore );
 		if ( nPointsToAdd >= 100 || nBonusScore >= _DistanceBonusScore )
 		{
 			nBonusScore =  Mathf.Max( nBonusScore, _DistanceBonusScore );
@@ -846,7 +845,7 @@ public class Stage : MonoBehaviour
 		Wave [] waves = ( Wave [] )FindObjectsOfType( typeof( Wave ) );
 		// The Enemy objects placed in the scene at start. Units spawned by waves are counted
 		// through their wave instead.
-		Enemy [] eenemies = ( Enemy [] )FindObjectsOfType( typeof( Enemy ) );
+		Enemy [] placedEnemies = ( Enemy [] )FindObjectsOfType( typeof( Enemy ) );
 		Human [] humans = ( Human [] )FindObjectsOfType( typeof( Human ) );
 		StarsGenerator [] stars = ( StarsGenerator [] )FindObjectsOfType( typeof( StarsGenerator ) );
 
@@ -894,9 +893,9 @@ public class Stage : MonoBehaviour
 			}
 		}
 		
-		for ( int i = 0; i != eenemies.Length; ++i )
+		for ( int i = 0; i != placedEnemies.Length; ++i )
 		{
-			Enemy enemy = eenemies[i].GetComponent<Enemy>();
+			Enemy enemy = placedEnemies[i].GetComponent<Enemy>();
 
 			// Boxes pick their bonus here, at game start, before their stars are added to the
 			// total.
@@ -1014,7 +1013,7 @@ public class Stage : MonoBehaviour
 	private void DebugDifficultyMode( EGameDifficulty mode )
 	{
 		Wave [] waves = ( Wave [] )FindObjectsOfType( typeof( Wave ) );
-		Enemy [] eenemies = ( Enemy [] )FindObjectsOfType( typeof( Enemy ) );
+		Enemy [] placedEnemies = ( Enemy [] )FindObjectsOfType( typeof( Enemy ) );
 		Human [] humans = ( Human [] )FindObjectsOfType( typeof( Human ) );
 		StarsGenerator [] stars = ( StarsGenerator [] )FindObjectsOfType( typeof( StarsGenerator ) );
 		GlobalGameData ggd = ( GlobalGameData ) FindObjectOfType( typeof( GlobalGameData ) );
@@ -1074,9 +1073,9 @@ public class Stage : MonoBehaviour
 			}
 		}
 		
-		for ( int i = 0; i != eenemies.Length; ++i )
+		for ( int i = 0; i != placedEnemies.Length; ++i )
 		{
-			Enemy enemy = eenemies[i].GetComponent<Enemy>();
+			Enemy enemy = placedEnemies[i].GetComponent<Enemy>();
 			
 			if ( enemy.ignoreStats == false )
 			{
