@@ -509,14 +509,14 @@ public class DialogSelectStage : TDialog
 
     public bool AnimationShowMedalJustCompleted()
     {
-        bool r = _PopUpStageDetails.ShowMedalJustCompleted(GetStage(m_nSelectedStageIndex, GameSettings.SelectedStageType), m_nSelectedStageIndex);
+        bool bMedalShown = _PopUpStageDetails.ShowMedalJustCompleted(GetStage(m_nSelectedStageIndex, GameSettings.SelectedStageType), m_nSelectedStageIndex);
 
-        if (r)
+        if (bMedalShown)
         {
             AskForReview();
         }
 
-        return r;
+        return bMedalShown;
     }
 
     public void AnimationShowNavigationButtons()
@@ -1131,9 +1131,9 @@ public class DialogSelectStage : TDialog
         _PopUpStageDetails.Show(GetStage(m_nSelectedStageIndex, GameSettings.SelectedStageType), PopUpStageDetails.EPopUpType.TOURNAMENT);
 
         GameSettings.SelectedDifficulty = EGameDifficulty.Default;
-        TournamentStageData tTournament = (GetStage(m_nSelectedStageIndex, GameSettings.SelectedStageType) as TournamentStageData);
-        _StagesMover.MoveTo(tTournament._Root.localPosition);
-        if (tTournament.IsTournamentActive == true)
+        TournamentStageData coTournament = (GetStage(m_nSelectedStageIndex, GameSettings.SelectedStageType) as TournamentStageData);
+        _StagesMover.MoveTo(coTournament._Root.localPosition);
+        if (coTournament.IsTournamentActive == true)
         {
             SetStartStageButtonState((TSingleton<Hangar>.singleton.NumPlanesInHangar > 0) ? ButtonStartGame.EState.ACTIVE : ButtonStartGame.EState.DISABLED);
         }
@@ -1335,13 +1335,13 @@ public class DialogSelectStage : TDialog
         string levelCounterID = "counter:poll_level" + m_nPollSelectedStage;
 
         HerokuStatistics.CounterInc(levelCounterID);
-        int result;
+        int nVotes;
         // Votes are kept as a string that defaults to "1". A value that fails to parse is left as
         // it is, but the server counter has already been incremented above.
-        if (int.TryParse(PlayerPrefsWrapper.GetString("poll_level" + m_nPollSelectedStage, "1"), out result))
+        if (int.TryParse(PlayerPrefsWrapper.GetString("poll_level" + m_nPollSelectedStage, "1"), out nVotes))
         {
-            result++;
-            PlayerPrefsWrapper.SetString("poll_level" + m_nPollSelectedStage, result.ToString());
+            nVotes++;
+            PlayerPrefsWrapper.SetString("poll_level" + m_nPollSelectedStage, nVotes.ToString());
         } 
 
         // m_nPollSelectedStage is 1-based, so the stage index is one less.
@@ -1560,25 +1560,25 @@ public class DialogSelectStage : TDialog
     {
         if (PlayerPrefsWrapper.GetInt("Stage" + (nStageNr - 1) + "Status", 0) == 2 && GetStage(nStageNr - 1, GameSettings.EStageType.NORMAL).NumMedalsToUnlock <= TSingleton<MissionsManager>.singleton.GetMissionsCompletedNum())
         {
-            string io = "Stage" + nStageNr + "Status";
+            string strStatusKey = "Stage" + nStageNr + "Status";
             // A status of 2 is taken as unlocked and skips the vote check. Any other value goes
             // through the vote count below.
-            if (PlayerPrefsWrapper.GetInt(io, 0) != 2)
+            if (PlayerPrefsWrapper.GetInt(strStatusKey, 0) != 2)
             {
-                int result;
+                int nVotes;
                 // The stored vote count is a string that defaults to "1", so a stage nobody has
                 // voted on starts at one vote. An unparsable value returns false and leaves the
                 // progress marker as it was.
-                if (int.TryParse(PlayerPrefsWrapper.GetString("poll_level" + nStageNr, "1"), out result))
+                if (int.TryParse(PlayerPrefsWrapper.GetString("poll_level" + nStageNr, "1"), out nVotes))
                 {
-                    if(result >= GetStage(nStageNr - 1, GameSettings.EStageType.NORMAL).NumVotesToUnlock)
+                    if(nVotes >= GetStage(nStageNr - 1, GameSettings.EStageType.NORMAL).NumVotesToUnlock)
                     { 
                         PlayerPrefsWrapper.SetInt("poll_level" + nStageNr + "_voted", 1);
                         GetStage(nStageNr - 1, GameSettings.EStageType.NORMAL).SetProgressUnlockVisible(false, 0f);
                         // Only a status of 0 marks the stage as just unlocked. A stage that
                         // already has a nonzero status is unlocked without the just-unlocked
                         // effect again.
-                        if (PlayerPrefsWrapper.GetInt(io, 0) == 0)
+                        if (PlayerPrefsWrapper.GetInt(strStatusKey, 0) == 0)
                         {
                             GetStage(nStageNr - 1, GameSettings.EStageType.NORMAL).SetJustUnlocked();
                         }           
@@ -1587,10 +1587,10 @@ public class DialogSelectStage : TDialog
                     else
                     {     
                         // Progress is the vote share. Example: 3 votes of 10 needed gives 0.3.
-                        GetStage(nStageNr - 1, GameSettings.EStageType.NORMAL).SetProgressUnlockVisible(true, (float)result / (float)GetStage(nStageNr - 1, GameSettings.EStageType.NORMAL).NumVotesToUnlock);
+                        GetStage(nStageNr - 1, GameSettings.EStageType.NORMAL).SetProgressUnlockVisible(true, (float)nVotes / (float)GetStage(nStageNr - 1, GameSettings.EStageType.NORMAL).NumVotesToUnlock);
                         // The stage's status key is deleted while votes are short, so the stage
                         // keeps reading as status 0 until the vote threshold is met.
-                        PlayerPrefsWrapper.DeleteKey(io);
+                        PlayerPrefsWrapper.DeleteKey(strStatusKey);
                         return false;
                     }
                 }
@@ -1616,13 +1616,13 @@ public class DialogSelectStage : TDialog
     {
         if (PlayerPrefsWrapper.GetInt("Stage" + (nStageNr - 1) + "Status", 0) == 2 && GetStage(nStageNr - 1, GameSettings.EStageType.NORMAL).NumMedalsToUnlock <= TSingleton<MissionsManager>.singleton.GetMissionsCompletedNum())
         {
-            string io = "Stage" + nStageNr + "Status";
-            if (PlayerPrefsWrapper.GetInt(io, 0) != 2)
+            string strStatusKey = "Stage" + nStageNr + "Status";
+            if (PlayerPrefsWrapper.GetInt(strStatusKey, 0) != 2)
             {
-                int result;
-                if (int.TryParse(PlayerPrefsWrapper.GetString("poll_level" + nStageNr, "1"), out result))
+                int nVotes;
+                if (int.TryParse(PlayerPrefsWrapper.GetString("poll_level" + nStageNr, "1"), out nVotes))
                 {
-                    if (result >= GetStage(nStageNr - 1, GameSettings.EStageType.NORMAL).NumVotesToUnlock)
+                    if (nVotes >= GetStage(nStageNr - 1, GameSettings.EStageType.NORMAL).NumVotesToUnlock)
                     {
                         PlayerPrefsWrapper.SetInt("poll_level" + nStageNr + "_voted", 1);
                         GetStage(nStageNr - 1, GameSettings.EStageType.NORMAL).SetProgressUnlockVisible(true, 1f);
@@ -1631,8 +1631,8 @@ public class DialogSelectStage : TDialog
                     }
                     else
                     {
-                        GetStage(nStageNr - 1, GameSettings.EStageType.NORMAL).SetProgressUnlockVisible(true, (float)result / (float)GetStage(nStageNr - 1, GameSettings.EStageType.NORMAL).NumVotesToUnlock);
-                        PlayerPrefsWrapper.DeleteKey(io);
+                        GetStage(nStageNr - 1, GameSettings.EStageType.NORMAL).SetProgressUnlockVisible(true, (float)nVotes / (float)GetStage(nStageNr - 1, GameSettings.EStageType.NORMAL).NumVotesToUnlock);
+                        PlayerPrefsWrapper.DeleteKey(strStatusKey);
                         return false;
                     }
                 }
