@@ -726,7 +726,7 @@ public class DialogUpgradeShop : TDialog
             }
             else
             {
-                UpgradeDoubleShop();
+                UpgradeDoubleShot();
             }
         }
 	}
@@ -743,7 +743,7 @@ public class DialogUpgradeShop : TDialog
     /// The purchase is made without re-checking the balance; callers check it before the
     /// confirmation dialog opens.
     /// </summary>
-    private void UpgradeDoubleShop()
+    private void UpgradeDoubleShot()
     {
         SaveGame.CurrentNumCollectedStars -= _ShopSlots[(int)ESlotsType.DOUBLE_SHOT].GetUpgradePrice(SaveGame.UpgradeLevelDoubleShotFrequency);
         SaveGame.StarsSpentInShop += _ShopSlots[(int)ESlotsType.DOUBLE_SHOT].GetUpgradePrice(SaveGame.UpgradeLevelDoubleShotFrequency);
@@ -1061,18 +1061,18 @@ public class DialogUpgradeShop : TDialog
 	/// </summary>
 	private void InitAndShowDialog()
 	{
-       int num_collected_stars = 0;
+       int nSumUpgradeLevels = 0;
         
-        num_collected_stars += SaveGame.UpgradeLevelShield;
-        num_collected_stars += SaveGame.UpgradeLevelSingleShotFrequency;
-        num_collected_stars += Mathf.Max(0, SaveGame.UpgradeLevelDoubleShotFrequency);
-        num_collected_stars += Mathf.Max(0, SaveGame.UpgradeLevelMissileShotFrequency);
-        num_collected_stars += Mathf.Max(0, SaveGame.UpgradeLevelMagnet);
-        num_collected_stars += Mathf.Max(0, SaveGame.UpgradeLevelMegaBomb);
-        num_collected_stars += Mathf.Max(0, SaveGame.UpgradeLevelEnergyShield);
-        num_collected_stars += Mathf.Max(0, SaveGame.UpgradeLevelLaserEnergy);
+        nSumUpgradeLevels += SaveGame.UpgradeLevelShield;
+        nSumUpgradeLevels += SaveGame.UpgradeLevelSingleShotFrequency;
+        nSumUpgradeLevels += Mathf.Max(0, SaveGame.UpgradeLevelDoubleShotFrequency);
+        nSumUpgradeLevels += Mathf.Max(0, SaveGame.UpgradeLevelMissileShotFrequency);
+        nSumUpgradeLevels += Mathf.Max(0, SaveGame.UpgradeLevelMagnet);
+        nSumUpgradeLevels += Mathf.Max(0, SaveGame.UpgradeLevelMegaBomb);
+        nSumUpgradeLevels += Mathf.Max(0, SaveGame.UpgradeLevelEnergyShield);
+        nSumUpgradeLevels += Mathf.Max(0, SaveGame.UpgradeLevelLaserEnergy);
 
-        _BtnInApp.Visible = (SaveGame.StarsSpentInShop >= 1000) || (num_collected_stars > 40);
+        _BtnInApp.Visible = (SaveGame.StarsSpentInShop >= 1000) || (nSumUpgradeLevels > 40);
 		_Tutorial.Init();
 		
 		m_COSelectedPlayer = Player.singleton;
@@ -1231,7 +1231,7 @@ public class DialogUpgradeShop : TDialog
                 break;
 
             case "DoubleShot":
-                UpgradeDoubleShop();
+                UpgradeDoubleShot();
                 break;
 
             case "Magnet":
@@ -1350,19 +1350,19 @@ public class DialogUpgradeShop : TDialog
     [ContextMenu("Init Quads Color")]
     public void InitQuadsColor()
     {
-        var GP = GameObject.Find("DialogGamePanel");
+        var goGamePanel = GameObject.Find("DialogGamePanel");
 
-        if (GP)
+        if (goGamePanel)
         {
-            var dp = GP.GetComponent<DialogGamePanel>();
+            var coGamePanel = goGamePanel.GetComponent<DialogGamePanel>();
 
-            if (dp)
+            if (coGamePanel)
             {
-                this._ColorQuadActive = new Color[dp._FireRateSlots.Length];
+                this._ColorQuadActive = new Color[coGamePanel._FireRateSlots.Length];
 
-                for (int i = 0; i < dp._FireRateSlots.Length; i++)
+                for (int i = 0; i < coGamePanel._FireRateSlots.Length; i++)
                 {
-                    this._ColorQuadActive[i] = dp._FireRateSlots[i]._ColorActive;
+                    this._ColorQuadActive[i] = coGamePanel._FireRateSlots[i]._ColorActive;
                 }
             }
         }
