@@ -62,7 +62,7 @@ public class DialogEquipShip : TDialog
 		/// The count is clamped to the number of quads, so a count above the bar length fills the
 		/// whole bar. Quads at or past the count keep whatever material they already had.
 		/// </summary>
-		public void SetNumQuadsActive(int nNumQuadsActive, Material coMaterialActive, DialogFadeInOut _Fade)
+		public void SetNumQuadsActive(int nNumQuadsActive, Material coMaterialActive, DialogFadeInOut coFade)
 		{
 			m_nNumActiveQuads = Mathf.Clamp(nNumQuadsActive, 0, _Quads.Length);
 			
@@ -75,7 +75,7 @@ public class DialogEquipShip : TDialog
 				_Quads[i].material = coMaterialActive;
 				// The fade is told that this quad's full alpha is 1, so fading the dialog in
 				// brings it back to opaque.
-				_Fade.SetMaxAlpha(_Quads[i], 1.0f);
+				coFade.SetMaxAlpha(_Quads[i], 1.0f);
 				Util.SetMaterialColor(_Quads[i].material, coColor);
 			}
 		}
@@ -395,18 +395,18 @@ public class DialogEquipShip : TDialog
 		}
 		
 		// The slots appear only if at least one item has been unlocked, and never on stage 5.
-		bool coEquipmentUpgraded = (SaveGame.UpgradeLevelLaserEnergy >=0 || 
+		bool bEquipmentUpgraded = (SaveGame.UpgradeLevelLaserEnergy >=0 || 
 			SaveGame.UpgradeLevelEnergyShield >= 0|| 
 			SaveGame.UpgradeLevelMegaBomb >= 0);
 		
-		_LaserSlot._SlotRoot.SetActive(coEquipmentUpgraded && GameSettings.SelectedStage != 5);
-		_EnergyShieldSlot._SlotRoot.SetActive(coEquipmentUpgraded && GameSettings.SelectedStage != 5);
-		_MegabombSlot._SlotRoot.SetActive(coEquipmentUpgraded && GameSettings.SelectedStage != 5);
+		_LaserSlot._SlotRoot.SetActive(bEquipmentUpgraded && GameSettings.SelectedStage != 5);
+		_EnergyShieldSlot._SlotRoot.SetActive(bEquipmentUpgraded && GameSettings.SelectedStage != 5);
+		_MegabombSlot._SlotRoot.SetActive(bEquipmentUpgraded && GameSettings.SelectedStage != 5);
 		
 		if( GameSettings.SelectedStage !=5  )
 		{
 			// set number laser quads
-			_StarsLeft.SetActive(coEquipmentUpgraded == true);
+			_StarsLeft.SetActive(bEquipmentUpgraded == true);
 			// Locked items keep their bars untouched.
 			if (SaveGame.UpgradeLevelLaserEnergy >= 0)
 				_LaserSlot.SetNumQuadsActive(SaveGame.CollectedNumLaser, _MaterialQuadLaserActive, _DialogInOut);

@@ -46,15 +46,15 @@ public class DialogWeaponDetails : TDialog
 	/// Information mode: only Resume is shown, and the weapon name is cleared so a later Yes cannot
 	/// refer to a stale item.
 	/// </summary>
-	public void ShowDialog(GameObject _PrefabData)
+	public void ShowDialog(GameObject goPrefabData)
 	{
 		if(m_GOWeaponDetails)
 			Destroy(m_GOWeaponDetails);
 
-		if(_PrefabData)
+		if(goPrefabData)
 		{
 			// The prefab's own position is used as an offset from the root.
-			m_GOWeaponDetails = GameObject.Instantiate(_PrefabData, _Root.position + _PrefabData.transform.position, Quaternion.identity) as GameObject;
+			m_GOWeaponDetails = GameObject.Instantiate(goPrefabData, _Root.position + goPrefabData.transform.position, Quaternion.identity) as GameObject;
 			m_GOWeaponDetails.transform.parent = _Root;
 			TSingleton<DialogManager>.singleton.ShowDialog(name);
 		}
@@ -67,14 +67,14 @@ public class DialogWeaponDetails : TDialog
 	/// <summary>
 	/// Confirmation mode: Yes is disabled and the cannot-buy text shown when bCanBuy is false.
 	/// </summary>
-	public void ShowDialog(GameObject _PrefabData, ShopSlot coShopSlot, bool bCanBuy, int nPrice)
+	public void ShowDialog(GameObject goPrefabData, ShopSlot coShopSlot, bool bCanBuy, int nPrice)
 	{
 		if(m_GOWeaponDetails)
 			Destroy(m_GOWeaponDetails);
 
-		if(_PrefabData)
+		if(goPrefabData)
 		{
-			m_GOWeaponDetails = GameObject.Instantiate(_PrefabData, _Root.position + _PrefabData.transform.position, Quaternion.identity) as GameObject;
+			m_GOWeaponDetails = GameObject.Instantiate(goPrefabData, _Root.position + goPrefabData.transform.position, Quaternion.identity) as GameObject;
 			m_GOWeaponDetails.transform.parent = _Root;
 			TSingleton<DialogManager>.singleton.ShowDialog(name);
 		}
