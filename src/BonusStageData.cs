@@ -84,8 +84,7 @@ public class BonusStageData : StageData
     {
       if (_Line)
       {
-        Color col = coDialog._ColorStageUnlocked;
-        Util.SetMaterialColor(_Line.material, col);
+        Util.SetMaterialColor(_Line.material, coDialog._ColorStageUnlocked);
       }
     }
     else
@@ -149,8 +148,7 @@ public class BonusStageData : StageData
     _Button._GameObjectOnTouchDown = m_GOBtnOnTouchDown;
     if (_Line)
     {
-      Color col = m_CODialogSelectStage._ColorStageUnlocked;
-      Util.SetMaterialColor(_Line.material, col);
+      Util.SetMaterialColor(_Line.material, m_CODialogSelectStage._ColorStageUnlocked);
     }
     // The lock stays shown, and the name stays hidden, after a fresh unlock; the unlock state is
     // stored at once.
