@@ -30,7 +30,7 @@ public class DialogUpgradeShopTutorial : MonoBehaviour
 		{
 			// The real level-0 shield price is cached before Init lowers it, so closing the shop
 			// can put it back.
-			m_nShielLvl0UpgradePrice = _DialogUpgradeShop._ShopSlots[0]._EquipmentPrice[0];
+			m_nShielLvl0UpgradePrice = _DialogUpgradeShop._ShopSlots[(int)DialogUpgradeShop.ESlotsType.SHIELD]._EquipmentPrice[0];
 			RegisterEvents();
 		}
 	}
@@ -68,7 +68,7 @@ public class DialogUpgradeShopTutorial : MonoBehaviour
 		m_bTutorialEnabled = false;
 		UnregisterEvents();
 		// Restores the price lowered in Init, so the discount lasts only for this tutorial visit.
-		_DialogUpgradeShop._ShopSlots[0]._EquipmentPrice[0] = m_nShielLvl0UpgradePrice;
+		_DialogUpgradeShop._ShopSlots[(int)DialogUpgradeShop.ESlotsType.SHIELD]._EquipmentPrice[0] = m_nShielLvl0UpgradePrice;
 		DisableFx(m_goTutorialFxPressBtnBack);
 	}
 
@@ -149,9 +149,9 @@ public class DialogUpgradeShopTutorial : MonoBehaviour
 		if(m_eState == EState.SHOWING_WELCOME)
 		{
 			m_eState = EState.WAITING_TO_BUY_SHIELD;
-			_DialogUpgradeShop._ShopSlots[0]._BtnPlus.gameObject.SetActive(true);
-			if(_DialogUpgradeShop._ShopSlots[0]._BtnInfo)
-				_DialogUpgradeShop._ShopSlots[0]._BtnInfo.gameObject.SetActive(true);
+			_DialogUpgradeShop._ShopSlots[(int)DialogUpgradeShop.ESlotsType.SHIELD]._BtnPlus.gameObject.SetActive(true);
+			if(_DialogUpgradeShop._ShopSlots[(int)DialogUpgradeShop.ESlotsType.SHIELD]._BtnInfo)
+				_DialogUpgradeShop._ShopSlots[(int)DialogUpgradeShop.ESlotsType.SHIELD]._BtnInfo.gameObject.SetActive(true);
 			if(_TutorialFxPressBtn)
 				m_goTutorialFxPressUpgrade = GameObject.Instantiate(_TutorialFxPressBtn, _DialogUpgradeShop.GetDialogComponent("plus_shield").transform.position, _TutorialFxPressBtn.transform.rotation) as GameObject; 				
 		}
@@ -177,7 +177,7 @@ public class DialogUpgradeShopTutorial : MonoBehaviour
 		{
 			// Makes the first shield affordable: with 40 stars and a price of 100 it costs 40,
 			// never more than the real price and never below 0.
-			_DialogUpgradeShop._ShopSlots[0]._EquipmentPrice[0] = Mathf.Clamp(SaveGame.CurrentNumCollectedStars, 0, m_nShielLvl0UpgradePrice);			
+			_DialogUpgradeShop._ShopSlots[(int)DialogUpgradeShop.ESlotsType.SHIELD]._EquipmentPrice[0] = Mathf.Clamp(SaveGame.CurrentNumCollectedStars, 0, m_nShielLvl0UpgradePrice);			
 			_BtnInApp.Visible = false;
 		}
 	}
