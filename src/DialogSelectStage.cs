@@ -921,7 +921,7 @@ public class DialogSelectStage : TDialog
     /// A plane is taken on touch down and given back on touch up unless the start action went
     /// ahead. Without the give-back, a cancelled tap would lose a plane.
     /// </summary>
-    private void EvBtnStartGameDown(bool bPerformAction)
+    private void EvBtnStartGameDown(bool bButtonActive)
     {
         if (!m_bStartMission)
         {
