@@ -121,7 +121,7 @@ public class Hangar : TSingleton<Hangar>
 		if(level > 0)
 		{
 			--level;
-			int nInt = (level / (int)TSingleton<GlobalGameData>.singleton._MaxUpgradeVal);
+			int nInt = (level / TSingleton<GlobalGameData>.singleton._MaxUpgradeVal);
 			float fFract = (float)(level % TSingleton<GlobalGameData>.singleton._MaxUpgradeVal) / (float)TSingleton<GlobalGameData>.singleton._MaxUpgradeVal;			
 			nRetVal = Mathf.RoundToInt(Mathf.Lerp((float)_UpgradeExtraTimeProduction[nInt], (float)_UpgradeExtraTimeProduction[nInt + 1], fFract));
 		}		
