@@ -407,8 +407,7 @@ public class GameInput : MonoBehaviour
     {
         // Calibration stores the rotation that maps the current tilt back to straight down the
         // negative Z axis, so later readings are relative to the pose at calibration.
-        Quaternion q = Quaternion.FromToRotation(new Vector3(0, 0, -1), Input.acceleration);
-        return Quaternion.Inverse(q);
+        return Quaternion.Inverse(Quaternion.FromToRotation(new Vector3(0, 0, -1), Input.acceleration));
     }
 
     public static Vector3 GetFixAcceleration(Vector3 acceleration, Quaternion calibrationQuaternion)

@@ -73,9 +73,8 @@ public class GameSettings
         m_nSelectedStage = PlayerPrefsWrapper.GetInt("SelectedStage", 0);
         m_nSelectedShip = PlayerPrefsWrapper.GetInt("SelectedShip", 0);
 
-        int nBonusStage = PlayerPrefsWrapper.GetInt("BonusStage", 0);
         // The "BonusStage" pref holds the whole EStageType as an int, not a bonus flag.
-        m_eStageType = (EStageType)nBonusStage;
+        m_eStageType = (EStageType)PlayerPrefsWrapper.GetInt("BonusStage", 0);
 
         m_nWidth = m_nScreenWidth = Screen.width;
         m_nHeight = m_nScreenHeight = Screen.height;

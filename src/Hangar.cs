@@ -357,8 +357,7 @@ public class Hangar : TSingleton<Hangar>
 		{
 			// _SpeedUpCost per minute remaining, rounded up. Example: 90 s left at cost 10 gives
 			// 15.
-			int nPrice = Mathf.CeilToInt(_SpeedUpCost * (m_fCurrentTimeProduction - Mathf.Clamp(m_fTimePassed, 0, m_fCurrentTimeProduction)) / 60);
-			return nPrice;
+			return Mathf.CeilToInt(_SpeedUpCost * (m_fCurrentTimeProduction - Mathf.Clamp(m_fTimePassed, 0, m_fCurrentTimeProduction)) / 60);
 		}
 	}
 	

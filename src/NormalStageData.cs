@@ -154,8 +154,7 @@ public class NormalStageData : StageData
 		{
 			if( _Line )
 			{
-				Color c = coDialog._ColorStageUnlocked;
-				Util.SetMaterialColor( _Line.material, c );
+				Util.SetMaterialColor( _Line.material, coDialog._ColorStageUnlocked );
 			}
 		}
 		else
@@ -201,8 +200,7 @@ public class NormalStageData : StageData
 		
 		if( _Line )
 		{
-			Color c = m_CODialogSelectStage._ColorStageUnlocked;
-			Util.SetMaterialColor( _Line.material, c );
+			Util.SetMaterialColor( _Line.material, m_CODialogSelectStage._ColorStageUnlocked );
 		}
 		
 		if( !_ProgressRoot )

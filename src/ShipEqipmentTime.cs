@@ -8,8 +8,6 @@ public class ShipEqipmentTime : MonoBehaviour
  
 	public int LvlUpgradeTime( int nIndex)
 	{
-		int result = 0;
-		
 		int maxUpgrade = TSingleton<GlobalGameData>.singleton._MaxUpgradeVal;
 		int lastIndex = _LvlUpgradeTime.Length - 1;
 		
@@ -22,8 +20,7 @@ public class ShipEqipmentTime : MonoBehaviour
 		int level = nIndex % maxUpgrade;
 		float t = Mathf.Clamp01((float)level / (float)maxUpgrade);
 		
-		result = Mathf.RoundToInt(Mathf.Lerp(_LvlUpgradeTime[index0], _LvlUpgradeTime[index1], t));
-		return result;
+		return Mathf.RoundToInt(Mathf.Lerp(_LvlUpgradeTime[index0], _LvlUpgradeTime[index1], t));
 	}
 	
 	public int MaxLevel()

@@ -40,8 +40,7 @@ public class TitleScreen : MonoBehaviour
         if (m_bIntro)
         {
             copyrightRenderer.material.color = Color.black;
-			TextMesh temp = copyrightRenderer.GetComponent<TextMesh>();
-			temp.color = Color.black;
+			copyrightRenderer.GetComponent<TextMesh>().color = Color.black;
         }
         else
         {
