@@ -87,14 +87,14 @@ public class MissionsManager : TSingleton<MissionsManager> {
 			go.transform.parent = transform;
 			
 			
-			TMission script = go.GetComponent<TMission>();
-			if( script != null )
+			TMission coMission = go.GetComponent<TMission>();
+			if( coMission != null )
 			{
-				script.StartMission( MissionsManager.GetNameForMission( GameSettings.SelectedStage, i, GameSettings.SelectedDifficulty, GameSettings.SelectedStageType )  );
+				coMission.StartMission( MissionsManager.GetNameForMission( GameSettings.SelectedStage, i, GameSettings.SelectedDifficulty, GameSettings.SelectedStageType )  );
 				
 				// A clone without TMission leaves a null slot, which the loops over _Missions do
 				// not check.
-				_Missions[i] = script;
+				_Missions[i] = coMission;
 			}
 			else 
 			{

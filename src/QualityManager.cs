@@ -249,31 +249,31 @@ public class QualityManager : MonoBehaviour
 		// Render scale: full resolution below 1080 wide except old Tegra (0.7); at 1080 and above
 		// 0.7 by default, 0.5 for old Tegra and Mali up to 604, full for Mali above 604 and Adreno
 		// 330 and up.
-		float num = 1f;
+		float fScreenScale = 1f;
 		if (Screen.width >= 1080)
 		{
-			num = 0.7f;
+			fScreenScale = 0.7f;
 			if(m_GraphicsDeviceFamily == GraphicsDeviceFamily.Tegra && m_GraphicsDeviceGeneration <= 3)
 			{
-				num = 0.5f;
+				fScreenScale = 0.5f;
 			}
 			else if (m_GraphicsDeviceFamily == GraphicsDeviceFamily.Mali)
 			{
-				num = m_GraphicsDeviceGeneration > 604? 1f : 0.5f;
+				fScreenScale = m_GraphicsDeviceGeneration > 604? 1f : 0.5f;
 			}
 			else if (m_GraphicsDeviceFamily == GraphicsDeviceFamily.Adreno
 			         && m_GraphicsDeviceGeneration >= 330)
 			{
-				num = 1f;
+				fScreenScale = 1f;
 			}
 		}
 		else if(m_GraphicsDeviceFamily == GraphicsDeviceFamily.Tegra && m_GraphicsDeviceGeneration <= 3)
 		{
-			num = 0.7f;
+			fScreenScale = 0.7f;
 		}
-		_ResolutionMult = num;
+		_ResolutionMult = fScreenScale;
 		
-        GameSettings.SetScreenScale(num, false);
+        GameSettings.SetScreenScale(fScreenScale, false);
         SelectQuality(quality_level, true);
     }
 
@@ -283,28 +283,28 @@ public class QualityManager : MonoBehaviour
     /// </summary>
     private int GetGeneration(string strDeviceName)
     {
-        int result = 0;
-        string text = string.Empty;
-        bool flag = false;
+        int nGeneration = 0;
+        string strDigits = string.Empty;
+        bool bInDigits = false;
         for (int i = 0; i < strDeviceName.Length; i++)
         {
             char c = strDeviceName[i];
             if (c >= '0' && c <= '9')
             {
-                text += c;
-                flag = true;
+                strDigits += c;
+                bInDigits = true;
                 continue;
             }
-            if (flag)
+            if (bInDigits)
             {
                 break;
             }
         }
-        int num = 0;
-        if (int.TryParse(text, out num))
+        int nValue = 0;
+        if (int.TryParse(strDigits, out nValue))
         {
-            result = num;
+            nGeneration = nValue;
         }
-        return result;
+        return nGeneration;
     }
 }

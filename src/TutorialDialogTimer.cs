@@ -104,9 +104,9 @@ public class TutorialDialogTimer : MonoBehaviour
 
                 if (Input.GetMouseButtonDown(0))
                 {
-                    Ray screenPointToRay = TSingleton<GUICamera>.singleton._GUICamera.ScreenPointToRay(Input.mousePosition);
+                    Ray ray = TSingleton<GUICamera>.singleton._GUICamera.ScreenPointToRay(Input.mousePosition);
                     RaycastHit hit;
-                    if (_SpeedUpBtn._Collider.Raycast(screenPointToRay, out hit, Mathf.Infinity))
+                    if (_SpeedUpBtn._Collider.Raycast(ray, out hit, Mathf.Infinity))
                     {
                         // Tapping the button ends the countdown at once and refreshes text and
                         // ring to their zero state.
