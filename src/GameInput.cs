@@ -345,17 +345,17 @@ public class GameInput : MonoBehaviour
         return false;
     }
 
-    public static bool GetTouchPhaseByIndex(int nTouchIndex, TouchPhase cPase)
+    public static bool GetTouchPhaseByIndex(int nTouchIndex, TouchPhase ePhase)
     {
-        return Input.touches[nTouchIndex].phase == cPase;
+        return Input.touches[nTouchIndex].phase == ePhase;
     }
 
-    public static bool GetTouchPhaseByID(int nTouchID, TouchPhase cPase)
+    public static bool GetTouchPhaseByID(int nTouchID, TouchPhase ePhase)
     {
         int index = GetTouchIndex(nTouchID);
 
         if (index != -1)
-            return Input.touches[index].phase == cPase;
+            return Input.touches[index].phase == ePhase;
 
         return false;
     }

@@ -58,12 +58,12 @@ public class IconAlign : MonoBehaviour {
 		m_vOriginalScale = m_COTransform.localScale;
 	}
 	
-	public void UpdateLepy(Camera GUICamera)
+	public void UpdateLepy(Camera coGUICamera)
 	{
 		Bounds cViewSize = new Bounds(Vector3.zero, Vector3.zero);
 		cViewSize.SetMinMax(
-			GUICamera.ScreenToWorldPoint(new Vector3(ResizeViewport.Left,  0,  0)),
-			GUICamera.ScreenToWorldPoint(new Vector3(ResizeViewport.Right, Screen.height, 0)));		
+			coGUICamera.ScreenToWorldPoint(new Vector3(ResizeViewport.Left,  0,  0)),
+			coGUICamera.ScreenToWorldPoint(new Vector3(ResizeViewport.Right, Screen.height, 0)));		
 		if(_ScaleX || _ScaleY)
 		{
 			float fScaleX = _VirtualBounds.size.x / cViewSize.size.x;
