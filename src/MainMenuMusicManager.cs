@@ -256,10 +256,10 @@ public class MainMenuMusicManager : TSingleton<MainMenuMusicManager>
 
         float m_fFadeInOutTimer;
         float m_fMaxVolume = 1.0f;
-        AnimationCurve _FadeInOutCurve;
+        AnimationCurve m_COFadeInOutCurve;
         AudioSource m_COAudioSource;
 
-        float _TimeFadeIn = 2.0f;
+        float m_fTimeFadeIn = 2.0f;
         float m_fInitTimeFadeOut = 1.0f;
         float m_fTimeFadeOut = 1.0f;
         public bool Loop
@@ -300,10 +300,10 @@ public class MainMenuMusicManager : TSingleton<MainMenuMusicManager>
         public void Init(AudioSource coAudio, MainMenuMusicManager coMusicManager)
         {
             m_COAudioSource = coAudio;
-            _TimeFadeIn = coMusicManager._TimeFadeIn;
+            m_fTimeFadeIn = coMusicManager._TimeFadeIn;
             m_fInitTimeFadeOut = coMusicManager._TimeFadeOut;
             m_fTimeFadeOut = m_fInitTimeFadeOut;
-            _FadeInOutCurve = coMusicManager._FadeInOutCurve;
+            m_COFadeInOutCurve = coMusicManager._FadeInOutCurve;
             // Starts at the stored music volume rather than the manager's inspector values.
             m_fMaxVolume = GameSettings.MusicVolume;
             m_COAudioSource.volume = m_fMaxVolume;
@@ -340,14 +340,14 @@ public class MainMenuMusicManager : TSingleton<MainMenuMusicManager>
         {
             // Unscaled time lets music fades run while the game is paused or slowed.
             m_fFadeInOutTimer += GameTime.DeltaTimeNoScale;
-            if (m_fFadeInOutTimer >= _TimeFadeIn)
+            if (m_fFadeInOutTimer >= m_fTimeFadeIn)
             {
-                m_fFadeInOutTimer = _TimeFadeIn;
+                m_fFadeInOutTimer = m_fTimeFadeIn;
                 m_eState = EState.PLAY;
 
                 m_bEnabled = true;
             }
-            m_COAudioSource.volume = _FadeInOutCurve.Evaluate(m_fFadeInOutTimer / _TimeFadeIn) * m_fMaxVolume; 
+            m_COAudioSource.volume = m_COFadeInOutCurve.Evaluate(m_fFadeInOutTimer / m_fTimeFadeIn) * m_fMaxVolume; 
         }
 
         void UpdateFadeOut()
@@ -362,7 +362,7 @@ public class MainMenuMusicManager : TSingleton<MainMenuMusicManager>
                 m_bEnabled = false;
                 Stop();
             }
-            m_COAudioSource.volume = _FadeInOutCurve.Evaluate(m_fFadeInOutTimer / m_fTimeFadeOut) * m_fMaxVolume;
+            m_COAudioSource.volume = m_COFadeInOutCurve.Evaluate(m_fFadeInOutTimer / m_fTimeFadeOut) * m_fMaxVolume;
         }
 
         /// <summary>
@@ -430,7 +430,7 @@ public class MainMenuMusicManager : TSingleton<MainMenuMusicManager>
                 m_eState = EState.FADE_OUT;
                 // Keeps the same loudness fraction when reversing: 1 s into a 2 s fade-in becomes
                 // 0.5 s left on a 1 s fade-out.
-                m_fFadeInOutTimer = m_fFadeInOutTimer / _TimeFadeIn * m_fTimeFadeOut;
+                m_fFadeInOutTimer = m_fFadeInOutTimer / m_fTimeFadeIn * m_fTimeFadeOut;
             }
         }
 
@@ -447,7 +447,7 @@ public class MainMenuMusicManager : TSingleton<MainMenuMusicManager>
             {
                 m_fTimeFadeOut = fTimeFadeOut;
                 m_eState = EState.FADE_OUT;
-                m_fFadeInOutTimer = m_fFadeInOutTimer / _TimeFadeIn * m_fTimeFadeOut;
+                m_fFadeInOutTimer = m_fFadeInOutTimer / m_fTimeFadeIn * m_fTimeFadeOut;
             }
         }
 
@@ -457,7 +457,7 @@ public class MainMenuMusicManager : TSingleton<MainMenuMusicManager>
             {
                 m_eState = EState.FADE_IN;
                 m_fFadeInOutTimer = 0.0f;
-                m_COAudioSource.volume = _FadeInOutCurve.Evaluate(0f) * m_fMaxVolume;
+                m_COAudioSource.volume = m_COFadeInOutCurve.Evaluate(0f) * m_fMaxVolume;
                 m_COAudioSource.Play();
 
                 m_bEnabled = true;
@@ -467,7 +467,7 @@ public class MainMenuMusicManager : TSingleton<MainMenuMusicManager>
                 m_eState = EState.FADE_IN;
                 // Inverse conversion, so a fade-out that reverses mid-way resumes the fade-in from
                 // the same point on the curve.
-                m_fFadeInOutTimer = m_fFadeInOutTimer / m_fTimeFadeOut * _TimeFadeIn;
+                m_fFadeInOutTimer = m_fFadeInOutTimer / m_fTimeFadeOut * m_fTimeFadeIn;
             }
         }
 

@@ -335,8 +335,8 @@ public class UpgradeManager : TSingleton<UpgradeManager>
 			
 			DialogQuitStage.EventQuitStage	+= EvQuitStage;
 			DialogQuitStage.EventRestartStage	+= EvRestartStage;
-			LevelLoadingScreen.EventStartNewGame	+= EnStartStage;
-			DialogNews.EventStartNewGame	+= EnStartStage;
+			LevelLoadingScreen.EventStartNewGame	+= EvStartStage;
+			DialogNews.EventStartNewGame	+= EvStartStage;
 			DialogUpgradeShop.EventBtnClosePressed += EvDialogUpgradeBtnClosePressed;
 		}
 	}
@@ -348,8 +348,8 @@ public class UpgradeManager : TSingleton<UpgradeManager>
 		{
 			DialogQuitStage.EventQuitStage	-= EvQuitStage;
 			DialogQuitStage.EventRestartStage	-= EvRestartStage;
-			LevelLoadingScreen.EventStartNewGame	-= EnStartStage;
-			DialogNews.EventStartNewGame	-= EnStartStage;
+			LevelLoadingScreen.EventStartNewGame	-= EvStartStage;
+			DialogNews.EventStartNewGame	-= EvStartStage;
 			DialogUpgradeShop.EventBtnClosePressed -= EvDialogUpgradeBtnClosePressed;
 		}
 		
@@ -572,7 +572,7 @@ public class UpgradeManager : TSingleton<UpgradeManager>
 		Update();
 	}
 	
-	void EnStartStage()
+	void EvStartStage()
 	{
 		Update();
 	}
