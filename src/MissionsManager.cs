@@ -161,7 +161,7 @@ public class MissionsManager : TSingleton<MissionsManager> {
 		int nMissionsCompleted = 0;
 		// Counts stored completions over normal stages 1 to 8 and three difficulties. Min(1,
 		// value) counts a stored 1 or 2 as one.
-		for( int i = 1; i<=8; i++ )
+		for( int i = 1; i<=GlobalGameData.TOTAL_NUM_STAGES; i++ )
 		{
 			for (int j = 0; j < _Missions.Length; j++ )
 			{
@@ -172,7 +172,7 @@ public class MissionsManager : TSingleton<MissionsManager> {
 					
 					
 			}
-		} // End for (int i = 1; i<=8; i++ )
+		} // End for (int i = 1; i<=GlobalGameData.TOTAL_NUM_STAGES; i++ )
 		
 		for( int i = 1; i<1; i++ )
 		{
