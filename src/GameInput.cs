@@ -345,17 +345,17 @@ public class GameInput : MonoBehaviour
         return false;
     }
 
-    public static bool GetTouchPhaseByIndex(int nTouchIndex, TouchPhase cPase)
+    public static bool GetTouchPhaseByIndex(int nTouchIndex, TouchPhase ePhase)
     {
-        return Input.touches[nTouchIndex].phase == cPase;
+        return Input.touches[nTouchIndex].phase == ePhase;
     }
 
-    public static bool GetTouchPhaseByID(int nTouchID, TouchPhase cPase)
+    public static bool GetTouchPhaseByID(int nTouchID, TouchPhase ePhase)
     {
         int index = GetTouchIndex(nTouchID);
 
         if (index != -1)
-            return Input.touches[index].phase == cPase;
+            return Input.touches[index].phase == ePhase;
 
         return false;
     }
@@ -407,8 +407,7 @@ public class GameInput : MonoBehaviour
     {
         // Calibration stores the rotation that maps the current tilt back to straight down the
         // negative Z axis, so later readings are relative to the pose at calibration.
-        Quaternion q = Quaternion.FromToRotation(new Vector3(0, 0, -1), Input.acceleration);
-        return Quaternion.Inverse(q);
+        return Quaternion.Inverse(Quaternion.FromToRotation(new Vector3(0, 0, -1), Input.acceleration));
     }
 
     public static Vector3 GetFixAcceleration(Vector3 acceleration, Quaternion calibrationQuaternion)

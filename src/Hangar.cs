@@ -121,7 +121,7 @@ public class Hangar : TSingleton<Hangar>
 		if(level > 0)
 		{
 			--level;
-			int nInt = (level / (int)TSingleton<GlobalGameData>.singleton._MaxUpgradeVal);
+			int nInt = (level / TSingleton<GlobalGameData>.singleton._MaxUpgradeVal);
 			float fFract = (float)(level % TSingleton<GlobalGameData>.singleton._MaxUpgradeVal) / (float)TSingleton<GlobalGameData>.singleton._MaxUpgradeVal;			
 			nRetVal = Mathf.RoundToInt(Mathf.Lerp((float)_UpgradeExtraTimeProduction[nInt], (float)_UpgradeExtraTimeProduction[nInt + 1], fFract));
 		}		
@@ -357,8 +357,7 @@ public class Hangar : TSingleton<Hangar>
 		{
 			// _SpeedUpCost per minute remaining, rounded up. Example: 90 s left at cost 10 gives
 			// 15.
-			int nPrice = Mathf.CeilToInt(_SpeedUpCost * (m_fCurrentTimeProduction - Mathf.Clamp(m_fTimePassed, 0, m_fCurrentTimeProduction)) / 60);
-			return nPrice;
+			return Mathf.CeilToInt(_SpeedUpCost * (m_fCurrentTimeProduction - Mathf.Clamp(m_fTimePassed, 0, m_fCurrentTimeProduction)) / 60);
 		}
 	}
 	

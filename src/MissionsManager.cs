@@ -83,18 +83,18 @@ public class MissionsManager : TSingleton<MissionsManager> {
 		{
 			// Prefabs are cloned so that per-run state and event subscriptions never touch the
 			// assets.
-			GameObject go = (GameObject)GameObject.Instantiate(missions_container._Missions[i].gameObject);
+			GameObject go = GameObject.Instantiate(missions_container._Missions[i].gameObject);
 			go.transform.parent = transform;
 			
 			
-			TMission script = go.GetComponent<TMission>();
-			if( script != null )
+			TMission coMission = go.GetComponent<TMission>();
+			if( coMission != null )
 			{
-				script.StartMission( MissionsManager.GetNameForMission( GameSettings.SelectedStage, i, GameSettings.SelectedDifficulty, GameSettings.SelectedStageType )  );
+				coMission.StartMission( MissionsManager.GetNameForMission( GameSettings.SelectedStage, i, GameSettings.SelectedDifficulty, GameSettings.SelectedStageType )  );
 				
 				// A clone without TMission leaves a null slot, which the loops over _Missions do
 				// not check.
-				_Missions[i] = script;
+				_Missions[i] = coMission;
 			}
 			else 
 			{
@@ -161,7 +161,7 @@ public class MissionsManager : TSingleton<MissionsManager> {
 		int nMissionsCompleted = 0;
 		// Counts stored completions over normal stages 1 to 8 and three difficulties. Min(1,
 		// value) counts a stored 1 or 2 as one.
-		for( int i = 1; i<=8; i++ )
+		for( int i = 1; i<=GlobalGameData.TOTAL_NUM_STAGES; i++ )
 		{
 			for (int j = 0; j < _Missions.Length; j++ )
 			{
@@ -172,7 +172,7 @@ public class MissionsManager : TSingleton<MissionsManager> {
 					
 					
 			}
-		} // End for (int i = 1; i<=8; i++ )
+		} // End for (int i = 1; i<=GlobalGameData.TOTAL_NUM_STAGES; i++ )
 		
 		for( int i = 1; i<1; i++ )
 		{
