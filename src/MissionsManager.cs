@@ -83,7 +83,7 @@ public class MissionsManager : TSingleton<MissionsManager> {
 		{
 			// Prefabs are cloned so that per-run state and event subscriptions never touch the
 			// assets.
-			GameObject go = GameObject.Instantiate(missions_container._Missions[i].gameObject);
+			GameObject go = (GameObject)GameObject.Instantiate(missions_container._Missions[i].gameObject);
 			go.transform.parent = transform;
 			
 			

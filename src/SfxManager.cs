@@ -22,7 +22,7 @@ public class SfxManager : TSingleton<SfxManager>
         AudioSource coSource;
         if (!m_vSources.TryGetValue(goSfxPrefab, out coSource) || !coSource)
         {
-            GameObject goSfx = Instantiate(goSfxPrefab);
+            GameObject goSfx = Instantiate(goSfxPrefab) as GameObject;
             goSfx.transform.parent = transform;
             coSource = goSfx.GetComponent<AudioSource>();
             m_vSources[goSfxPrefab] = coSource;
