@@ -187,7 +187,7 @@ public class DialogTournamentGC : TDialog
         {
             Dictionary<string, IDGameCenterWrapper.GCFriend> vAllIds = new Dictionary<string, IDGameCenterWrapper.GCFriend>();
             JsonObject decodeObj = Json.decode<JsonObject>(jSon);
-            JsonArray friendsArray = (JsonArray)((Dictionary<string, object>)decodeObj)["friends"];
+            JsonArray friendsArray = (JsonArray)decodeObj["friends"];
 
             // Cleared first so that a repeated request does not add entries twice.
             m_vFriendsLeaderboardsDictionary.Clear();
@@ -200,9 +200,9 @@ public class DialogTournamentGC : TDialog
                 long lVal = 0;
                 // A score that cannot be parsed still adds the friend, with a score of 0. Empty
                 // ids and ids already seen are skipped.
-                if (long.TryParse(((Dictionary<string, object>)friendObj)["val"].ToString(), out lVal) == true)
+                if (long.TryParse(friendObj["val"].ToString(), out lVal) == true)
                 {
-                    strID = ((Dictionary<string, object>)friendObj)["id"].ToString();
+                    strID = friendObj["id"].ToString();
                     if (string.IsNullOrEmpty(strID) == false && m_vFriendsLeaderboardsDictionary.ContainsKey(strID) == false)
                     {
                         IDGameCenterWrapper.GCFriend cGCFriendNew = new IDGameCenterWrapper.GCFriend(true, strID, strID, string.Empty, lVal, m_vFriendsLeaderboardsList.Count + 1);
@@ -216,7 +216,7 @@ public class DialogTournamentGC : TDialog
                 }
                 else
                 {
-                    strID = ((Dictionary<string, object>)friendObj)["id"].ToString();
+                    strID = friendObj["id"].ToString();
                     if (string.IsNullOrEmpty(strID) == false && m_vFriendsLeaderboardsDictionary.ContainsKey(strID) == false)
                     {
                         IDGameCenterWrapper.GCFriend cGCFriendNew = new IDGameCenterWrapper.GCFriend(true, strID, strID, string.Empty, 0, m_vFriendsLeaderboardsList.Count+1);
@@ -242,14 +242,14 @@ public class DialogTournamentGC : TDialog
             }
 
             //regional
-            JsonArray regionalArrayValue = (JsonArray)((Dictionary<string, object>)decodeObj)["regional"];
+            JsonArray regionalArrayValue = (JsonArray)decodeObj["regional"];
             int nJ = 0;
             string strIDTemp = string.Empty;
             m_vLocalLeaderboardsDictionary.Clear();
             m_vLocalLeaderboardsList.Clear();
             // This array is a flat list of alternating id and score pairs. Even indexes are ids
             // and odd indexes are scores. The id is kept until its score arrives.
-            foreach (object obj in ((List<System.Object>)regionalArrayValue))
+            foreach (object obj in regionalArrayValue)
             {
                 // With an odd number of items, the last id is ignored because no score follows it.
                 if ((nJ % 2) == 0)
@@ -290,13 +290,13 @@ public class DialogTournamentGC : TDialog
             }
 
             //local surrounding
-            JsonArray surrondingArrayValue = (JsonArray)((Dictionary<string, object>)decodeObj)["local_surrounding"];
+            JsonArray surrondingArrayValue = (JsonArray)decodeObj["local_surrounding"];
             nJ = 0;
             strIDTemp = string.Empty;
             m_vLocalLeaderboardsSurroundingDictionary.Clear();
             m_vLocalLeaderboardsSurroundingList.Clear();
             // Same pair format and rules as the regional list.
-            foreach (object obj in ((List<System.Object>)surrondingArrayValue))
+            foreach (object obj in surrondingArrayValue)
             {
                 if ((nJ % 2) == 0)
                 {
@@ -336,13 +336,13 @@ public class DialogTournamentGC : TDialog
             }
             
             //global
-            JsonArray worldArrayValue = (JsonArray)((Dictionary<string, object>)decodeObj)["global"];
+            JsonArray worldArrayValue = (JsonArray)decodeObj["global"];
             nJ = 0;
             strIDTemp = string.Empty;
             m_vWorldLeaderboardsDictionary.Clear();
             m_vWorldLeaderboardsList.Clear();
             // Same pair format and rules as the regional list.
-            foreach (object obj in ((List<System.Object>)worldArrayValue))
+            foreach (object obj in worldArrayValue)
             {
                 if ((nJ % 2) == 0)
                 {

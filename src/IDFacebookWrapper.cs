@@ -335,11 +335,11 @@ public class IDFacebookWrapper : TSingleton<IDFacebookWrapper>
 
 			if( score != null )
 			{
-                string	sID		= (string) score["id"].ToString();
+                string	sID		= score["id"].ToString();
                 int		nVal	= 0;
                 
                 bool bIDSet			= !string.IsNullOrEmpty(sID);
-                bool bValGot		= int.TryParse((string)score["val"].ToString(),	out nVal);
+                bool bValGot		= int.TryParse(score["val"].ToString(),	out nVal);
 
 				// Entries with a missing id, a non-integer "val" or an id not among known friends
 				// are dropped silently.

@@ -195,7 +195,7 @@ public class Tournament : MonoBehaviour
 
         // Falls back to the first tournament board when the id would be 0 or less.
         if (id <= 0)
-            id = (int)IDLeaderboards.Tournament_1;
+            id = IDLeaderboards.Tournament_1;
 
         return id;
     }
