@@ -88,13 +88,9 @@ public class GUIFriend : MonoBehaviour
 
     public void SetFriendName(string strName)
     {
-        float fMaxWidth = 68;
-
 		strName = strName.ToUpper();
 
-        string strNameTrimmed = strName;
-
-        _FriendName.text = strNameTrimmed;
+        _FriendName.text = strName;
     }
 
     public void SetFriendScore(int nScore)

@@ -91,8 +91,7 @@ public class GameNews : MonoBehaviour
 
     void SaveQueue()
     {
-        string	jdata = Prime31.Json.encode(news_queue);
-        PlayerPrefsWrapper.SetString("NewsQueue", jdata);
+        PlayerPrefsWrapper.SetString("NewsQueue", Prime31.Json.encode(news_queue));
     }
 
 	void LoadPlayerData ()
@@ -121,9 +120,7 @@ public class GameNews : MonoBehaviour
         if ( entries == null )
             return;
 
-        string	jdata = Prime31.Json.encode(entries);
-
-        PlayerPrefsWrapper.SetString("News", jdata);
+        PlayerPrefsWrapper.SetString("News", Prime31.Json.encode(entries));
     }
 
     void EvGameOver()

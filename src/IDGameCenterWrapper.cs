@@ -208,10 +208,7 @@ public class IDGameCenterWrapper : TSingleton<IDGameCenterWrapper>
 	public virtual Texture2D GetPlayerPhoto(string strPlayedID)
 	{
 		//code----------------
-		Texture2D texResult = null;
-
-		//---
-		return texResult;
+		return null;
 	}
 
 	//---------------------------------------------------------------------------------------
