@@ -533,18 +533,18 @@ public class DialogGameCenter : TDialog
 				coTransformFriend.localPosition = vecPosition;
 				vecPosition -= Vector3.up * _Scroll._ItemExt.y;
 				
-				int numElems = m_vFriendsSlot.Count-1;
+				int nInviteSlot = m_vFriendsSlot.Count-1;
 				
-				List<TDialogComponent> tmp = new List<TDialogComponent>();
+				List<TDialogComponent> vComponents = new List<TDialogComponent>();
 				// The name "0" routes presses on this button to the invite handler through the
 				// integer parse in ButtonPressed.
-				m_vFriendsSlot[numElems]._InviteButton.name = "0";
-				tmp.AddRange(m_vDefaultButtons);
+				m_vFriendsSlot[nInviteSlot]._InviteButton.name = "0";
+				vComponents.AddRange(m_vDefaultButtons);
 				
 				// Insert at index 10 requires m_vDefaultButtons to hold at least 10 entries;
 				// DelayedShowSlots later reads this button back from _Components[10].
-				tmp.Insert(10, m_vFriendsSlot[numElems]._InviteButton);
-				_Components = tmp.ToArray();
+				vComponents.Insert(10, m_vFriendsSlot[nInviteSlot]._InviteButton);
+				_Components = vComponents.ToArray();
 			}
 			
 			// Remove Extra slots: those left from a longer list, between the friends and the invite
@@ -574,11 +574,11 @@ public class DialogGameCenter : TDialog
 	/// </summary>
 	bool RemoveBtn(TDialogComponent coButton)
 	{
-		List<TDialogComponent> tmp = new List<TDialogComponent>(_Components);
-		if(tmp.Contains(coButton))
+		List<TDialogComponent> vComponents = new List<TDialogComponent>(_Components);
+		if(vComponents.Contains(coButton))
 		{
-			tmp.Remove(coButton);
-			_Components = tmp.ToArray();
+			vComponents.Remove(coButton);
+			_Components = vComponents.ToArray();
 			return true;
 		}
 		
@@ -869,13 +869,13 @@ public class DialogGameCenter : TDialog
 	[ContextMenu("MoveLastToFirst")]
 	public void MovelastToFirst()
 	{
-		List<TDialogComponent> tmp = new List<TDialogComponent>(_Components);
+		List<TDialogComponent> vComponents = new List<TDialogComponent>(_Components);
 		
 		// Editor helper: rotates the last component to the front.
-		tmp.Insert(0, tmp[tmp.Count-1]);
-		tmp.RemoveAt(tmp.Count-1);
+		vComponents.Insert(0, vComponents[vComponents.Count-1]);
+		vComponents.RemoveAt(vComponents.Count-1);
 		
-		_Components = tmp.ToArray();
+		_Components = vComponents.ToArray();
 	}
 	#endregion
 }

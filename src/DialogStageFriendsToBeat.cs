@@ -479,14 +479,14 @@ public class DialogStageFriendsToBeat : TDialog
 				break;
 			default:
 			{		
-				int nNumber = -1;
+				int nHarvestIndex = -1;
 				// Harvest buttons are named with their slot index in InitSlot, so a numeric name
 				// identifies the friend row.
-				if(Int32.TryParse(coDialogComponent.name, out nNumber))
+				if(Int32.TryParse(coDialogComponent.name, out nHarvestIndex))
 				{					
 					for(int i = 0; i != m_vFriendsSlot.Count; ++i)
 					{
-						if(m_vFriendsSlot[i].GetIndex() == nNumber)
+						if(m_vFriendsSlot[i].GetIndex() == nHarvestIndex)
 						{
 							m_vFriendsSlot[i].HarvestStars();
 				
@@ -656,9 +656,9 @@ public class DialogStageFriendsToBeat : TDialog
 
 			if(m_bShowCollectCoins)
 			{
-				List<TDialogComponent> vCompontnts = new List<TDialogComponent>(m_tBaseComponents);
-				vCompontnts.AddRange(vChildren);
-				_Components = vCompontnts.ToArray();
+				List<TDialogComponent> vComponents = new List<TDialogComponent>(m_tBaseComponents);
+				vComponents.AddRange(vChildren);
+				_Components = vComponents.ToArray();
 			}
 			else
 			{				
@@ -682,21 +682,21 @@ public class DialogStageFriendsToBeat : TDialog
 
 	private void CreateSlot()
 	{
-		Vector3 v2LocalPosition = Vector3.zero;
+		Vector3 vLocalPosition = Vector3.zero;
 		if(m_vFriendsSlot.Count > 0)
 		{
-			v2LocalPosition = m_vFriendsSlot[m_vFriendsSlot.Count - 1].LocalPosition - Vector3.up * _Scroll._ItemExt.y;		
+			vLocalPosition = m_vFriendsSlot[m_vFriendsSlot.Count - 1].LocalPosition - Vector3.up * _Scroll._ItemExt.y;		
 		}
 		else
 		{
-			v2LocalPosition = _FriendPrefab.transform.localPosition;	
+			vLocalPosition = _FriendPrefab.transform.localPosition;	
 		}
 		
 		GUIFriend coSlot = (Instantiate(_FriendPrefab) as GameObject).GetComponent<GUIFriend>();
 		
 		m_vFriendsSlot.Add(coSlot);
 		coSlot.Parent = _AllItems;
-		coSlot.LocalPosition = v2LocalPosition;
+		coSlot.LocalPosition = vLocalPosition;
 		
 		return;
 	}
@@ -872,34 +872,34 @@ public class DialogStageFriendsToBeat : TDialog
 		if(m_vCashedFriendsList.Count > 0)		
 		{
 			int nMinRank = m_vCashedFriendsList[0]._Rank;			
-			List<IDGameCenterWrapper.GCFriend> vRemainFriends = new List<IDGameCenterWrapper.GCFriend>();	
-			List<IDGameCenterWrapper.GCFriend > vLeavedFriends = new List<IDGameCenterWrapper.GCFriend>();
+			List<IDGameCenterWrapper.GCFriend> vNewFriendsAbove = new List<IDGameCenterWrapper.GCFriend>();	
+			List<IDGameCenterWrapper.GCFriend > vNewFriendsBelow = new List<IDGameCenterWrapper.GCFriend>();
 			for(int i = 0; i < m_vCurrentFriendsList.Count; ++i)			
 			{
 				if(!m_vCachedFriendsDictionary.ContainsKey(m_vCurrentFriendsList[i]._Id))
 				{
 					if(m_vCurrentFriendsList[i]._Rank < nMinRank)
 					{
-						vRemainFriends.Add(m_vCurrentFriendsList[i]);
+						vNewFriendsAbove.Add(m_vCurrentFriendsList[i]);
 					}
 					else
 					{
-						vLeavedFriends.Add(m_vCurrentFriendsList[i]);
+						vNewFriendsBelow.Add(m_vCurrentFriendsList[i]);
 					}
 				}
 			}
 			
 			// Inserting in reverse at index 0 keeps the new top friends in their original order.
-			for(int i = vRemainFriends.Count - 1; i >= 0; --i)
+			for(int i = vNewFriendsAbove.Count - 1; i >= 0; --i)
 			{
-				m_vCashedFriendsList.Insert(0, new IDGameCenterWrapper.GCFriend(vRemainFriends[i]));		
-				m_vCachedFriendsDictionary.Add(vRemainFriends[i]._Id, m_vCashedFriendsList[0]);
+				m_vCashedFriendsList.Insert(0, new IDGameCenterWrapper.GCFriend(vNewFriendsAbove[i]));		
+				m_vCachedFriendsDictionary.Add(vNewFriendsAbove[i]._Id, m_vCashedFriendsList[0]);
 			}
 			
-			for(int i = 0; i < vLeavedFriends.Count; ++i)			
+			for(int i = 0; i < vNewFriendsBelow.Count; ++i)			
 			{
-				m_vCashedFriendsList.Add(new IDGameCenterWrapper.GCFriend(vLeavedFriends[i]));		
-				m_vCachedFriendsDictionary.Add(vLeavedFriends[i]._Id, m_vCashedFriendsList[m_vCashedFriendsList.Count - 1]);
+				m_vCashedFriendsList.Add(new IDGameCenterWrapper.GCFriend(vNewFriendsBelow[i]));		
+				m_vCachedFriendsDictionary.Add(vNewFriendsBelow[i]._Id, m_vCashedFriendsList[m_vCashedFriendsList.Count - 1]);
 				
 				if(m_vCashedFriendsList.Count - 2 >= 0)
 				{
@@ -984,10 +984,10 @@ public class DialogStageFriendsToBeat : TDialog
 		m_vFriendsSlot[nSlot1]._AvatarRenderer.material.mainTexture = coTxr2;
 		m_vFriendsSlot[nSlot2]._AvatarRenderer.material.mainTexture = coTxr1;
 		
-		bool bBgrIsActive = m_vFriendsSlot[nSlot1]._AvatarBgr.activeSelf;
-		bool bWasBgrActive = m_vFriendsSlot[nSlot2]._AvatarBgr.activeSelf;
-		m_vFriendsSlot[nSlot1]._AvatarBgr.SetActive(bWasBgrActive);
-		m_vFriendsSlot[nSlot2]._AvatarBgr.SetActive(bBgrIsActive);
+		bool bBgr1Active = m_vFriendsSlot[nSlot1]._AvatarBgr.activeSelf;
+		bool bBgr2Active = m_vFriendsSlot[nSlot2]._AvatarBgr.activeSelf;
+		m_vFriendsSlot[nSlot1]._AvatarBgr.SetActive(bBgr2Active);
+		m_vFriendsSlot[nSlot2]._AvatarBgr.SetActive(bBgr1Active);
 		
 		Color coName1Color = m_vFriendsSlot[nSlot1]._FriendName.color;
 		Color coName2Color = m_vFriendsSlot[nSlot2]._FriendName.color;

@@ -243,7 +243,7 @@ public class DialogTournamentGC : TDialog
 
             //regional
             JsonArray regionalArrayValue = (JsonArray)decodeObj["regional"];
-            int nJ = 0;
+            int nItem = 0;
             string strIDTemp = string.Empty;
             m_vLocalLeaderboardsDictionary.Clear();
             m_vLocalLeaderboardsList.Clear();
@@ -252,7 +252,7 @@ public class DialogTournamentGC : TDialog
             foreach (object obj in regionalArrayValue)
             {
                 // With an odd number of items, the last id is ignored because no score follows it.
-                if ((nJ % 2) == 0)
+                if ((nItem % 2) == 0)
                 {
                     strIDTemp = obj.ToString();
                 }
@@ -286,19 +286,19 @@ public class DialogTournamentGC : TDialog
                         }
                     }
                 }
-                ++nJ;
+                ++nItem;
             }
 
             //local surrounding
             JsonArray surrondingArrayValue = (JsonArray)decodeObj["local_surrounding"];
-            nJ = 0;
+            nItem = 0;
             strIDTemp = string.Empty;
             m_vLocalLeaderboardsSurroundingDictionary.Clear();
             m_vLocalLeaderboardsSurroundingList.Clear();
             // Same pair format and rules as the regional list.
             foreach (object obj in surrondingArrayValue)
             {
-                if ((nJ % 2) == 0)
+                if ((nItem % 2) == 0)
                 {
                     strIDTemp = obj.ToString();
                 }
@@ -332,19 +332,19 @@ public class DialogTournamentGC : TDialog
                         }
                     }
                 }
-                ++nJ;
+                ++nItem;
             }
             
             //global
             JsonArray worldArrayValue = (JsonArray)decodeObj["global"];
-            nJ = 0;
+            nItem = 0;
             strIDTemp = string.Empty;
             m_vWorldLeaderboardsDictionary.Clear();
             m_vWorldLeaderboardsList.Clear();
             // Same pair format and rules as the regional list.
             foreach (object obj in worldArrayValue)
             {
-                if ((nJ % 2) == 0)
+                if ((nItem % 2) == 0)
                 {
                     strIDTemp = obj.ToString();
                 }
@@ -378,7 +378,7 @@ public class DialogTournamentGC : TDialog
                         }
                     } 
                 }
-                ++nJ;
+                ++nItem;
             }
 
             if (vAllIds.Count > 0)
@@ -390,14 +390,14 @@ public class DialogTournamentGC : TDialog
                 IDFacebookWrapper.EventRetrievePlayersDataFailed -= EvRetrievePlayersDataFailed;
                 IDFacebookWrapper.EventRetrievePlayersDataFailed += EvRetrievePlayersDataFailed;
                 List<string> vIds = new List<string>();
-                foreach(var key in vAllIds)
+                foreach(var pair in vAllIds)
                 {
                     // Ids that contain "G:" are left out of the lookup. Because
                     // EvRetrievePlayersDataCompleted drops any entry with no returned data, these
                     // rows are removed from the rankings.
-                    if (key.Value._Id.Contains("G:") == false)
+                    if (pair.Value._Id.Contains("G:") == false)
                     {
-                        vIds.Add(key.Value._Id);
+                        vIds.Add(pair.Value._Id);
                     }
                 }
                 // Only this call is made. The rankings are filled in by the success or failure
