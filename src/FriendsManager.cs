@@ -554,7 +554,7 @@ public class FriendsManager : TSingleton<FriendsManager>
 		if (m_vAppFbFriends.Count > 0 && m_vAppGCFriends.Count > 0)
 		{
 
-			List<string> IdsArray = new List<string>();
+			List<string> vIds = new List<string>();
 
 			Dictionary<string, IDGameCenterWrapper.GCFriend>.Enumerator iterO = m_vAppGCFriends.GetEnumerator();
 			string strId = string.Empty;
@@ -567,7 +567,7 @@ public class FriendsManager : TSingleton<FriendsManager>
 					
 					if (string.IsNullOrEmpty(strId))
 					{
-						IdsArray.Add(iterO.Current.Value._Id);
+						vIds.Add(iterO.Current.Value._Id);
 					}
 					else
 					{
@@ -576,10 +576,10 @@ public class FriendsManager : TSingleton<FriendsManager>
 				}
 			}
 
-			if (IdsArray.Count > 0)
+			if (vIds.Count > 0)
 			{
 				m_bRetrievingID = true;
-				NetTransporter.SendData("get_gc2fb", Json.encode(IdsArray.ToArray()), EvRetrieveFBidFromGCFriendsCompleted);
+				NetTransporter.SendData("get_gc2fb", Json.encode(vIds.ToArray()), EvRetrieveFBidFromGCFriendsCompleted);
 			}
 			else
 			{

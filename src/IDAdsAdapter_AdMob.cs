@@ -49,11 +49,11 @@ public class IDAdsAdapter_AdMob : IDAdsAdapter
 	protected override void Start () {
 		base.Start();
 		
-		int fBannerHeight;
+		int nBannerHeight;
 		if (IDAdsManager._IsTablet)
-			fBannerHeight = 90;
+			nBannerHeight = 90;
 		else
-			fBannerHeight = 50;
+			nBannerHeight = 50;
 		
 		float fBannerWidth;
 		if (IDAdsManager._IsTablet)
@@ -62,7 +62,7 @@ public class IDAdsAdapter_AdMob : IDAdsAdapter
 			fBannerWidth = 360f; // 320 for older versions of Admob SDK (but 360 is correct)
 		// The banner height is scaled to screen width, then divided by screen height. For example,
 		// a phone at 1080x1920 gives 50*1080/360 = 150 px, and 150/1920 ≈ 0.078.
-		m_fBannerHeight = Mathf.Round(fBannerHeight * Screen.width / fBannerWidth) / Screen.height;
+		m_fBannerHeight = Mathf.Round(nBannerHeight * Screen.width / fBannerWidth) / Screen.height;
 	}
 	
 	void OnApplicationPause(bool isPaused) {
@@ -101,9 +101,9 @@ public class IDAdsAdapter_AdMob : IDAdsAdapter
 			m_fBannerAnimTimer += Time.deltaTime;
 			// Progress runs 0 to 1 over _BannerAnimTime. The curve value minus 1, times the banner
 			// height, puts a curve value of 1 at offset 0 and 0 at one banner height below.
-			float floatAlpha = Mathf.Clamp01(m_fBannerAnimTimer / IDAdsManager.singleton._BannerAnimTime);
-			floatAlpha = m_BannerSlideAnim.Evaluate(floatAlpha) - 1.0f;
-			SetBannerOffset(floatAlpha * m_fBannerHeight);
+			float fAlpha = Mathf.Clamp01(m_fBannerAnimTimer / IDAdsManager.singleton._BannerAnimTime);
+			fAlpha = m_BannerSlideAnim.Evaluate(fAlpha) - 1.0f;
+			SetBannerOffset(fAlpha * m_fBannerHeight);
 			if(m_fBannerAnimTimer >= IDAdsManager.singleton._BannerAnimTime) {
 				// Прячем баннер, если он был отъезжающим
 				if(m_BannerSlideAnim == IDAdsManager.singleton._BannerSlideAnimOut) {

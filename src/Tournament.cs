@@ -117,18 +117,18 @@ public class Tournament : MonoBehaviour
         TimeSpan local_to_now = new TimeSpan();
         local_to_now = DateTime.Now - local_now;
         // Current server time = server now + local time since the response.
-        DateTime deltatime = now.Add(local_to_now);
+        DateTime server_now = now.Add(local_to_now);
 
         TimeSpan elapse_to_spawn = new TimeSpan();
         // During a tournament the span is end - start; before it, the gap since the previous one
         // ended; after it, the gap until the next one starts.
         elapse_to_spawn = startnext - end;
 
-        if (deltatime > start && deltatime < end)
+        if (server_now > start && server_now < end)
         {
             elapse_to_spawn = end - start;
         }
-        else if (deltatime <= start)
+        else if (server_now <= start)
         {
             elapse_to_spawn = start - endprev;
         }
@@ -140,25 +140,25 @@ public class Tournament : MonoBehaviour
     {
         TimeSpan local_to_now = new TimeSpan();
         local_to_now = DateTime.Now - local_now;
-        DateTime deltatime = now.Add(local_to_now);
+        DateTime server_now = now.Add(local_to_now);
 
         TimeSpan elapse_to_spawn = new TimeSpan();
 
         // Active includes both ends; otherwise the span counts to the next start.
-        if (deltatime >= start && deltatime <= end)
+        if (server_now >= start && server_now <= end)
         {
             isTournamentActive = 1;
-            elapse_to_spawn = end - deltatime;
+            elapse_to_spawn = end - server_now;
         }
-        if (deltatime < start)
+        if (server_now < start)
         {
             isTournamentActive = 0;
-            elapse_to_spawn = start - deltatime;
+            elapse_to_spawn = start - server_now;
         }
-        if (deltatime > end)
+        if (server_now > end)
         {
             isTournamentActive = 0;
-            elapse_to_spawn = startnext - deltatime;
+            elapse_to_spawn = startnext - server_now;
         }
 
         return elapse_to_spawn;
