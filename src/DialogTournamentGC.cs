@@ -187,7 +187,7 @@ public class DialogTournamentGC : TDialog
         {
             Dictionary<string, IDGameCenterWrapper.GCFriend> vAllIds = new Dictionary<string, IDGameCenterWrapper.GCFriend>();
             JsonObject decodeObj = Json.decode<JsonObject>(jSon);
-            JsonArray friendsArray = (JsonArray)((Dictionary<string, object>)decodeObj)["friends"];
+            JsonArray friendsArray = (JsonArray)decodeObj["friends"];
 
             // Cleared first so that a repeated request does not add entries twice.
             m_vFriendsLeaderboardsDictionary.Clear();
@@ -200,9 +200,9 @@ public class DialogTournamentGC : TDialog
                 long lVal = 0;
                 // A score that cannot be parsed still adds the friend, with a score of 0. Empty
                 // ids and ids already seen are skipped.
-                if (long.TryParse(((Dictionary<string, object>)friendObj)["val"].ToString(), out lVal) == true)
+                if (long.TryParse(friendObj["val"].ToString(), out lVal) == true)
                 {
-                    strID = ((Dictionary<string, object>)friendObj)["id"].ToString();
+                    strID = friendObj["id"].ToString();
                     if (string.IsNullOrEmpty(strID) == false && m_vFriendsLeaderboardsDictionary.ContainsKey(strID) == false)
                     {
                         IDGameCenterWrapper.GCFriend cGCFriendNew = new IDGameCenterWrapper.GCFriend(true, strID, strID, string.Empty, lVal, m_vFriendsLeaderboardsList.Count + 1);
@@ -216,7 +216,7 @@ public class DialogTournamentGC : TDialog
                 }
                 else
                 {
-                    strID = ((Dictionary<string, object>)friendObj)["id"].ToString();
+                    strID = friendObj["id"].ToString();
                     if (string.IsNullOrEmpty(strID) == false && m_vFriendsLeaderboardsDictionary.ContainsKey(strID) == false)
                     {
                         IDGameCenterWrapper.GCFriend cGCFriendNew = new IDGameCenterWrapper.GCFriend(true, strID, strID, string.Empty, 0, m_vFriendsLeaderboardsList.Count+1);
@@ -242,17 +242,17 @@ public class DialogTournamentGC : TDialog
             }
 
             //regional
-            JsonArray regionalArrayValue = (JsonArray)((Dictionary<string, object>)decodeObj)["regional"];
-            int nJ = 0;
+            JsonArray regionalArrayValue = (JsonArray)decodeObj["regional"];
+            int nItem = 0;
             string strIDTemp = string.Empty;
             m_vLocalLeaderboardsDictionary.Clear();
             m_vLocalLeaderboardsList.Clear();
             // This array is a flat list of alternating id and score pairs. Even indexes are ids
             // and odd indexes are scores. The id is kept until its score arrives.
-            foreach (object obj in ((List<System.Object>)regionalArrayValue))
+            foreach (object obj in regionalArrayValue)
             {
                 // With an odd number of items, the last id is ignored because no score follows it.
-                if ((nJ % 2) == 0)
+                if ((nItem % 2) == 0)
                 {
                     strIDTemp = obj.ToString();
                 }
@@ -286,19 +286,19 @@ public class DialogTournamentGC : TDialog
                         }
                     }
                 }
-                ++nJ;
+                ++nItem;
             }
 
             //local surrounding
-            JsonArray surrondingArrayValue = (JsonArray)((Dictionary<string, object>)decodeObj)["local_surrounding"];
-            nJ = 0;
+            JsonArray surrondingArrayValue = (JsonArray)decodeObj["local_surrounding"];
+            nItem = 0;
             strIDTemp = string.Empty;
             m_vLocalLeaderboardsSurroundingDictionary.Clear();
             m_vLocalLeaderboardsSurroundingList.Clear();
             // Same pair format and rules as the regional list.
-            foreach (object obj in ((List<System.Object>)surrondingArrayValue))
+            foreach (object obj in surrondingArrayValue)
             {
-                if ((nJ % 2) == 0)
+                if ((nItem % 2) == 0)
                 {
                     strIDTemp = obj.ToString();
                 }
@@ -332,19 +332,19 @@ public class DialogTournamentGC : TDialog
                         }
                     }
                 }
-                ++nJ;
+                ++nItem;
             }
             
             //global
-            JsonArray worldArrayValue = (JsonArray)((Dictionary<string, object>)decodeObj)["global"];
-            nJ = 0;
+            JsonArray worldArrayValue = (JsonArray)decodeObj["global"];
+            nItem = 0;
             strIDTemp = string.Empty;
             m_vWorldLeaderboardsDictionary.Clear();
             m_vWorldLeaderboardsList.Clear();
             // Same pair format and rules as the regional list.
-            foreach (object obj in ((List<System.Object>)worldArrayValue))
+            foreach (object obj in worldArrayValue)
             {
-                if ((nJ % 2) == 0)
+                if ((nItem % 2) == 0)
                 {
                     strIDTemp = obj.ToString();
                 }
@@ -378,7 +378,7 @@ public class DialogTournamentGC : TDialog
                         }
                     } 
                 }
-                ++nJ;
+                ++nItem;
             }
 
             if (vAllIds.Count > 0)
@@ -390,14 +390,14 @@ public class DialogTournamentGC : TDialog
                 IDFacebookWrapper.EventRetrievePlayersDataFailed -= EvRetrievePlayersDataFailed;
                 IDFacebookWrapper.EventRetrievePlayersDataFailed += EvRetrievePlayersDataFailed;
                 List<string> vIds = new List<string>();
-                foreach(var key in vAllIds)
+                foreach(var pair in vAllIds)
                 {
                     // Ids that contain "G:" are left out of the lookup. Because
                     // EvRetrievePlayersDataCompleted drops any entry with no returned data, these
                     // rows are removed from the rankings.
-                    if (key.Value._Id.Contains("G:") == false)
+                    if (pair.Value._Id.Contains("G:") == false)
                     {
-                        vIds.Add(key.Value._Id);
+                        vIds.Add(pair.Value._Id);
                     }
                 }
                 // Only this call is made. The rankings are filled in by the success or failure
