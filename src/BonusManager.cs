@@ -94,10 +94,10 @@ public class BonusManager : MonoBehaviour
     ShowPoints(emitPosition, enemy.points);
 
     //spawn stars
-    if (enemy.GetStartNo() > 10)
-      EmitStarsBold(emitPosition, enemy.GetStartNo(), enemy.bonusStarsSpread);
+    if (enemy.GetStarsNo() > 10)
+      EmitStarsBold(emitPosition, enemy.GetStarsNo(), enemy.bonusStarsSpread);
     else
-      EmitStars(emitPosition, enemy.GetStartNo(), enemy.bonusStarsSpread);
+      EmitStars(emitPosition, enemy.GetStarsNo(), enemy.bonusStarsSpread);
   }
 
   public void EmitStarsBold(Vector3 position, int no, float spread)

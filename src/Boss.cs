@@ -287,13 +287,13 @@ public class Boss : Enemy
     }
   }
 
-  public int GetHealthStartNo()
+  public int GetHealthStarsNo()
   {
     // This uses current health, scaled by the stage multiplier, and not MaxHealth.
     return Mathf.FloorToInt(health * Stage.singleton.DurabitiltyMultiplier * bonus_stars_weight);
   }
 
-  public int DebugGetHealthStartNo(float fDurabilityMultiplier)
+  public int DebugGetHealthStarsNo(float fDurabilityMultiplier)
   {
     return Mathf.FloorToInt(health * fDurabilityMultiplier * bonus_stars_weight);
   }

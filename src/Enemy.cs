@@ -259,12 +259,12 @@ public class Enemy : MonoBehaviour
     /// <summary>
     /// Stars given on destruction at the selected difficulty, rounded down.
     /// </summary>
-    public virtual int GetStartNo()
+    public virtual int GetStarsNo()
     {
-        return DebugGetStartNo(TSingleton<GlobalGameData>.singleton.GetDifficultyLevel(GameSettings.SelectedDifficulty).starsMultiplier);
+        return DebugGetStarsNo(TSingleton<GlobalGameData>.singleton.GetDifficultyLevel(GameSettings.SelectedDifficulty).starsMultiplier);
     }
 
-    public int DebugGetStartNo(float fStarsMultiplier)
+    public int DebugGetStarsNo(float fStarsMultiplier)
     {
         return Mathf.FloorToInt(_BonusStars * fStarsMultiplier);
     }

@@ -44,9 +44,9 @@ public class EnemyBox : Enemy
         }
     }
 
-    public override int GetStartNo()
+    public override int GetStarsNo()
     {
-        return HoldsStars() ? base.GetStartNo() : 0;
+        return HoldsStars() ? base.GetStarsNo() : 0;
     }
 
     public override void onDestroyed(Vector3 fxPos, bool playerHit)

@@ -875,12 +875,12 @@ public class Stage : MonoBehaviour
 
 			// Each spawned enemy in a wave gives its own stars, so the wave gives EnemiesNo times
 			// that.
-			_Stats_StarsTotal += nEnemyNum * enemy.GetStartNo();
+			_Stats_StarsTotal += nEnemyNum * enemy.GetStarsNo();
 			
 			Boss boss = enemy.GetComponent<Boss>();
 			if ( boss )
 			{
-				_Stats_StarsTotal += boss.GetHealthStartNo();
+				_Stats_StarsTotal += boss.GetHealthStarsNo();
 				Enemy [] enemies = boss.gameObject.GetComponentsInChildren< Enemy >( true );
 				
 				for ( int j = 0; j != enemies.Length; ++j )
@@ -888,7 +888,7 @@ public class Stage : MonoBehaviour
 					// The boss's own Enemy was already counted above, so only its child parts are
 					// added here.
 					if( enemies[j] != enemy )
-					_Stats_StarsTotal += enemies[j].GetStartNo();
+					_Stats_StarsTotal += enemies[j].GetStarsNo();
 				}
 			}
 		}
@@ -909,12 +909,12 @@ public class Stage : MonoBehaviour
 			{
 				_Stats_UnitsTotal ++;
 			}
-			_Stats_StarsTotal += enemy.GetStartNo();
+			_Stats_StarsTotal += enemy.GetStarsNo();
 		}
 		
 		for ( int i = 0; i != stars.Length; ++i )
 		{
-			_Stats_StarsTotal += stars[i].GetStartNo();
+			_Stats_StarsTotal += stars[i].GetStarsNo();
 		}
 
 		_Stats_WavesTotal = waves.Length;
@@ -1057,18 +1057,18 @@ public class Stage : MonoBehaviour
 				nUnitsTotalNum += nEnemyNum;
 			}
 
-			nStarTotalNum += nEnemyNum * enemy.DebugGetStartNo( fBonusStarMultiplier );
+			nStarTotalNum += nEnemyNum * enemy.DebugGetStarsNo( fBonusStarMultiplier );
 			
 			Boss boss = enemy.GetComponent<Boss>();
 			if ( boss )
 			{
-				nStarTotalNum += boss.DebugGetHealthStartNo( fBossDurabilityMultiplier );
+				nStarTotalNum += boss.DebugGetHealthStarsNo( fBossDurabilityMultiplier );
 				Enemy [] enemies = boss.gameObject.GetComponentsInChildren< Enemy >( true );
 				
 				for ( int j = 0; j != enemies.Length; ++j )
 				{
 					if( enemies[j] != enemy )
-					nStarTotalNum += enemies[j].DebugGetStartNo( fBonusStarMultiplier );
+					nStarTotalNum += enemies[j].DebugGetStarsNo( fBonusStarMultiplier );
 				}
 			}
 		}
@@ -1092,7 +1092,7 @@ public class Stage : MonoBehaviour
 					{
 						// A box counts toward nStarOnEnemyTotal once if any of its slots is a
 						// Star, however many Star slots it has.
-						nStarOnEnemyTotal += box.DebugGetStartNo( fBonusStarMultiplier );
+						nStarOnEnemyTotal += box.DebugGetStarsNo( fBonusStarMultiplier );
 						break;
 					}
 				}
@@ -1100,13 +1100,13 @@ public class Stage : MonoBehaviour
 			else
 			{
 				// Boxes are kept out of nStarTotalNum; only other enemies add their stars here.
-				nStarTotalNum += enemy.DebugGetStartNo( fBonusStarMultiplier );
+				nStarTotalNum += enemy.DebugGetStarsNo( fBonusStarMultiplier );
 			}
 		}
 		
 		for ( int i = 0; i != stars.Length; ++i )
 		{
-			nStarTotalNum += stars[i].DebugGetStartNo( fBonusStarMultiplier );
+			nStarTotalNum += stars[i].DebugGetStarsNo( fBonusStarMultiplier );
 		}
 	}
 

@@ -25,7 +25,7 @@ public class StarsGenerator : MonoBehaviour
 
         if (transform.position.z - GameCamera.singleton.Position.z < SpawnDistance)
         {
-            BonusManager.singleton.EmitStarsBold(transform.position, GetStartNo(), StarsSpread);
+            BonusManager.singleton.EmitStarsBold(transform.position, GetStarsNo(), StarsSpread);
             Destroy(gameObject);
         }
     }
@@ -38,13 +38,13 @@ public class StarsGenerator : MonoBehaviour
         Gizmos.DrawSphere(transform.position - Vector3.forward * SpawnDistance, 0.1f);
     }
 
-    public int GetStartNo()
+    public int GetStarsNo()
     {
         // Rounded down, so 5 stars with a 1.5 multiplier gives 7.
         return Mathf.FloorToInt(StarsToSpawn * TSingleton<GlobalGameData>.singleton.GetDifficultyLevel(GameSettings.SelectedDifficulty).starsMultiplier);
     }
 
-    public int DebugGetStartNo(float fStarsMultiplier)
+    public int DebugGetStarsNo(float fStarsMultiplier)
     {
         return Mathf.FloorToInt(StarsToSpawn * fStarsMultiplier);
     }
