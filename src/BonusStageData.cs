@@ -43,9 +43,9 @@ public class BonusStageData : StageData
 
     m_bCompleted = false;
     // Any nonzero stored value counts as unlocked; the hard and insane flags must equal exactly 1.
-    m_bUnlocked = PlayerPrefsWrapper.GetIntCloud(m_sSelectedStageName, 0) != 0;
-    m_bBtnHardPressed = (PlayerPrefsWrapper.GetIntCloud("Btn_Hard_St" + m_sSelectedStageName, 0) == 1);
-    m_bBtnInsinePressed = (PlayerPrefsWrapper.GetIntCloud("Btn_Insine_St" + m_sSelectedStageName, 0) == 1);
+    m_bUnlocked = PlayerPrefsWrapper.GetIntCloud(m_sStageStatusKey, 0) != 0;
+    m_bBtnHardPressed = (PlayerPrefsWrapper.GetIntCloud("Btn_Hard_St" + m_sStageStatusKey, 0) == 1);
+    m_bBtnInsinePressed = (PlayerPrefsWrapper.GetIntCloud("Btn_Insine_St" + m_sStageStatusKey, 0) == 1);
 
     // Four missions, each in three difficulty columns: 0 default, 1 hard, 2 insane. All the medal
     // Renderer arrays need at least four entries.
@@ -156,6 +156,6 @@ public class BonusStageData : StageData
 
     _BkgLeft.gameObject.SetActive(m_bUnlocked);
     _StageName.gameObject.SetActive(false);
-    PlayerPrefsWrapper.SetIntCloud(m_sSelectedStageName, 1);
+    PlayerPrefsWrapper.SetIntCloud(m_sStageStatusKey, 1);
   }
 }

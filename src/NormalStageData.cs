@@ -107,11 +107,11 @@ public class NormalStageData : StageData
 		
 		// The stage save key uses 0 for locked, 1 for unlocked and 2 for completed, so a value of
 		// 2 also counts as unlocked.
-		m_bCompleted = PlayerPrefsWrapper.GetIntCloud( m_sSelectedStageName, 0 ) == 2;
-		m_bUnlocked = PlayerPrefsWrapper.GetIntCloud( m_sSelectedStageName, 0 ) != 0;
+		m_bCompleted = PlayerPrefsWrapper.GetIntCloud( m_sStageStatusKey, 0 ) == 2;
+		m_bUnlocked = PlayerPrefsWrapper.GetIntCloud( m_sStageStatusKey, 0 ) != 0;
 		
-		m_bBtnHardPressed = PlayerPrefsWrapper.GetIntCloud( "Btn_Hard_St" + m_sSelectedStageName, 0 ) == 1;
-		m_bBtnInsinePressed = PlayerPrefsWrapper.GetIntCloud( "Btn_Insine_St" + m_sSelectedStageName, 0 ) == 1;
+		m_bBtnHardPressed = PlayerPrefsWrapper.GetIntCloud( "Btn_Hard_St" + m_sStageStatusKey, 0 ) == 1;
+		m_bBtnInsinePressed = PlayerPrefsWrapper.GetIntCloud( "Btn_Insine_St" + m_sStageStatusKey, 0 ) == 1;
 		
 		// Four missions per stage are assumed, and every medal array needs at least four entries.
 		for( int i = 0; i < 4; i++ )
@@ -216,7 +216,7 @@ public class NormalStageData : StageData
 		_BkgLeft.gameObject.SetActive( m_bUnlocked );
 		_StageName.gameObject.SetActive( false );
 		
-		PlayerPrefsWrapper.SetIntCloud( m_sSelectedStageName, 1 );
+		PlayerPrefsWrapper.SetIntCloud( m_sStageStatusKey, 1 );
 	} // End of SetJustUnlocked
 	
 	public override void SetUnlocked( bool bUnlocked, Color vNotSelected, Color vSelected )

@@ -12,7 +12,7 @@ public class StageData
     public enum EStageStatus { HIDE, UNLOCKED, COMPLETED };
 
     protected int m_nStageNumber = 1;
-    protected string m_sSelectedStageName = "1";
+    protected string m_sStageStatusKey = "1";
     [HideInInspector]
     public int[,] _MissionsComplete = new int[4, 3];
     public Transform _Root;
@@ -128,7 +128,7 @@ public class StageData
             m_bBtnHardPressed = value;
             // The key reuses the stage name built in Init, so calling this before Init writes
             // under the default name.
-            PlayerPrefsWrapper.SetIntCloud("Btn_Hard_St" + m_sSelectedStageName, (value) ? 1 : 0);
+            PlayerPrefsWrapper.SetIntCloud("Btn_Hard_St" + m_sStageStatusKey, (value) ? 1 : 0);
         }
     }
 
@@ -138,7 +138,7 @@ public class StageData
         set
         {
             m_bBtnInsinePressed = value;
-            PlayerPrefsWrapper.SetIntCloud("Btn_Insine_St" + m_sSelectedStageName, (value) ? 1 : 0);
+            PlayerPrefsWrapper.SetIntCloud("Btn_Insine_St" + m_sStageStatusKey, (value) ? 1 : 0);
         }
     }
 
@@ -259,7 +259,7 @@ public class StageData
         m_nStageNumber = nSelectedStage;
         m_eStageType = eStageType;
         // Example: prefix + 4 + "Status". This string keys the Hard and Insane button prefs.
-        m_sSelectedStageName = GameSettings.GetStageStatusPrefix(eStageType) + nSelectedStage + "Status";
+        m_sStageStatusKey = GameSettings.GetStageStatusPrefix(eStageType) + nSelectedStage + "Status";
         m_bExclamationMarkVisible = PlayerPrefsWrapper.GetInt(GameSettings.GetStageStatusPrefix(eStageType) + "ExVisibleStage" + m_nStageNumber, 0) == 1;
         // A mark that was visible when last saved is created again on load.
         if (m_bExclamationMarkVisible) CreateExclamationMark(coDialog._FxStageUnlocked);
