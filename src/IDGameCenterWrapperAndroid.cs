@@ -391,7 +391,7 @@ public class IDGameCenterWrapperAndroid : IDGameCenterWrapper {
 
 		int iLastSeparateIndex = path.LastIndexOf("/");
 		string avatarURL = path.Substring(iLastSeparateIndex + 1);
-		avatarURL = avatarURL.Replace ("" + ".png", "");
+		avatarURL = avatarURL.Replace (".png", "");
 		avatarURL = avatarURL.Replace ("-", "/");
 
 		foreach (GCFriend info in m_vFriends.Values) {

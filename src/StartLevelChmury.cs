@@ -68,7 +68,7 @@ public class StartLevelChmury : MonoBehaviour
     {
         for (int i = 0; i != Warstwy.Length; i++)
         {
-            Vector3 position = Warstwy[i].Chmura.transform.transform.localPosition;
+            Vector3 position = Warstwy[i].Chmura.transform.localPosition;
             position.z -= speed * Warstwy[i].speed_multiplier * Time.deltaTime;
             if (position.z < end && !close)
             {
@@ -76,7 +76,7 @@ public class StartLevelChmury : MonoBehaviour
                 position.z = start;
             }
 
-            Warstwy[i].Chmura.transform.transform.localPosition = position;
+            Warstwy[i].Chmura.transform.localPosition = position;
         }
     }
 }

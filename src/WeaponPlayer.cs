@@ -52,7 +52,7 @@ public class WeaponPlayer : Weapon
     protected override void OnDestroy()
     {
         base.OnDestroy();
-        Bonus.EventCreated -= EvBonusCreated; ;
+        Bonus.EventCreated -= EvBonusCreated;
         Bonus.EventDestroyed -= EvBonusDestroyed;
     }
 
